@@ -1,0 +1,7 @@
+using System;
+
+namespace Meldator.Bim2.Common.Api.FileClientBase;
+
+public class DecryptionFailedException : Exception
+{
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Meldator.Bim2.Common.Api.FileClientBase;
+
+public class FileClientBase
+{
+    private const string NO_PASSWORD_SET = "";
+    protected const string JSON_FILE = "*.json";
+
+    private readonly string resourcePath;
+    private readonly string password;
+    protected FileClientBase(string resourcePath, string password = NO_PASSWORD_SET)
+    {
+        this.resourcePath = resourcePath;
+        this.password = password;
+
+        if (!Directory.Exists(resourcePath))
+        {
+            throw new DirectoryNotFoundException($"Directory at {resourcePath} not found");
+        }
+    }
+
+    protected IEnumerable<string> GetFiles(string searchPattern = "*")
+    {
+        return GetFiles(this.resourcePath, searchPattern);
+    }
+
+    protected IEnumerable<string> GetFiles(string searchPath, string searchPattern = "*")
+    {
+        return Directory.GetFiles(searchPath, searchPattern);
+    }
+
+    protected async Task<string> GetFileContent(string file, bool isAbsolute = false, bool decrypt = true)
+    {
+        string fileToLoad = isAbsolute ? file : Path.Combine(this.resourcePath, file);
+        if (!File.Exists(fileToLoad))
+        {
+            throw new FileNotFoundException($"File {fileToLoad} not found");
+        }
+
+        using (StreamReader reader = File.OpenText(fileToLoad))
+        {
+            string content = await reader.ReadToEndAsync();
+            return decrypt ? Decrypt(content) : content;
+        }
+    }
+
+    private string Decrypt(string content)
+    {
+        if (NO_PASSWORD_SET.Equals(this.password))
+        {
+            return content;
+        }
+
+        return DecryptString(this.password, content);
+    }
+
+    public static string DecryptString(string key, string cipherText)
+    {
+        byte[] iv = new byte[16];
+        byte[] buffer = Convert.FromBase64String(cipherText);
+
+        using (Aes aes = Aes.Create())
+        {
+            aes.Key = Encoding.UTF8.GetBytes(key);
+            aes.IV = iv;
+            ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);
+
+            using (MemoryStream memoryStream = new MemoryStream(buffer))
+            using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
+            using (StreamReader reader = new StreamReader(cryptoStream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+}

@@ -1,0 +1,710 @@
+using Meldator.Bim2.Common.CadLink;
+using System.Linq;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Meldator.Bim2.Tekla.Data;
+using Meldator.Bim2.Common.CadLink.Dialog;
+using System.Windows;
+using Meldator.Bim2.Common.Models.ProductModel;
+using Meldator.Bim2.TeklaPlugin.Views;
+using Newtonsoft.Json;
+using Tekla.Structures.Model;
+using Tekla.Structures.Geometry3d;
+using System;
+using Meldator.Bim2.Common.Api.TranslationApi;
+using Meldator.Bim2.Common.Views.MainView;
+using Meldator.Bim2.Common.Views.MainView.Dialog;
+using Syneria.Bim.TS.Helpers;
+using System.Reflection;
+using System.Collections;
+using Assembly = Tekla.Structures.Model.Assembly;
+using Point = Tekla.Structures.Geometry3d.Point;
+
+namespace Meldator.Bim2.TeklaPlugin
+{
+    public class TeklaCadLink : ICadLink
+    {
+        public static bool ModifyActive;
+
+        private ConfigurationViewAddition ConfigurationViewAddition { get; set; }
+
+        public TeklaCadLink():base()
+        {
+            StaticData.UITranslations = CurrentTranslation;
+            StaticData.CustomDataModel = new CustomTeklaContainerModel();
+            StaticData.CustomDataModel.CadLink = this;
+            OnProductChange += TeklaCadLink_OnProductChange;
+
+        }
+
+
+
+        private void TeklaCadLink_OnProductChange(Product obj)
+        {
+            if (obj == null)
+            {
+                ConfigurationViewAddition.Clear();
+            }
+
+        }
+
+        private void TeklaCadLink_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            
+        }
+
+        private void TeklaCadLink_UiLoadedEvent()
+        {
+           
+        }
+
+        public override void Generate(GenerateEvent generateEvent)
+        {
+
+            GenerateEventWrapper generateEventWrapper = new GenerateEventWrapper(generateEvent);
+            StaticData.BimModel = generateEventWrapper.Bim;
+            StaticData.Attributes = generateEventWrapper.AttributesWrapper;
+            StaticData.GeneralModel = generateEventWrapper.General;
+            StaticData.ViewConfiguration = generateEventWrapper.ViewConfiguration;
+            StaticData.UITranslations = CurrentTranslation;
+            CustomTeklaContainerModel customTeklaContainerModel = ConfigurationViewAddition.Model;
+            // The current Tekla settings (insertion mode, material, numbering, class) travel
+            // inside the product data under "TeklaAdded", so SetViewConfiguration can restore them
+            // later. Add throws if the key is already present, so this assumes fresh GuiValues on
+            // each call.
+            generateEvent.ViewConfiguration.ProductData.GuiValues.Add("TeklaAdded", JsonConvert.SerializeObject(customTeklaContainerModel));
+
+            // Picking and insertion run on a background task, so this method returns before the
+            // product exists in the model. Any failure inside the task is swallowed and nothing is
+            // reported to the user.
+            new TaskFactory().StartNew(() =>
+            {
+                try
+                {
+                    Component component = new Component()
+                    {
+                        Number = -100000,
+                        Name = "Meldator BIM Plugin"
+                    };
+                    ArrayList points = new ArrayList();
+                    ModelObject parentElement = null;
+                    // Which picks are requested depends on the insertion mode. Any other mode
+                    // leaves points empty.
+                    switch (StaticData.CustomDataModel.InsertionMode)
+                    {
+
+                        case InsertionMode.SinglePoint:
+                            points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_ONE_POINT, "Click one point to place the product.");
+                            break;
+                        case InsertionMode.SinglePointTwo:
+                            points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_POLYGON, "Click one or two points, to place the product.");
+                            break;
+                        case InsertionMode.SnapToElement:
+                            var parent = new global::Tekla.Structures.Model.UI.Picker().PickObject(global::Tekla.Structures.Model.UI.Picker.PickObjectEnum.PICK_ONE_PART, "Select the main element");
+                            parentElement = parent;
+                            points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_POLYGON, "Click one or two points, to place the product.");
+                            break;
+
+
+                    }
+                    ComponentInput componentInput = new ComponentInput();
+                    Polygon polygon = new Polygon();
+                    if (points.Count > 1)
+                    {
+                        // Coordinates are rounded before the comparison so that two clicks landing
+                        // within half a unit of each other count as the same point and do not
+                        // produce a zero-length input polygon.
+                        Point point1 = new Point(Math.Round(((Point)points[0]).X), Math.Round(((Point)points[0]).Y), Math.Round(((Point)points[0]).Z));
+                        Point point2 = new Point(Math.Round(((Point)points[1]).X), Math.Round(((Point)points[1]).Y), Math.Round(((Point)points[1]).Z));
+
+                        if (point1 == point2)
+                        {
+                            Point point3 = new Point(points[0] as Point);
+                            point3.Y += 10;
+                            points[1] = point3;
+                        }
+
+                        polygon.Points = new ArrayList { points[0], points[1] };
+                    }
+                    else
+                    {
+                        Point point3 = new Point(points[0] as Point);
+                        point3.Y += 10;
+                        polygon.Points = new ArrayList { points[0], point3 };
+                    }
+                    componentInput.AddInputPolygon(polygon);
+                    component.SetComponentInput(componentInput);
+                    // The hash of the serialized Bim data is stored on the component as
+                    // "Typeverbinding" and used as the key in InstanceData. Two placements with
+                    // identical Bim data therefore share one key.
+                    var conHash = DataHashCreator.Create64CharHash(JsonConvert.SerializeObject(generateEventWrapper.Bim));
+                    component.SetAttribute("Typeverbinding", conHash);
+
+                    InstanceData instanceData = new InstanceData();
+                    instanceData.AddInstance(conHash, generateEventWrapper);
+                    try
+                    {
+                        var check = component.Insert();
+                        if (check == true)
+                        {
+                            // Only in SnapToElement mode is there a parent part. In that case
+                            // every beam created by the component is moved into the parent part's
+                            // assembly.
+                            if (parentElement is Part partParent)
+                            {
+                                var insertedCon = component.GetChildren();
+                                while(insertedCon.MoveNext())
+                                {
+                                    if(insertedCon.Current is Beam beam)
+                                    {
+                                        var ass = partParent.GetAssembly();
+                                        ass.Add(beam.GetAssembly());
+                                        // The IFC entity user property is only written when the
+                                        // product attributes contain an "IFC_ENTITY_USER"
+                                        // parameter.
+                                        var attributeCheck = StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "IFC_ENTITY_USER");
+                                        if (attributeCheck != null)
+                                        {
+                                            beam.SetUserProperty("IFC_ENTITY_USER", 12);
+                                            beam.Modify();
+                                        }
+                                        ass.Modify();
+                                    }
+                                }
+                               
+                                
+                            }
+                        }
+                        // CommitChanges also runs when Insert returns false. It is skipped only
+                        // when an exception was thrown.
+                        new global::Tekla.Structures.Model.Model().CommitChanges();
+                       
+                    }
+                    catch (Exception e)
+                    {
+
+                    }
+                }
+                catch (Exception e)
+                {
+                    
+                }
+                
+            });
+        }
+
+        public override void Modify(GenerateEvent generateEvent)
+        {
+            StaticData.UITranslations = CurrentTranslation;
+            // ModifyActive is true while the background modify runs and is reset only at the end
+            // of that task. An exception inside the task leaves it set.
+            ModifyActive = true;
+            new TaskFactory().StartNew(() =>
+            {
+
+                List<ModelObject> SelectedObjects = new List<ModelObject>();
+                var eSelectedObjects = global::Tekla.Structures.TeklaStructures.Model.SelectedObjects;
+                // An empty selection shows the error dialog, but execution continues and simply
+                // finds nothing to modify.
+                if(eSelectedObjects.Count() > 0)
+                {
+                    try
+                    {
+                        SelectedObjects = eSelectedObjects.Select(x => x as ModelObject).ToList();
+
+                    }
+                    catch
+                    {
+                        
+                    }
+                }
+                else
+                {
+                    MainView.Instance.ShowErrorDialog(CurrentTranslation["gui_general.no_selection_found"], CurrentTranslation["gui_general.no_selection_found_description"], () => { });
+                   
+
+                }
+
+                
+
+          
+                SelectedObjects = SelectedObjects.Where(x => x != null).ToList();
+                if (SelectedObjects.Count == 0)
+                {
+                    MainView.Instance.ShowErrorDialog(CurrentTranslation["gui_general.no_selection_found"], CurrentTranslation["gui_general.no_selection_found_description"], () => { });
+                }
+                var selectedParts = new List<BaseComponent>();
+                // The selection is resolved to distinct "Meldator BIM Plugin" components, whether
+                // an assembly, a part or the component itself was selected. Identifier.ID is used
+                // to remove duplicates.
+                foreach (var item in eSelectedObjects)
+                {
+                    if (item is global::Tekla.Structures.Model.Assembly assembly)
+                    {
+                        var comp = assembly.GetMainObject().GetFatherComponent();
+                        if (comp != null)
+                        {
+                            if (selectedParts.Count(x => x.Identifier.ID == comp.Identifier.ID) == 0 )
+                            {
+                                if (comp.Name == "Meldator BIM Plugin")
+                                {
+                                    selectedParts.Add(comp);
+                                }
+                            }
+                        }
+                        
+                    }
+                    if (item is Part part)
+                    {
+                        var checkFabi = "";
+                        part.GetUserProperty("fabricator", ref checkFabi);
+                        var comp = part.GetFatherComponent();
+                        if (comp != null)
+                        {
+                            if (selectedParts.Count(x => x.Identifier.ID == comp.Identifier.ID) == 0)
+                            {
+                                if (comp.Name == "Meldator BIM Plugin")
+                                {
+                                    selectedParts.Add(comp);
+                                }
+                            }
+                        }
+                    }
+                    // Anything that is not a plugin component stops here. Assemblies and parts
+                    // were already resolved to their father component above.
+                    if (!(item is Component multiComponent) || multiComponent.Name != "Meldator BIM Plugin")
+                        continue;
+
+                    if (selectedParts.Count(x => x.Identifier.ID == (item as Component).Identifier.ID) == 0)
+                    {
+                        selectedParts.Add(item as Component);
+                    }
+                }
+               
+                foreach (var O in selectedParts)
+                {
+                    if (!(O is Component component))
+                        continue;
+                    if (component.Name != "Meldator BIM Plugin")
+                        continue;
+                    var values = "";
+                    component.GetDynamicStringProperty("lvt_ViewConfiguration", ref values);
+                    // The stored view configuration is deserialized but not used further. Every
+                    // selected component receives the data from the current generateEvent.
+                    ViewConfiguration configuration = JsonConvert.DeserializeObject<ViewConfiguration>(values);
+                    var generateEventWrapper = new GenerateEventWrapper(generateEvent);
+                    StaticData.BimModel = generateEventWrapper.Bim;
+                    StaticData.Attributes = generateEventWrapper.AttributesWrapper;
+                    StaticData.GeneralModel = generateEventWrapper.General;
+                    StaticData.ViewConfiguration = generateEventWrapper.ViewConfiguration;
+
+                    CustomTeklaContainerModel customTeklaContainerModel = ConfigurationViewAddition.Model;
+                    // The indexer is used here instead of Add, so an existing "TeklaAdded" entry
+                    // is overwritten rather than causing an exception.
+                    generateEvent.ViewConfiguration.ProductData.GuiValues["TeklaAdded"] = JsonConvert.SerializeObject(customTeklaContainerModel);
+
+                    var conHash = DataHashCreator.Create64CharHash(JsonConvert.SerializeObject(generateEventWrapper.Bim));
+                    component.SetAttribute("Typeverbinding", conHash);
+
+                    InstanceData instanceData = new InstanceData();
+                    instanceData.AddInstance(conHash, generateEventWrapper);
+                    // Modify reapplies the component with the new hash attribute. Because
+                    // InstanceData now holds the new data under that key, the same data is used
+                    // for every selected component.
+                    component.Modify();
+
+
+                }
+                var model = new global::Tekla.Structures.Model.Model();
+                model.CommitChanges();
+                ModifyActive = false;
+            });
+        }
+
+        public override IEnumerable<OrderListItem> GetOrderListItems()
+        {
+            StaticData.UITranslations = CurrentTranslation;
+            var SelectedObjects = global::Tekla.Structures.TeklaStructures.Model.SelectedObjects.ToList();
+            List<OrderListItem> items = new List<OrderListItem>();
+            var partsD = new List<Part>();
+            // Fabricator names are compared after ToUpper, so these entries must stay in uppercase
+            // for the comparison to match.
+            var fabricatorNames = new List<string> {"MELDATOR", "DALNONO", "RENLEVO AG", "RENLEVO", "MELDATOR AG", "GARTETO", "GARTETO GROUP", "INFO@SUPPLIER.EXAMPLE"};
+            var containter = new List<BaseComponent>();
+            // This loop collects plugin components into containter. Third-party parts whose
+            // fabricator is in the list go into partsD.
+            foreach (var item in SelectedObjects)
+            {
+                if (item is global::Tekla.Structures.Model.Assembly assembly)
+                {
+                    var comp = assembly.GetMainObject().GetFatherComponent();
+                    if (comp != null)
+                    {
+                        if (containter.Count(x => x.Identifier.ID == comp.Identifier.ID) == 0)
+                        {
+                            if (comp.Name == "Meldator BIM Plugin")
+                            {
+                                containter.Add(comp);
+                            }
+                            else
+                            {
+                                // For a foreign component, at most its first matching part is
+                                // taken, because of the break, so each component contributes one
+                                // order line.
+                                var children = comp.GetChildren();
+                                while (children.MoveNext())
+                                {
+                                    if (children.Current is Part partSub)
+                                    {
+                                        var checkFabi = "";
+                                        partSub.GetUserProperty("fabricator", ref checkFabi);
+                                        if (fabricatorNames.Contains(checkFabi.ToUpper()))
+                                        {
+                                            partsD.Add(partSub);
+                                            break;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                       
+                    }
+                }
+                if (item is Part part)
+                {
+                    var checkFabi = "";
+                    part.GetUserProperty("fabricator", ref checkFabi);
+                    var comp = part.GetFatherComponent();
+                    if (comp != null)
+                    {
+                        if (containter.Count(x => x.Identifier.ID == comp.Identifier.ID) == 0)
+                        {
+                            if (comp.Name == "Meldator BIM Plugin")
+                            {
+                                containter.Add(comp);
+                            }
+                           else
+                           {
+                               if (fabricatorNames.Contains(checkFabi.ToUpper()))
+                               {
+                                   partsD.Add(part);
+                               }
+                           }
+                            
+                        }
+                    
+                    }
+                    else
+                    {
+                        if (fabricatorNames.Contains(checkFabi.ToUpper()))
+                        {
+                            partsD.Add(part);
+                        }
+                    }
+                }
+                // Only components continue past this point. Their child plugin components are
+                // collected, and for foreign components the first matching child part is
+                // collected.
+                if (!(item is Component component))
+                    continue;
+                var children2 = component.GetChildren();
+                while (children2.MoveNext())
+                {
+                    if (children2.Current is Component multiC)
+                    {
+                        if (multiC.Name == "Meldator BIM Plugin")
+                        {
+                            if (containter.Count(x => x.Identifier.ID == multiC.Identifier.ID) == 0)
+                            {
+                                containter.Add(multiC);
+                            }
+                        }
+                    }
+                    if (component.Name != "Meldator BIM Plugin")
+                    {
+                        if (children2.Current is Part partSub)
+                        {
+                            var checkFabi = "";
+                            partSub.GetUserProperty("fabricator", ref checkFabi);
+                            if (fabricatorNames.Contains(checkFabi.ToUpper()))
+                            {
+                                partsD.Add(partSub);
+                                break;    
+                            }
+                        }         
+                    }        
+                }
+
+
+
+                // The selected component itself is added even if its name is not "Meldator BIM
+                // Plugin".
+                if (containter.Count(x => x.Identifier.ID == (item as Component).Identifier.ID) == 0)
+                {
+                    containter.Add(item as Component);
+                }
+            }
+            // Each component yields at most one order item: the first child part that produces
+            // one, after which the loop breaks.
+            foreach (var con in containter)
+            {
+                var children = con.GetChildren();
+                while (children.MoveNext())
+                {
+                    if (!(children.Current is Part part))
+                        continue;
+                    var values = "";
+                    con.GetDynamicStringProperty("lvt_ViewConfiguration", ref values);
+                    OrderListItem orderListItem = new OrderListItem();
+                    // When a stored view configuration exists, remarks come from its
+                    // "comments_meldator" GUI value. Otherwise they come from the part's
+                    // "lvt_comments" user property, falling back to "lvt_comment".
+                    if (!String.IsNullOrEmpty(values))
+                    {
+                        try
+                        {
+                            var configuration = JsonConvert.DeserializeObject<ViewConfiguration>(values);
+                            orderListItem = new OrderListItem
+                            {
+                                ArticleNumber = part.GetStringUserProperty("art_number"),
+                                Product = part.GetStringUserProperty("PRODUCT_CODE"),
+                                Brand = part.GetStringUserProperty("lvt_product_range"),
+                                Position = part.GetPartMark(),
+                            };
+                            // A missing "comments_meldator" key throws, and the catch keeps the
+                            // item that was already built but without remarks.
+                            if (configuration.ProductData.GuiValues != null)
+                                orderListItem.Remarks = configuration.ProductData.GuiValues["comments_meldator"].ToString();
+                        }
+                        catch
+                        {
+                            //ignored
+                        }
+                    }
+                    else
+                    {
+                        orderListItem = new OrderListItem
+                        {
+                            ArticleNumber = part.GetStringUserProperty("art_number"),
+                            Product = part.GetStringUserProperty("PRODUCT_CODE"),
+                            Brand = part.GetStringUserProperty("lvt_product_range"),
+                            Position = part.GetPartMark(),
+                            Remarks = part.GetStringUserProperty("lvt_comments"),
+                        };
+                        if (orderListItem.Remarks == "")
+                        {
+                            orderListItem.Remarks = part.GetStringUserProperty("lvt_comment");
+                        }
+                    }
+
+                    // A part with an empty brand is not listed from this branch. The loop then
+                    // moves on to the next child part, unless a configuration was present.
+                    if (orderListItem.Brand == "")
+                    {
+                        Hashtable ht = new Hashtable();
+                        var tes = part.GetStringUserProperties(ref ht);
+                        var tesst = "";
+                        part.GetUserProperty("lvt_product_range", ref tesst);
+                    }
+                    else
+                    {
+                        items.Add(orderListItem);
+                        break;
+                    }
+
+                    
+                    
+                    
+                    if (string.IsNullOrEmpty(values))
+                        continue;
+                    items.Add(orderListItem);
+                    break;
+                }
+                
+            }
+            // Third-party parts are reduced to one per father component, or one per part when
+            // there is no father, so a component reached both through its assembly and through its
+            // parts is listed once.
+            partsD = partsD.Select(g => g).GroupBy(p => p.GetFatherComponent()?.Identifier.ID ?? p.Identifier.ID).Select(grp => grp.First()).ToList();
+            foreach (var part in partsD)
+            {
+                var orderListItem = new OrderListItem
+                {
+                    ArticleNumber = part.GetStringUserProperty("art_number"),
+                    Product = part.GetStringUserProperty("PRODUCT_CODE"),
+                    Brand = part.GetStringUserProperty("fabricator"),
+                    Position = part.GetPartMark(),
+                    Remarks = part.GetStringUserProperty("comment"),
+                };
+                items.Add(orderListItem);
+            }
+            return items;
+        }
+
+        public override void TabChanged(ViewState viewState, string uuid)
+        {
+            StaticData.UITranslations = CurrentTranslation;
+        }
+
+        public override void OnTranslationChanged(ITranslation translation)
+        {
+            if (ConfigurationViewAddition != null)
+            {
+                // The translation is only pushed to the view once the configuration panel exists,
+                // that is after GetAdditionalGroups has run.
+                StaticData.CustomDataModel.CadLink.CurrentTranslation = translation;
+                ConfigurationViewAddition.Update(StaticData.CustomDataModel);
+                ConfigurationViewAddition.Model.CadLink = this;
+            }
+            base.OnTranslationChanged(translation);
+        }
+
+        public void SetViewConfiguration(ViewConfiguration configuration)
+        {
+            // The product is loaded before the Tekla settings are restored, and Clear resets the
+            // panel in every case where settings are present.
+            LoadProduct?.Invoke(configuration.ProductData);
+            if (configuration.ProductData.GuiValues == null)
+            {
+                ConfigurationViewAddition.Clear();
+                StaticData.CustomDataModel = ConfigurationViewAddition.Model;
+                return;
+            }
+            // Without a "TeklaAdded" entry the panel keeps its current values.
+            if (configuration.ProductData.GuiValues.ContainsKey("TeklaAdded"))
+            {
+                ConfigurationViewAddition.Clear();
+                StaticData.CustomDataModel = ConfigurationViewAddition.Model;
+                string value = configuration.ProductData.GuiValues["TeklaAdded"].ToString();
+                CustomTeklaContainerModel model1 =
+                    JsonConvert.DeserializeObject<CustomTeklaContainerModel>(value);
+
+                // The fields are copied one by one onto the existing model, so the panel instance
+                // stays the same. Only the fields listed here are restored.
+                ConfigurationViewAddition.Model.Name = model1.Name;
+                ConfigurationViewAddition.Model.InsertionMode = model1.InsertionMode;
+                ConfigurationViewAddition.Model.Material = model1.Material;
+                ConfigurationViewAddition.Model.PartPrefix = model1.PartPrefix;
+                ConfigurationViewAddition.Model.PartNumber = model1.PartNumber;
+                ConfigurationViewAddition.Model.AssemblyPrefix = model1.AssemblyPrefix;
+                ConfigurationViewAddition.Model.AssemblyNumber = model1.AssemblyNumber;
+                ConfigurationViewAddition.Model.Class = model1.Class;
+
+
+                StaticData.CustomDataModel = ConfigurationViewAddition.Model;
+
+            }
+            
+
+        }
+
+        public override IEnumerable<UIElement> GetAdditionalGroups(string collection, string product)
+        {
+           
+
+            // A new panel is created every time the groups are requested, and it replaces the one
+            // that Generate and Modify read their settings from.
+            ConfigurationViewAddition = new ConfigurationViewAddition(StaticData.CustomDataModel);
+            var controlls = new List<UIElement>
+            {
+                ConfigurationViewAddition
+            };
+            return controlls;
+        }
+
+        public override void GenerateMulti(MultiGenerateEvent multiGenerateEvent)
+        {
+            StaticData.MultiGenerateEvent = multiGenerateEvent;
+          
+            new TaskFactory().StartNew(() =>
+            {
+                try
+                {
+                    Component component = new Component()
+                    {
+                        Number = -100000,
+                        Name = "Meldator BIM MultiPlugin"
+                    };
+
+                    // For an LDS import the Tekla settings are not added to the main part's
+                    // product data.
+                    if (!multiGenerateEvent.LDSImport)
+                    {
+                        CustomTeklaContainerModel customTeklaContainerModel = ConfigurationViewAddition.Model;
+                        StaticData.MultiGenerateEvent.MainPartGenerateEvent.ViewConfiguration.ProductData.GuiValues.Add("TeklaAdded", JsonConvert.SerializeObject(customTeklaContainerModel));
+                    }
+                    ArrayList points = new ArrayList();
+                    ModelObject parentElement = null;
+                    switch (StaticData.CustomDataModel.InsertionMode)
+                    {
+
+                        case InsertionMode.SinglePoint:
+                            points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_ONE_POINT, "Click one point to place the product.");
+                            break;
+                        case InsertionMode.SinglePointTwo:
+                            points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_POLYGON, "Click one or two points, to place the product.");
+                            break;
+                        case InsertionMode.SnapToElement:
+                            var parent = new global::Tekla.Structures.Model.UI.Picker().PickObject(global::Tekla.Structures.Model.UI.Picker.PickObjectEnum.PICK_ONE_PART, "Select the main element");
+                            parentElement = parent;
+                            points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_POLYGON, "Click one or two points, to place the product.");
+                            break;
+
+
+                    }
+                    ComponentInput componentInput = new ComponentInput();
+                    Polygon polygon = new Polygon();
+                    if (points.Count > 1)
+                    {
+                        Point point1 = new Point(Math.Round(((Point)points[0]).X), Math.Round(((Point)points[0]).Y), Math.Round(((Point)points[0]).Z));
+                        Point point2 = new Point(Math.Round(((Point)points[1]).X), Math.Round(((Point)points[1]).Y), Math.Round(((Point)points[1]).Z));
+
+                        if (point1 == point2)
+                        {
+                            Point point3 = new Point(points[0] as Point);
+                            point3.Y += 10;
+                            points[1] = point3;
+                        }
+
+                        polygon.Points = new ArrayList { points[0], points[1] };
+                    }
+                    else
+                    {
+                        Point point3 = new Point(points[0] as Point);
+                        point3.Y += 10;
+                        polygon.Points = new ArrayList { points[0], point3 };
+                    }
+
+                    componentInput.AddInputPolygon(polygon);
+                    component.SetComponentInput(componentInput);
+
+                    InstanceData instanceData = new InstanceData();
+                    // All generate events are registered in InstanceData, without a hash attribute
+                    // on the component, unlike single Generate.
+                    instanceData.AddInstances(multiGenerateEvent.GenerateEvents);
+
+                    try
+                    {
+                        var check = component.Insert();
+                        
+                    }
+                    catch (Exception e)
+                    {
+
+                    }
+                }
+                catch (Exception e)
+                {
+
+                }
+                // Unlike single Generate, the commit here runs even after an exception in the
+                // task.
+                new global::Tekla.Structures.Model.Model().CommitChanges();
+            });
+           
+           
+
+
+        }
+    }
+}

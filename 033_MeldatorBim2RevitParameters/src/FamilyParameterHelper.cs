@@ -1,0 +1,51 @@
+using Autodesk.Revit.DB;
+using Meldator.Bim2.Revit.Parameters.Helpers;
+
+namespace Meldator.Bim2.Revit.Parameters
+{
+    /// <summary>
+    /// Wraps a family manager to add parameters in a named group; the manager is the only state, so
+    /// each instance serves one family document.
+    /// </summary>
+    public class FamilyParameterHelper
+    {
+        private FamilyManager FamilyManager { get; set; }
+        public FamilyParameterHelper(FamilyManager familyManager)
+        {
+            FamilyManager = familyManager;
+        }
+
+        public FamilyParameter CreateFamilyParameter(ExternalDefinition externalDefinition, string parameterGroupName, bool isInstance)
+        {
+            // Identity Data is the fallback group when no English group name matches the requested
+            // one.
+            var gtid = GroupTypeId.IdentityData;
+            var helper = new BuiltinParameterHelper();
+            var dict = helper.GetEnglishGroupNames();
+
+            foreach (var group in dict)
+            {
+                if (group.Value == parameterGroupName)
+                {
+                    // The first group whose English name equals the request wins; later groups
+                    // with the same name are never used.
+                    gtid = group.Key;
+                    break;
+                }
+            }
+
+            var outputparameter = FamilyManager.AddParameter(externalDefinition, gtid, isInstance);
+            return outputparameter;
+        }
+
+        /// <summary>
+        /// Adds a family-only Yes/No parameter under Visibility, not a shared one, so it needs no
+        /// definitions file.
+        /// </summary>
+        public FamilyParameter CreateVisibilityParameter(string name, bool isInstance)
+        {
+            return FamilyManager.AddParameter(name, GroupTypeId.Visibility, SpecTypeId.Boolean.YesNo, isInstance);
+        }
+        
+    }
+}

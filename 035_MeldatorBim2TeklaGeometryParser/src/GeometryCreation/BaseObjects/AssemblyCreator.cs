@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Linq;
+using System;
+using Meldator.Bim2.Tekla.Data;
+using Tekla.Structures.Model;
+using Meldator.Bim2.Common.Models.ProductModel.Bim;
+using Tekla.Structures.Model.UI;
+
+namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
+{
+    public class AssemblyCreator
+    {
+        /// <summary>
+        /// Creates an assembly that encloses the given objects
+        /// </summary>
+        /// <param name="objects"> List of modelobjects that will be contained within the assembly</param>
+        /// <returns>the created assembly instance</returns>
+        public static Assembly CreateAssembly(List<Part> objects)
+        {
+            Assembly assembly = objects.Select(x => x.GetAssembly()).FirstOrDefault(asm => asm != null);
+            // The first assembly whose name differs from the sub-part label carries the result;
+            // this lambda reads Name without a null check, so a part with no assembly makes it
+            // throw.
+            Assembly nameAssembly = objects.Select(x => x.GetAssembly()).FirstOrDefault(asm => asm.Name != StaticData.UITranslations["cad.tekla.subpart"]);
+            if (nameAssembly == null)
+            {
+                // Only when every assembly has the sub-part label does the first one take over,
+                // and First throws on an empty list.
+                nameAssembly = objects.Select(x => x.GetAssembly()).First();
+            }
+            Part mainModelObject = objects.FirstOrDefault(aspm => aspm.Name != StaticData.UITranslations["cad.tekla.subpart"]);
+            for (var i = 0; i < objects.Count; i++)
+            {
+                try
+                {
+                    // Each part's assembly is merged into the chosen one; a failure on one part is
+                    // swallowed so the rest are still added.
+                    nameAssembly.Add(objects[i].GetAssembly());
+                }
+                catch (Exception e)
+                {
+                }
+            }
+            // Numbering is set before Modify so the series reaches the model in the same update.
+            CreateNumberingSeries(nameAssembly);
+            nameAssembly.Modify();
+            return nameAssembly;
+        }
+        private static void CreateNumberingSeries(Assembly assembly)
+        {
+            // Every call resets the series to prefix "A" before the configured values are applied.
+            assembly.AssemblyNumber = new NumberingSeries("A", 1);
+
+            var assemblyNumberingFrom = StaticData.CustomDataModel.AssemblyNumberingFrom;
+
+            if (!string.IsNullOrEmpty(assemblyNumberingFrom) && int.TryParse(assemblyNumberingFrom, out int startNumber))
+            {
+                assembly.AssemblyNumber.StartNumber = startNumber;
+            }
+
+            var assemblyNumberingTo = StaticData.CustomDataModel.AssemblyNumberingTo;
+
+            // When both values parse, the "to" value is written last and becomes the start number;
+            // for example "5" and "9" give 9.
+            if (!string.IsNullOrEmpty(assemblyNumberingTo) && int.TryParse(assemblyNumberingTo, out int endNumber))
+            {
+                assembly.AssemblyNumber.StartNumber = endNumber;
+            }
+
+            // Zero, from a parsed "0" or an unset series, is raised to 1, so the start number is
+            // never left at 0.
+            if (assembly.AssemblyNumber.StartNumber == 0)
+            {
+                assembly.AssemblyNumber.StartNumber = 1;
+            }
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using Meldator.Bim2.Common.Models.ProductModel.Bim.Common;
+using Meldator.Bim2.Common.Models.ProductModel.Bim.Part;
+using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes;
+using Meldator.Bim2.Tekla.GeometryParser.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Tekla.Common.Geometry;
+using Tekla.Structures.Geometry3d;
+using Tekla.Structures.Model;
+using System.Runtime.CompilerServices;
+using Meldator.Bim2.Tekla.Data;
+using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects;
+
+namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
+{
+    /// <summary>
+    /// Subtracts a revolved solid from its host part.
+    /// </summary>
+    internal class RevolveCutout : BaseObject, ICloneable
+    {
+        public BaseObject FatherObject { get; set; }
+        public Vector3 InsertionPoint { get; set; }
+
+        protected Revolve Revolve { get; set; }
+        public Brep teklaRevolve { get; set; }
+
+
+        public RevolveCutout(Revolve revolve, global::Tekla.Structures.Geometry3d.Matrix rotations, BaseObject fatherobject)
+        {
+            Type = ComponentType.Revolve;
+            Name = "MeldatorObjectNotListed";
+            Revolve = revolve;
+            Class = "BlOpCl";
+            FatherObject = fatherobject;
+            existingRotations = rotations;
+        }
+        public override bool Create(Vector3 insertionPoint)
+        {
+            InsertionPoint = insertionPoint;
+            // do each time for all origins, as TeklaStructures only supports single insertion
+            foreach (var origin in Revolve.Origins)
+            {
+                {
+                    var revolveShape = new RevolveShape();
+                    // The two points fix the revolve axis: the local origin and a point 10 mm
+                    // along X. The additional rotations are applied to the second point first and
+                    // then again to both.
+                    var vectorX = new Vector3();
+                    var vectorY = vectorX + new Vector3(10, 0, 0);
+                    vectorY = existingRotations.Transform(vectorY.ToPoint()).ToVector3();
+                    List<Vector3> vector3s = new List<Vector3> { vectorX, vectorY };
+                    RotationHelper.ApplyRotations(origin, vector3s);
+                    vector3s = vector3s.Select(p => p + new Vector3(origin.X, origin.Y, origin.Z) * 1000).Select(p => p).ToList();
+                    vector3s = existingRotations.Transform(vector3s.Select(p => p.ToPoint()).ToList()).Select(p => p.ToVector3()).ToList();
+                    vector3s = vector3s.Select(p => p + insertionPoint).Select(p => p).ToList();
+                    vectorX = vector3s[0];
+                    vectorY = vector3s[1];
+
+                    // revolveType is read from the first comma-separated piece of the "anchors"
+                    // entry that contains "type". If there is no such entry or piece, it stays
+                    // "X".
+                    var revolveDimensions = StaticData.GeneralModel.Geometry.Data;
+                    var revolveType = "X";
+                    var anchors = "";
+                    if (revolveDimensions.ContainsKey("anchors"))
+                    {
+                        anchors = revolveDimensions["anchors"].ToString().Split(',').FirstOrDefault(x => x.Contains("type"));
+                        if (anchors != null)
+                        {
+                            revolveType = anchors.Replace("type", "").Replace("\"", "").Replace("{\r\n", "").Replace("  : ", "");
+                        }
+                    }
+
+                    // The shape name carries a 64-character hash of the serialized profile, so
+                    // equal profiles produce the same name.
+                    var hash = DataHashCreator.Create64CharHash(Newtonsoft.Json.JsonConvert.SerializeObject(Revolve.Profile));
+                    revolveShape.CreateBrepShape(Revolve.Profile, vectorX, vectorY, "MeldatorShape_" + hash);
+                    // Only the shape from the last origin is kept. The single boolean cut after
+                    // the loop uses that shape, and it needs at least one origin.
+                    teklaRevolve = revolveShape.Shape;
+                }
+            }
+            var boolParts = new BooleanPart();
+            boolParts.Father = FatherObject.GetModelObject();
+            boolParts.SetOperativePart(teklaRevolve);
+            boolParts.Insert();
+            teklaRevolve.Delete();
+            return true;
+        }
+        public new RevolveObject Clone()
+        {
+            var cloned = new RevolveObject(Revolve, existingRotations);
+            cloned.Create(cloned.InsertionPoint);
+            return cloned;
+        }
+        object ICloneable.Clone()
+        {
+            return Clone();
+        }
+    }
+}
