@@ -30,7 +30,7 @@ namespace Meldator.Bim2.Common.Api.Common
         dm = 5,
         [Unit(1, "m", "meter"), Description("m")]
         m = 6,
-        [Unit(0.1, "km", "kilometer"), Description("km")]
+        [Unit(0.001, "km", "kilometer"), Description("km")]
         km = 7,
         [Unit(3.28084, "ft", "feet"), Description("ft")]
         feet = 8,

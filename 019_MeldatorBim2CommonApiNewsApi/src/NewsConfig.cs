@@ -34,6 +34,6 @@ namespace Meldator.Bim2.Common.Api.NewsApi
         /// <summary>
         /// Headers
         /// </summary>
-        public Dictionary<string, string> Headers => null;
+        public Dictionary<string, string> Headers => new Dictionary<string, string>();
     }
 }
