@@ -81,7 +81,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi
                         {
                             return @double;
                         }
-                        else if (json.Value is Int32 @integer)
+                        else if (json.Value is Int64 @integer)
                         {
                             return integer;
                         }

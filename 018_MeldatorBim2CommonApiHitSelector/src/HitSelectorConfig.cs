@@ -32,7 +32,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi
 
         public Dictionary<string, string> Headers
         {
-            get => null;
+            get => new Dictionary<string, string>();
         }
     }
 }

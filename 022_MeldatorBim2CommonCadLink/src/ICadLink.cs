@@ -349,14 +349,15 @@ namespace Meldator.Bim2.Common.CadLink
     /// </summary>
     public enum ViewState
     {
-        LIBRARY,
-        CONFIGURATION,
-        EXPORT,
-        IMPORT,
-        SETTINGS,
-        INFO,
-        QUESTION,
-        CUSTOM
+        Welcome,
+        Library,
+        Configuration,
+        Export,
+        Import,
+        Settings,
+        Information,
+        Questions,
+        Custom
     }
 
     /// <summary>

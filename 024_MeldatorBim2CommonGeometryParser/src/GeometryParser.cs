@@ -26,10 +26,10 @@ namespace Meldator.Bim2.Common.GeometryParser
             _getGenerateEventFunc;
         private IDictionary<string, object> SoftwareAttributes;
         /// <summary>
-        /// Stays Unknown until SetSoftwareType is called, and SetProduct then throws
+        /// Stays None until SetSoftwareType is called, and SetProduct then throws
         /// UnsupportedSoftwareTypeException when it maps the attributes.
         /// </summary>
-        private SoftwareType softwareType = SoftwareType.Unknown;
+        private SoftwareType softwareType = SoftwareType.None;
 
         /// <summary>
         /// Provides functions for a cad software to update / generate geometry.
@@ -162,12 +162,12 @@ namespace Meldator.Bim2.Common.GeometryParser
                     {
                         // Values are held in millimetres and converted to the unit each id
                         // declares.
-                        var unitValue = UnitExtensions.ConvertTo(Unit.Millimeter, kvp.id.Unit, kvp.Item2);
+                        var unitValue = UnitExtensions.ConvertTo(Unit.mm, kvp.id.Unit, kvp.Item2);
                         object value = kvp.id.Type.ToType(unitValue);
 
                         // Allplan gets booleans as integers, so true becomes 1 and false becomes
                         // 0.
-                        if (kvp.id.Type.Equals(AttributeType.Boolean))
+                        if (kvp.id.Type.Equals(AttributeType.BOOLEAN))
                         {
                             return (object)(((bool)value) ? 1 : 0);
                         }
@@ -183,7 +183,7 @@ namespace Meldator.Bim2.Common.GeometryParser
                 .ToDictionary(kvp => (object)kvp.id,
                     (kvp) =>
                     {
-                        var unitValue = UnitExtensions.ConvertTo(Unit.Millimeter, kvp.id.Unit, kvp.Item2);
+                        var unitValue = UnitExtensions.ConvertTo(Unit.mm, kvp.id.Unit, kvp.Item2);
                         return (object)kvp.id.Type.ToType(unitValue);
                     });
         }
@@ -195,7 +195,7 @@ namespace Meldator.Bim2.Common.GeometryParser
                 .ToDictionary(kvp => (object)kvp.id,
                     (kvp) =>
                     {
-                        var unitValue = UnitExtensions.ConvertTo(Unit.Millimeter, kvp.id.Unit, kvp.Item2);
+                        var unitValue = UnitExtensions.ConvertTo(Unit.mm, kvp.id.Unit, kvp.Item2);
                         return (object)kvp.id.Type.ToType(unitValue);
                     });
         }

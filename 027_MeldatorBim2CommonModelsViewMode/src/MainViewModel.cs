@@ -17,7 +17,7 @@ namespace Meldator.Bim2.Common.Models.ViewModel
         /// Fields start non-null and at defined defaults, so readers get a usable object before
         /// anything is assigned.
         /// </summary>
-        private SoftwareType softwareType = SoftwareType.Undefined;
+        private SoftwareType softwareType = SoftwareType.None;
         private ViewState currentView = ViewState.Welcome;
         private ViewState lastViewState = ViewState.Welcome;
         private bool isConfigurationEnabled = false;

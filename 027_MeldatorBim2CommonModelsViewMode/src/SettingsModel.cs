@@ -294,7 +294,7 @@ namespace Meldator.Bim2.Common.Models.ViewModel
         /// the environment to use (BETA, TEST, PRODUCTION)
         /// </summary>
         [SettingsIgnore]
-        public AppEnvironment AppEnvironment => EnvironmentExtension.FromString(AppEnvironment.PRODUCTION, ApiEnvironment);
+        public AppEnvironment AppEnvironment => EnvironmentExtension.FromString(AppEnvironment.Production, ApiEnvironment);
 
         /// <summary>
         /// Determines if the environment is the production.

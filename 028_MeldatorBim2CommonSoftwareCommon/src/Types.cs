@@ -13,7 +13,7 @@ namespace Meldator.Bim2.Common.SoftwareCommons
     public enum SoftwareType
     {
         None,
-        AllPlan,
+        Allplan,
         Tekla,
         Revit,
         TESTING

@@ -36,6 +36,21 @@ namespace Meldator.Bim2.Tests
             }
         }
 
+        /// <summary>
+        /// A path below the repository root, e.g. the shipped data package.
+        /// </summary>
+        public static string Repository(params string[] parts)
+        {
+            var folder = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(System.IO.Path.Combine(folder.FullName, "Meldator.Bim2.slnx")))
+            {
+                folder = folder.Parent;
+            }
+            return System.IO.Path.Combine(folder.FullName, System.IO.Path.Combine(parts));
+        }
+
+        public static string Data(string name) => File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Data", name));
+
         public void Dispose()
         {
             if (Directory.Exists(Path)) Directory.Delete(Path, true);

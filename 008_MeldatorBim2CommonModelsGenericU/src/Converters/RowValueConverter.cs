@@ -30,7 +30,7 @@ namespace Meldator.Bim2.Common.Models.GenericUiModel.Converters
         }
         public static Unit GetUnit(string value)
         {
-            return UnitExtensions.FromString(Unit.NONE, value);
+            return UnitExtensions.FromString(Unit.NOT_SET, value);
         }
 
         /// <summary>

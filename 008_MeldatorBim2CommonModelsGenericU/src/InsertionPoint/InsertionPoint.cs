@@ -1,9 +1,6 @@
 namespace Meldator.Bim2.Common.Models.GenericUiModel.InsertionPoint
 {
-using Meldator.Bim2.Common.Models.GenericUiModel.json.attr.fodypropertychanged;
-    using Meldator.Bim2.Common.Models.GenericUiModel.List;
     using Newtonsoft.Json;
-    using SoftwareCommons.GenericUi.components.generics;
 
     /// <summary>
     /// Each position carries its horizontal location first and vertical second, so TopLeft is Min

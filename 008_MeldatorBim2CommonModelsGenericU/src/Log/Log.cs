@@ -1,12 +1,12 @@
 namespace Meldator.Bim2.Common.Models.GenericUiModel.Log
 {
     /// <summary>
-    /// Lower-case names, so any text form of these values is lower-case too.
+    /// Read from the JSON's lower-case "add" and "remove" by Json.NET's case-insensitive enum match.
     /// </summary>
     public enum ActionOperationType
     { 
-        add,
-        remove
+        Add,
+        Remove
     }
 
     /// <summary>

@@ -12,6 +12,6 @@ namespace Meldator.Bim2.Common.Models.GenericUiModel.components
         [Newtonsoft.Json.JsonProperty("display_unit")]
         public string DisplayUnit { get; set; } = string.Empty;
 
-        public Unit Unit { get; set; } = Unit.UNKNOWN;
+        public Unit Unit { get; set; } = Unit.NOT_LOADED;
     }
 }

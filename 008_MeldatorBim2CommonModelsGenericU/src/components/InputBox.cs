@@ -7,12 +7,6 @@ using Newtonsoft.Json;
 
 namespace Meldator.Bim2.Common.Models.GenericUiModel.components
 {
-    public enum InputBoxType
-    {
-        DECIMAL,
-        INTEGER
-    }
-
     public class InputBox : BaseComponent
     {
         /// <summary>

@@ -2,12 +2,6 @@ using System.Collections.Generic;
 
 namespace Meldator.Bim2.Common.Models.GenericUiModel.components
 {
-    public enum RadioButtonType
-    {
-        NORMAL,
-        TILE
-    }
-
     public class RadioButtonOption
     {
         public object Value { get; set; }

@@ -13,6 +13,10 @@ namespace Meldator.Bim2.Common.Models.GenericUiModel.components
         /// <summary>
         /// Generic radio buttons with description
         /// </summary>
-        NORMAL
+        NORMAL,
+        /// <summary>
+        /// Radio buttons shown as tiles
+        /// </summary>
+        TILE
     }
 }

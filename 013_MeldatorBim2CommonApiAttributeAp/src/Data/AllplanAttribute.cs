@@ -11,7 +11,7 @@ namespace Meldator.Bim2.Common.Api.AttributeApi.Data
         /// A missing or unknown unit string falls back to whatever UnitExtensions yields for
         /// UNDEFINED.
         /// </summary>
-        public Unit Unit => UnitExtensions.FromString(Unit.UNDEFINED, UnitStr);
+        public Unit Unit => UnitExtensions.FromString(Unit.NOT_SET, UnitStr);
 
         [JsonProperty("unit")]
         public string? UnitStr { get; set; }

@@ -16,7 +16,7 @@ namespace Meldator.Bim2.Common.Api.AttributeApi.Data
 
         public bool IsInstance { get; set; }
 
-        public Unit Unit => UnitExtensions.FromString(Unit.UNDEFINED, UnitStr);
+        public Unit Unit => UnitExtensions.FromString(Unit.NOT_SET, UnitStr);
 
         [JsonProperty("unit")]
         public string? UnitStr { get; set; }

@@ -3,6 +3,7 @@ using Meldator.Bim2.Common.Models.ProductModel.Bim;
 using Meldator.Bim2.Common.Models.ProductModel.Bim.Common;
 using Meldator.Bim2.Common.Models.ProductModel.Bim.Part;
 using Meldator.Bim2.Common.Models.ProductModel.InsertionPoint;
+using Origin = Meldator.Bim2.Common.Models.ProductModel.Bim.Common.Origin;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -255,20 +256,20 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
             // it acts as a flat marker.
             var profile = new List<ProfilePoint>
                 {
-                    new ProfilePoint(new Point3D(MM2M(32.5), 0, MM2M(-10)), ProfilePoint.ProfilePointType.point),
-                    new ProfilePoint(new Point3D(MM2M(32.5), 0, MM2M( 10)), ProfilePoint.ProfilePointType.point),
-                    new ProfilePoint(new Point3D(MM2M(-0.5), 0, MM2M( 10)), ProfilePoint.ProfilePointType.point),
-                    new ProfilePoint(new Point3D(MM2M(-0.5), 0, MM2M( 22)), ProfilePoint.ProfilePointType.point),
-                    new ProfilePoint(new Point3D(MM2M(-32.5), 0, MM2M(  0)), ProfilePoint.ProfilePointType.point),
-                    new ProfilePoint(new Point3D(MM2M(-0.5), 0, MM2M(-22)), ProfilePoint.ProfilePointType.point),
-                    new ProfilePoint(new Point3D(MM2M(-0.5), 0, MM2M(-10)), ProfilePoint.ProfilePointType.point),
-                    new ProfilePoint(new Point3D(MM2M(32.5), 0, MM2M(-10)), ProfilePoint.ProfilePointType.point),
+                    new ProfilePoint(new Point3D(MM2M(32.5), 0, MM2M(-10)), ProfilePoint.ProfilePointType.PolyLine_Point),
+                    new ProfilePoint(new Point3D(MM2M(32.5), 0, MM2M( 10)), ProfilePoint.ProfilePointType.PolyLine_Point),
+                    new ProfilePoint(new Point3D(MM2M(-0.5), 0, MM2M( 10)), ProfilePoint.ProfilePointType.PolyLine_Point),
+                    new ProfilePoint(new Point3D(MM2M(-0.5), 0, MM2M( 22)), ProfilePoint.ProfilePointType.PolyLine_Point),
+                    new ProfilePoint(new Point3D(MM2M(-32.5), 0, MM2M(  0)), ProfilePoint.ProfilePointType.PolyLine_Point),
+                    new ProfilePoint(new Point3D(MM2M(-0.5), 0, MM2M(-22)), ProfilePoint.ProfilePointType.PolyLine_Point),
+                    new ProfilePoint(new Point3D(MM2M(-0.5), 0, MM2M(-10)), ProfilePoint.ProfilePointType.PolyLine_Point),
+                    new ProfilePoint(new Point3D(MM2M(32.5), 0, MM2M(-10)), ProfilePoint.ProfilePointType.PolyLine_Point),
                 };
 
             var path = new List<ProfilePoint>
                 {
-                    new ProfilePoint(new Point3D(0, 0, 0), ProfilePoint.ProfilePointType.point),
-                    new ProfilePoint(new Point3D(0, MM2M(0.5), 0), ProfilePoint.ProfilePointType.point),
+                    new ProfilePoint(new Point3D(0, 0, 0), ProfilePoint.ProfilePointType.PolyLine_Point),
+                    new ProfilePoint(new Point3D(0, MM2M(0.5), 0), ProfilePoint.ProfilePointType.PolyLine_Point),
                 };
 
             var origin = new Origin
@@ -298,25 +299,25 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
 			var pointFlip = new Point3D(shiftY - bodyWidth / 2, -MM2M(20), csbsZPos);
 			var lines = new List<ProfilePoint>
 			{
-				new ProfilePoint(new Point3D(0 + 0, 0, 0), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 + csbLength, 0, 0), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 + csbLength, 0, 0 + MM2M(  6.0)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 + csbLength - MM2M(12.5), 0, 0 + MM2M( 29.2)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 + csbLength - MM2M(12.5), 0, 0 + MM2M( 57.6)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 + csbLength           , 0, 0 + MM2M( 80.8)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 + csbLength           , 0, 0 + MM2M( 86.8)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 +           0           , 0, 0 + MM2M( 86.8)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 +           0           , 0, 0 + MM2M( 80.8)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 +           MM2M(12.5)  , 0, 0 + MM2M( 57.6)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 +           MM2M(12.5)  , 0, 0 + MM2M( 29.2)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 +           0           , 0, 0 + MM2M(  6.0)), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0 +           0           , 0, 0)             , ProfilePoint.ProfilePointType.point),
+				new ProfilePoint(new Point3D(0 + 0, 0, 0), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 + csbLength, 0, 0), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 + csbLength, 0, 0 + MM2M(  6.0)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 + csbLength - MM2M(12.5), 0, 0 + MM2M( 29.2)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 + csbLength - MM2M(12.5), 0, 0 + MM2M( 57.6)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 + csbLength           , 0, 0 + MM2M( 80.8)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 + csbLength           , 0, 0 + MM2M( 86.8)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 +           0           , 0, 0 + MM2M( 86.8)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 +           0           , 0, 0 + MM2M( 80.8)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 +           MM2M(12.5)  , 0, 0 + MM2M( 57.6)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 +           MM2M(12.5)  , 0, 0 + MM2M( 29.2)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 +           0           , 0, 0 + MM2M(  6.0)), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0 +           0           , 0, 0)             , ProfilePoint.ProfilePointType.PolyLine_Point),
             };
 
 			var path = new List<ProfilePoint>
 			{
-				new ProfilePoint(new Point3D(0, 0, 0), ProfilePoint.ProfilePointType.point),
-				new ProfilePoint(new Point3D(0, MM2M(40.0), 0), ProfilePoint.ProfilePointType.point),
+				new ProfilePoint(new Point3D(0, 0, 0), ProfilePoint.ProfilePointType.PolyLine_Point),
+				new ProfilePoint(new Point3D(0, MM2M(40.0), 0), ProfilePoint.ProfilePointType.PolyLine_Point),
 			};
 
 			return new Extrusion
@@ -379,19 +380,19 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
 
                     Profile = new List<ProfilePoint>
                     {
-                        new ProfilePoint(new Point3D(position.X, position.Y, position.Z), ProfilePoint.ProfilePointType.point),
-                        new ProfilePoint(new Point3D(position.X, position.Y - length + width, position.Z), ProfilePoint.ProfilePointType.point),
-                        new ProfilePoint(new Point3D(position.X - width, position.Y - length + width, position.Z), ProfilePoint.ProfilePointType.point),
-                        new ProfilePoint(new Point3D(position.X - width, position.Y + width, position.Z), ProfilePoint.ProfilePointType.point),
-                        new ProfilePoint(new Point3D(position.X - width + length, position.Y + width, position.Z), ProfilePoint.ProfilePointType.point),
-                        new ProfilePoint(new Point3D(position.X - width + length, position.Y, position.Z), ProfilePoint.ProfilePointType.point),
-                        new ProfilePoint(new Point3D(position.X, position.Y, position.Z), ProfilePoint.ProfilePointType.point)
+                        new ProfilePoint(new Point3D(position.X, position.Y, position.Z), ProfilePoint.ProfilePointType.PolyLine_Point),
+                        new ProfilePoint(new Point3D(position.X, position.Y - length + width, position.Z), ProfilePoint.ProfilePointType.PolyLine_Point),
+                        new ProfilePoint(new Point3D(position.X - width, position.Y - length + width, position.Z), ProfilePoint.ProfilePointType.PolyLine_Point),
+                        new ProfilePoint(new Point3D(position.X - width, position.Y + width, position.Z), ProfilePoint.ProfilePointType.PolyLine_Point),
+                        new ProfilePoint(new Point3D(position.X - width + length, position.Y + width, position.Z), ProfilePoint.ProfilePointType.PolyLine_Point),
+                        new ProfilePoint(new Point3D(position.X - width + length, position.Y, position.Z), ProfilePoint.ProfilePointType.PolyLine_Point),
+                        new ProfilePoint(new Point3D(position.X, position.Y, position.Z), ProfilePoint.ProfilePointType.PolyLine_Point)
                     },
 
                     Path = new List<ProfilePoint>
                     {
-                        new ProfilePoint(new Point3D(position.X, position.Y, position.Z), ProfilePoint.ProfilePointType.point),
-                        new ProfilePoint(new Point3D(position.X, position.Y, position.Z + height), ProfilePoint.ProfilePointType.point)
+                        new ProfilePoint(new Point3D(position.X, position.Y, position.Z), ProfilePoint.ProfilePointType.PolyLine_Point),
+                        new ProfilePoint(new Point3D(position.X, position.Y, position.Z + height), ProfilePoint.ProfilePointType.PolyLine_Point)
                     }
                 };
             }

@@ -3,13 +3,6 @@ using System.Collections.Generic;
 
 namespace Meldator.Bim2.Common.CadLink.Configs
 {
-    public enum InsertionPointPosition
-    {
-        Min,
-        Mid,
-        Max
-    }
-
     public class InsertionPointConfig
     {
         public IEnumerable<string> Levels { get; set; }

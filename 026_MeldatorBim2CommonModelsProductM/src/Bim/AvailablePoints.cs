@@ -94,8 +94,6 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Bim
             else return "";
         }
 
-        /// <inheritdoc/>
-        public event PropertyChangedEventHandler PropertyChanged;
         
         /// <summary>
         /// Y level
@@ -203,8 +201,6 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Bim
                     }
                 }
 
-                /// <inheritdoc/>
-                public event PropertyChangedEventHandler PropertyChanged;
             }
         }
 

@@ -28,7 +28,7 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Components
                     return DisplayValue.ToString();
                 }
 
-                if (Unit == Unit.NoUnit)
+                if (Unit == Unit.NOT_SET)
                 {
                     // in case of null return an empty text
                     if (Value == null)
@@ -47,9 +47,9 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Components
             }
         }
 
-        public bool HasUnit => Unit != Unit.NoUnit;
+        public bool HasUnit => Unit != Unit.NOT_SET;
 
-        public Unit Unit { get; set; } = Unit.NoUnit;
+        public Unit Unit { get; set; } = Unit.NOT_SET;
 
         public bool HasDisplay { get; set; }
 

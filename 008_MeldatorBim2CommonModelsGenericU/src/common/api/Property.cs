@@ -17,11 +17,11 @@ namespace Meldator.Bim2.Common.Models.GenericUiModel.common.api
         public string unitValue { get; set; } = null;
 
         /// <summary>
-        /// Unit and Source are never read from JSON. They keep UNKNOWN and NOT_LOADED until code
+        /// Unit and Source are never read from JSON. They keep NOT_LOADED until code
         /// assigns them.
         /// </summary>
         [JsonIgnore]
-        public Unit Unit { get; set; } = Unit.UNKNOWN;
+        public Unit Unit { get; set; } = Unit.NOT_LOADED;
 
         [JsonProperty("source")]
         public string sourceValue { get; set; } = null;

@@ -33,6 +33,7 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Bim.Part
         /// <summary>
         /// Gets or sets if the anchor head position is at the end
         /// </summary>
+        [JsonProperty("anchor_head_position_end")]
         public bool IsAnchorHeadPositionEnd { get; set; } = false;
     }
 }

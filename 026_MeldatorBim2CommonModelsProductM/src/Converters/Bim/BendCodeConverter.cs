@@ -1,6 +1,5 @@
 using Meldator.Bim2.Common.Models.ProductModel.Bim.Common;
 using Meldator.Bim2.Common.Models.ProductModel.Bim.Part;
-using Meldator.Bim2.Common.Models.ProductModel.Bim.Products;
 using Meldator.Bim2.Common.SoftwareCommons;
 using System;
 using System.Collections.Generic;
@@ -168,10 +167,8 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
                         NumberStyles.Any, CultureInfo.InvariantCulture,
                         out double angle))
                     {
-                        // The twist goes onto the segment before it, not onto a new one. The extra
-                        // index step also drops the character that follows the b.
+                        // The twist goes onto the segment before it, not onto a new one.
                         RebarSegments.Last().DeltaAngle = angle * Math.PI / 180.0;
-                        splitIndex++;
                     }
                 }
                 code = code.Remove(0, splitIndex + 1);

@@ -125,7 +125,6 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
         private Rebar ParseRebar(JObject item)
         {
             var rebar = new Rebar();
-            // Only these three keys are read; IsAnchorHeadPositionEnd is never set from JSON here.
             if (item.ContainsKey("path_bend_code"))
             {
                 rebar.PathBendCode = item["path_bend_code"].Value<string>();
@@ -141,6 +140,11 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
                 // The anchor head is read through this converter again, so it must carry its own
                 // "type".
                 rebar.AnchorHead = item["anchor_head"].ToObject<Component>();
+            }
+
+            if (item.ContainsKey("anchor_head_position_end"))
+            {
+                rebar.IsAnchorHeadPositionEnd = item["anchor_head_position_end"].Value<bool>();
             }
 
             return rebar;
