@@ -115,6 +115,7 @@ namespace Meldator.Bim2.Common.Views.MainView
             InitSettings();
 
             InitializeComponent();
+            libraryView.OnProductFamilySelected += LibraryView_OnProductFamilySelected;
 
             // The Loaded work runs on the thread pool. If no cadLink is set yet, MainView_Loaded
             // returns, and SetCadLink calls UiLoaded itself once the control is loaded.
@@ -129,7 +130,7 @@ namespace Meldator.Bim2.Common.Views.MainView
             // check.
             if (e.PropertyName == nameof(ViewModel.CurrentTranslation))
             {
-                cadLink.OnTranslationChanged(ViewModel.CurrentTranslation);
+                cadLink.SetTranslation(ViewModel.CurrentTranslation);
             }
         }
 
@@ -288,6 +289,9 @@ namespace Meldator.Bim2.Common.Views.MainView
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
                 ViewModel.CurrentView = view;
+                tabControl.SelectedItem = tabControl.Items.OfType<TabItem>().FirstOrDefault(x => view == ViewState.Custom
+                    ? (x.Tag as AddCustomTabEvent)?.Uuid == uuid
+                    : Equals(x.Tag, view)) ?? tabControl.SelectedItem;
                 cadLink.TabChanged(view, uuid);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ViewState)));
             }));
@@ -601,6 +605,7 @@ namespace Meldator.Bim2.Common.Views.MainView
             cadLink = link;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(cadLink)));
             configurationView.CadLink = cadLink;
+            importView.CadLink = cadLink;
 
             cadLink.AddCustomTab = CadLink_AddCustomTab;
             cadLink.RemoveCustomTab = CadLink_RemoveCustomTab;

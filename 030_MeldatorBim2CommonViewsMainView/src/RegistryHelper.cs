@@ -1,4 +1,4 @@
-using BrideBex.Common.Settings;
+using ProEng.Common.Settings;
 using System.Collections.Generic;
 
 namespace Meldator.Bim2.Common.Views.MainView

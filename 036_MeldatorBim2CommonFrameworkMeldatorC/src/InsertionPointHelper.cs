@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Meldator.Bim2.Common.Models.GenericUiModel.InsertionPoint;
 
@@ -18,9 +19,17 @@ namespace Meldator.Bim2.Common.Framework.MeldatorConverters
             {
                 return;
             }
+            insertionPoint.SetInsertionPoint(defaultPoint);
+        }
 
+        /// <summary>
+        /// Selects the point of the given levels, e.g. {"z_max", "y_min", "x_max"}, and sets the
+        /// insertion point number and the point's offset in the insertion box from it.
+        /// </summary>
+        public static void SetInsertionPoint(this Models.ProductModel.InsertionPoint.InsertionPoint insertionPoint, IEnumerable<string> levels)
+        {
             Location Level(string axis) => (Location)Enum.Parse(typeof(Location),
-                defaultPoint.First(x => x.StartsWith(axis + "_")).Substring(2), true);
+                levels.First(x => x.StartsWith(axis + "_")).Substring(2), true);
             var z = Level("z");
             var position = InsertionPointPositionHelper.GetInsertionPoint(Level("x"), Level("y"));
 

@@ -2,7 +2,6 @@ using Meldator.Bim2.Common.Api.Common;
 
 using System.ComponentModel;
 
-using static Meldator.Bim2.Common.Api.Common.EnumHelper;
 
 namespace Meldator.Bim2.Common.Views.ConfigurationView.Components
 {
@@ -39,11 +38,11 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Components
                     return Value.ToString();
                 }
 
-                // With a unit, the text combines DisplayValue, not Value, with the description,
-                // for example "12 mm".
-                var unit = GetAttributeOfType<DescriptionAttribute>(Unit).Description;
+                // With a unit, the text combines the value with the description, for example
+                // "12 mm".
+                var unit = Unit.GetAttributeOfType<DescriptionAttribute>().Description;
 
-                return string.Format("{0} {1}", DisplayValue, unit);
+                return string.Format("{0} {1}", Value, unit);
             }
         }
 

@@ -1,4 +1,4 @@
-using Meldator.Bim2.Common.Models.GenericUiModel;
+using Meldator.Bim2.Common.Models.GenericUiModel.InsertionPoint;
 using Meldator.Bim2.Common.Models.ProductModel.Bim;
 using Meldator.Bim2.Common.Views.ConfigurationView.Layouts.Positioning;
 
@@ -56,7 +56,7 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Converters
                     throw new ArgumentException("ellipse position must be at 1");
                 }
 
-                return InsertionPoint.InsertionPointPositionHelper.IsSet(ellipse.Position, insertionPoints, ellipse.Level);
+                return InsertionPointPositionHelper.IsSet(ellipse.Position, insertionPoints, ellipse.Level);
             }
         }
 

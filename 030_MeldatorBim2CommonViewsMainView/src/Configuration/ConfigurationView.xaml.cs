@@ -9,7 +9,6 @@ using Meldator.Bim2.Common.Api.TranslationApi;
 using Meldator.Bim2.Common.CadLink;
 using Meldator.Bim2.Common.CadLink.Configs;
 using Meldator.Bim2.Common.GeometryParser;
-using Meldator.Bim2.Common.GeometryParser.Api.Data;
 using Meldator.Bim2.Common.Models.GenericUiModel.Collections;
 using Meldator.Bim2.Common.Models.GenericUiModel.common.api;
 using Meldator.Bim2.Common.Models.GenericUiModel.Converters;
@@ -164,7 +163,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
 
             if (collection.Sources.SelectorV2 is not null)
             {
-                services.Add(Source.Configurator, new ConfigurationApiService(
+                services.Add(Source.SELECTORV2, new ConfigurationApiService(
                     collection.Sources.SelectorV2.ProductKey,
                     collection.Sources.SelectorV2.CalculationStandard,
                     MainViewModel.Settings.SelectedCountry,
@@ -173,7 +172,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
 
             if (collection.Sources.HitSelector is not null)
             {
-                services.Add(Source.HitSelector, new HitSelectorService(
+                services.Add(Source.HITSELECTOR, new HitSelectorService(
                     productType,
                     MainViewModel.Settings.SelectedCountry,
                     collection.Sources.HitSelector,
@@ -182,7 +181,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
 
             if (collection.Sources.MultiPart is not null)
             {
-                services.Add(Source.MultiPartConfigurator, new MultiPartSelectorService(
+                services.Add(Source.MULTIPARTSELECTOR, new MultiPartSelectorService(
                     collection.Sources.MultiPart.ProductKey,
                     collection.Sources.MultiPart.CalculationStandard,
                     MainViewModel.Settings.SelectedCountry,
@@ -220,8 +219,8 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
 
             // ContainerCount starts at the number of groups in the UI definition. Each group that
             // is skipped or fails to build takes itself off here, and each built layout takes
-            // itself off in ContainerLoaded. With no enabled groups, nothing calls
-            // ContainerLoaded, so the loading flag set above is not cleared from here.
+            // itself off in ContainerLoaded. With no enabled groups, ContainerLoaded is called
+            // once below, so the loading still ends.
             ContainerCount = ui.Groups.Count();
             List<UIElement> containers = new List<UIElement>();
             foreach (var group in ui.Groups)
@@ -247,7 +246,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
                             }
                             layout = new PositioningLayout(ContainerLink);
                             break;
-                        case GroupType.Container:
+                        case GroupType.Generic:
                         default:
                             layout = new ContainerLayout(group as GenericGroup, ContainerLink, MainViewModel.SoftwareType);
                             break;
@@ -266,6 +265,12 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
                 {
                     //IGNORED HERE
                 }
+            }
+
+            if (ContainerCount == 0)
+            {
+                ContainerCount++;
+                ContainerLoaded();
             }
 
             // Groups supplied by the CAD link are appended after the generated ones. They are not
@@ -498,16 +503,36 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
             lock (LoadingDialogTimer)
             {
                 LoadingDialogTimer.Stop();
-                if (!isUpdatingDialogVisible)
+                if (isUpdatingDialogVisible)
                 {
                     return;
                 }
                 isUpdatingDialogVisible = true;
             }
+            MainView.Instance.ShowBlockingDialog("Updating", "The product options are being updated.");
         }
 
+        /// <summary>
+        /// Showing starts the timer, so the dialog only appears for an update that takes longer
+        /// than UPDATING_DIALOG_TIMEOUT_MS; hiding stops it and closes a dialog already shown.
+        /// </summary>
         public async Task ShowLoadingDialog(bool showDialog)
         {
+            lock (LoadingDialogTimer)
+            {
+                if (showDialog)
+                {
+                    LoadingDialogTimer.Start();
+                    return;
+                }
+                LoadingDialogTimer.Stop();
+                if (!isUpdatingDialogVisible)
+                {
+                    return;
+                }
+                isUpdatingDialogVisible = false;
+            }
+            MainView.Instance.HideDialog();
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using Meldator.Bim2.Common.Functions.LogFunctions;
+using Meldator.Bim.Common.Functions.LogFunctions;
 using Meldator.Bim2.Common.Views.MainView.Dialog;
 using Meldator.Bim2.Common.Views.MainView.Main;
 using Meldator.Bim2.Common.Models.ViewModel;

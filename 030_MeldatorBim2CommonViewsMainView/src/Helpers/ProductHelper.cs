@@ -47,7 +47,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Helpers
             {
             }
 
-            return GeometryParser.GetSoftwareAttributes(attributes, software);
+            return GeometryParser.GeometryParser.GetSoftwareAttributes(attributes, software);
         }
 
         private static string GetInsertionPointLocation(Product product)

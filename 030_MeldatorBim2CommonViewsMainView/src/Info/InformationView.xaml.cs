@@ -3,13 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Meldator.Bim2.Common.Models.ViewModel;
-using Meldator.Bim2.Common.Models.ViewModel.Commands.UserinterfaceCommands;
 using System.Diagnostics;
-using Meldator.Bim2.Common.Models.ViewModel.TrackingModels;
-using Meldator.Bim2.Common.Functions.ImageLoader;
-using Meldator.Bim2.Common.Functions.Log;
 using Meldator.Bim2.Common.Models.GenericUiModel;
-using Meldator.Bim2.Common.Functions.Logger;
 using Meldator.Bim2.Common.Models.ProductModel;
 using Meldator.Bim2.Common.Views.ConfigurationView;
 

@@ -19,7 +19,6 @@ namespace Meldator.Bim2.Common.Views.MainView.Library
 	/// </summary>
 	public partial class LibraryView : UserControl, INotifyPropertyChanged
 	{
-		internal LibraryView self;
 
 		public MainViewModel MainViewModel
 		{
@@ -56,6 +55,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Library
 		{
 			Load_Collections();
 			InitializeComponent();
+			selectedProductInformation.GoToConfigurationClicked += SelectedProductInformation_GoToConfigurationClicked;
 		}
 
 		private void LimitCountries()

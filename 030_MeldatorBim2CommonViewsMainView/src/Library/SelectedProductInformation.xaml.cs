@@ -12,7 +12,6 @@ namespace Meldator.Bim2.Common.Views.MainView.Library
     /// </summary>
     public partial class SelectedProductInformation : UserControl
 	{
-		internal SelectedProductInformation self;
 
 		public ProductType ProductFamily
 		{

@@ -1,7 +1,7 @@
 using Meldator.Bim2.Common.Api.ConfigurationApi;
 using Meldator.Bim2.Common.Api.ConfigurationApi.Api.V2;
 using Meldator.Bim2.Common.Api.ConfigurationApi.Filter;
-using Meldator.Bim2.Common.Functions.LogFunctions;
+using Meldator.Bim.Common.Functions.LogFunctions;
 using Meldator.Bim2.Common.Framework.MeldatorConverters;
 using Meldator.Bim2.Common.Models.GenericUiModel.Collections;
 using Meldator.Bim2.Common.Models.ProductModel;

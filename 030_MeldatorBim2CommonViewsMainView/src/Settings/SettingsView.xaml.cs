@@ -213,7 +213,8 @@ namespace Meldator.Bim2.Common.Views.MainView.Settings
                         outputFile.WriteLine(base64);
                     }
 
-                    MainViewModel.Settings.ProjectSettingsFilename = new FileInfo(fileName).DirectoryName;
+                    MainViewModel.Settings.ProjectSettingsPath = new FileInfo(fileName).DirectoryName;
+                    MainViewModel.Settings.ProjectSettingsFilename = new FileInfo(fileName).Name;
                 }
                 catch (Exception ex)
                 {

@@ -1,6 +1,6 @@
 using Meldator.Bim2.Common.Models.GenericUiModel;
 
-using static Meldator.Bim2.Common.Models.GenericUiModel.InsertionPoint;
+using Meldator.Bim2.Common.Models.GenericUiModel.InsertionPoint;
 
 namespace Meldator.Bim2.Common.Views.ConfigurationView.Layouts.Positioning
 {
@@ -11,7 +11,7 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Layouts.Positioning
     public class PositionWrapper
     {
         /// <summary>
-        /// Level of the positionning {<see cref="Location.Top"/>, <see cref="Location.Bottom"/>}
+        /// Level of the positionning {<see cref="Location.Min"/>, <see cref="Location.Mid"/>, <see cref="Location.Max"/>}
         /// <value>
         /// <para><see cref="Location"/></para>
         /// </value>
