@@ -13,8 +13,6 @@ using Newtonsoft.Json;
 using Tekla.BIM.DirectManipulation.Features;
 using Tekla.BIM.DirectManipulation.Services.Graphics;
 using Tekla.BIM.DirectManipulation.Services.Picking;
-using Tekla.BIM.DirectManipulation.Services.State;
-using Tekla.BIM.DirectManipulation.UI;
 using Tekla.Common.Geometry.Primitives;
 using Tekla.Structures.Model.UI;
 using Color = System.Drawing.Color;
@@ -91,7 +89,7 @@ namespace Meldator.Bim2.TeklaPlugin
                     if (!string.IsNullOrEmpty(viewconfig))
                     {
                         ViewConfiguration viewparam = JsonConvert.DeserializeObject<ViewConfiguration>(viewconfig);
-                        MainToolPanel.TeklaCadLink.LoadProduct?.Invoke(viewparam.ProductData);
+                        // SetViewConfiguration loads the product and restores its Tekla settings.
                         MainToolPanel.TeklaCadLink.SetViewConfiguration(viewparam);
 
                     }
@@ -104,7 +102,6 @@ namespace Meldator.Bim2.TeklaPlugin
                             var instance = instancedata.GetInstance(instanceId);
                             if (instance != null)
                             {
-                                MainToolPanel.TeklaCadLink.LoadProduct?.Invoke(instance.ViewConfiguration.ProductData);
                                 MainToolPanel.TeklaCadLink.SetViewConfiguration(instance.ViewConfiguration);
                             }
                         }

@@ -17,8 +17,6 @@ using Newtonsoft.Json;
 using Tekla.BIM.DirectManipulation.Features;
 using Tekla.BIM.DirectManipulation.Services.Graphics;
 using Tekla.BIM.DirectManipulation.Services.Picking;
-using Tekla.BIM.DirectManipulation.Services.State;
-using Tekla.BIM.DirectManipulation.UI;
 using Tekla.Common.Geometry.Primitives;
 using Color = System.Drawing.Color;
 using Point = Tekla.Common.Geometry.Primitives.Point;
@@ -104,7 +102,7 @@ namespace Meldator.Bim2.TeklaPlugin
                                 ViewConfiguration viewparam = JsonConvert.DeserializeObject<ViewConfiguration>(viewconfig);
                                 // Every child with settings loads in turn, so the last such child
                                 // wins.
-                                MainToolPanel.TeklaCadLink.LoadProduct?.Invoke(viewparam.ProductData);
+                                // SetViewConfiguration loads the product and restores its Tekla settings.
                                 MainToolPanel.TeklaCadLink.SetViewConfiguration(viewparam);
                             }
                         }

@@ -9,5 +9,5 @@ namespace Meldator.Bim2.TS.MultiPlugin.UI
     /// </summary>
     public class TsPluginWindowBase : PluginWindowBase { }
 
-    class tsUIControls : Tekla.Structures.Dialog.UIControls.WpfSaveLoad { }
+    class tsUIControls : global::Tekla.Structures.Dialog.UIControls.WpfSaveLoad { }
 }

@@ -22,8 +22,6 @@ namespace Meldator.Bim2.TS.MultiPlugin.UI
             // DataContext and the property share one instance, so a later change to the property
             // alone leaves bindings on the old object.
             DataContext = Meldator_MainViewViewModel = meldator_MainViewViewModel;
-
-            Close();
         }
 
         #region Ok Apply Modify Get Onoff Cancel
@@ -75,15 +73,6 @@ namespace Meldator.Bim2.TS.MultiPlugin.UI
         }
 
         private void WpfSaveLoad_HelpOpenClicked(object sender, EventArgs e)
-        {
-
-        }
-
-        /// <summary>
-        /// Overload of the OK handler taking RoutedEventArgs; the XAML Click event resolves to this
-        /// empty one rather than the applying version.
-        /// </summary>
-        private void WpfOkApplyModifyGetOnOffCancel_OkClicked(object sender, RoutedEventArgs e)
         {
 
         }

@@ -14,7 +14,7 @@ using System;
 using Meldator.Bim2.Common.Api.TranslationApi;
 using Meldator.Bim2.Common.Views.MainView;
 using Meldator.Bim2.Common.Views.MainView.Dialog;
-using Syneria.Bim.TS.Helpers;
+using Develoh.Bim.TS.Helpers;
 using System.Reflection;
 using System.Collections;
 using Assembly = Tekla.Structures.Model.Assembly;
@@ -43,7 +43,7 @@ namespace Meldator.Bim2.TeklaPlugin
         {
             if (obj == null)
             {
-                ConfigurationViewAddition.Clear();
+                ConfigurationViewAddition?.Clear();
             }
 
         }
@@ -67,12 +67,12 @@ namespace Meldator.Bim2.TeklaPlugin
             StaticData.GeneralModel = generateEventWrapper.General;
             StaticData.ViewConfiguration = generateEventWrapper.ViewConfiguration;
             StaticData.UITranslations = CurrentTranslation;
-            CustomTeklaContainerModel customTeklaContainerModel = ConfigurationViewAddition.Model;
+            // The panel edits StaticData.CustomDataModel.
+            CustomTeklaContainerModel customTeklaContainerModel = StaticData.CustomDataModel;
             // The current Tekla settings (insertion mode, material, numbering, class) travel
             // inside the product data under "TeklaAdded", so SetViewConfiguration can restore them
-            // later. Add throws if the key is already present, so this assumes fresh GuiValues on
-            // each call.
-            generateEvent.ViewConfiguration.ProductData.GuiValues.Add("TeklaAdded", JsonConvert.SerializeObject(customTeklaContainerModel));
+            // later. A product loaded back already carries the entry, which is replaced.
+            generateEvent.ViewConfiguration.ProductData.GuiValues["TeklaAdded"] = JsonConvert.SerializeObject(customTeklaContainerModel);
 
             // Picking and insertion run on a background task, so this method returns before the
             // product exists in the model. Any failure inside the task is swallowed and nothing is
@@ -204,8 +204,8 @@ namespace Meldator.Bim2.TeklaPlugin
 
                 List<ModelObject> SelectedObjects = new List<ModelObject>();
                 var eSelectedObjects = global::Tekla.Structures.TeklaStructures.Model.SelectedObjects;
-                // An empty selection shows the error dialog, but execution continues and simply
-                // finds nothing to modify.
+                // An empty selection shows the error dialog below, and execution continues and
+                // simply finds nothing to modify.
                 if(eSelectedObjects.Count() > 0)
                 {
                     try
@@ -217,12 +217,6 @@ namespace Meldator.Bim2.TeklaPlugin
                     {
                         
                     }
-                }
-                else
-                {
-                    MainView.Instance.ShowErrorDialog(CurrentTranslation["gui_general.no_selection_found"], CurrentTranslation["gui_general.no_selection_found_description"], () => { });
-                   
-
                 }
 
                 
@@ -298,7 +292,7 @@ namespace Meldator.Bim2.TeklaPlugin
                     StaticData.GeneralModel = generateEventWrapper.General;
                     StaticData.ViewConfiguration = generateEventWrapper.ViewConfiguration;
 
-                    CustomTeklaContainerModel customTeklaContainerModel = ConfigurationViewAddition.Model;
+                    CustomTeklaContainerModel customTeklaContainerModel = StaticData.CustomDataModel;
                     // The indexer is used here instead of Add, so an existing "TeklaAdded" entry
                     // is overwritten rather than causing an exception.
                     generateEvent.ViewConfiguration.ProductData.GuiValues["TeklaAdded"] = JsonConvert.SerializeObject(customTeklaContainerModel);
@@ -468,7 +462,7 @@ namespace Meldator.Bim2.TeklaPlugin
                             {
                                 ArticleNumber = part.GetStringUserProperty("art_number"),
                                 Product = part.GetStringUserProperty("PRODUCT_CODE"),
-                                Brand = part.GetStringUserProperty("lvt_product_range"),
+                                Brand = part.GetAssembly().GetStringUserProperty("lvt_product_range"),
                                 Position = part.GetPartMark(),
                             };
                             // A missing "comments_meldator" key throws, and the catch keeps the
@@ -487,13 +481,13 @@ namespace Meldator.Bim2.TeklaPlugin
                         {
                             ArticleNumber = part.GetStringUserProperty("art_number"),
                             Product = part.GetStringUserProperty("PRODUCT_CODE"),
-                            Brand = part.GetStringUserProperty("lvt_product_range"),
+                            Brand = part.GetAssembly().GetStringUserProperty("lvt_product_range"),
                             Position = part.GetPartMark(),
-                            Remarks = part.GetStringUserProperty("lvt_comments"),
+                            Remarks = part.GetAssembly().GetStringUserProperty("lvt_comments"),
                         };
                         if (orderListItem.Remarks == "")
                         {
-                            orderListItem.Remarks = part.GetStringUserProperty("lvt_comment");
+                            orderListItem.Remarks = part.GetAssembly().GetStringUserProperty("lvt_comment");
                         }
                     }
 
@@ -564,6 +558,15 @@ namespace Meldator.Bim2.TeklaPlugin
             // The product is loaded before the Tekla settings are restored, and Clear resets the
             // panel in every case where settings are present.
             LoadProduct?.Invoke(configuration.ProductData);
+            if (ConfigurationViewAddition == null)
+            {
+                // The panel has not been built yet; it takes StaticData.CustomDataModel when it is.
+                var restored = configuration.ProductData.GuiValues != null && configuration.ProductData.GuiValues.TryGetValue("TeklaAdded", out var added)
+                    ? JsonConvert.DeserializeObject<CustomTeklaContainerModel>(added.ToString()) : new CustomTeklaContainerModel();
+                restored.CadLink = this;
+                StaticData.CustomDataModel = restored;
+                return;
+            }
             if (configuration.ProductData.GuiValues == null)
             {
                 ConfigurationViewAddition.Clear();
@@ -630,8 +633,8 @@ namespace Meldator.Bim2.TeklaPlugin
                     // product data.
                     if (!multiGenerateEvent.LDSImport)
                     {
-                        CustomTeklaContainerModel customTeklaContainerModel = ConfigurationViewAddition.Model;
-                        StaticData.MultiGenerateEvent.MainPartGenerateEvent.ViewConfiguration.ProductData.GuiValues.Add("TeklaAdded", JsonConvert.SerializeObject(customTeklaContainerModel));
+                        CustomTeklaContainerModel customTeklaContainerModel = StaticData.CustomDataModel;
+                        StaticData.MultiGenerateEvent.MainPartGenerateEvent.ViewConfiguration.ProductData.GuiValues["TeklaAdded"] = JsonConvert.SerializeObject(customTeklaContainerModel);
                     }
                     ArrayList points = new ArrayList();
                     ModelObject parentElement = null;

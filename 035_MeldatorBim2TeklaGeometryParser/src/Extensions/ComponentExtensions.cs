@@ -19,11 +19,11 @@ namespace Meldator.Bim2.Tekla.GeometryParser.Extensions
         {
             switch (component.Type)
             {
-                case ComponentType.CUBOID:
+                case ComponentType.Cuboid:
                     return new CuboidCutout(component as Cuboid, rotations,fatherobject);
-                case ComponentType.REVOLVE:
+                case ComponentType.Revolution:
                     return new RevolveCutout(component as Revolve, rotations, fatherobject);
-                case ComponentType.EXTRUSION:
+                case ComponentType.Extrusion:
                     return new ExtrusionCutout(component as Extrusion, rotations, fatherobject);
                 default:
                     // Unsupported types give null, and callers are expected to skip them.

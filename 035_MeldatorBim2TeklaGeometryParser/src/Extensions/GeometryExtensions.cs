@@ -5,6 +5,7 @@ using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
 using System.Linq;
 using MtVector3 = Tekla.Structures.Geometry3d.Vector;
+using Component = Meldator.Bim2.Common.Models.ProductModel.Bim.Part.Component;
 
 namespace Meldator.Bim2.Tekla.GeometryParser.Extensions
 {
@@ -36,11 +37,11 @@ namespace Meldator.Bim2.Tekla.GeometryParser.Extensions
             BaseObject cutroot = null;
             switch (baseObject.Type)
             {
-                case ComponentType.CUBOID:
+                case ComponentType.Cuboid:
                     return (baseObject as CuboidObject).teklaCuboid;
-                case ComponentType.REVOLVE:
+                case ComponentType.Revolution:
                     return (baseObject as RevolveObject).teklaRevolves.First();
-                case ComponentType.EXTRUSION:
+                case ComponentType.Extrusion:
                     return (baseObject as ExtrusionObject).teklaExtrusion.extrusionPart;
                 default:
                     return null;

@@ -15,7 +15,6 @@ using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects;
 using Assembly = Tekla.Structures.Model.Assembly;
 using Part = Tekla.Structures.Model.Part;
 using ContourPlate = Tekla.Structures.Model.ContourPlate;
-using BevelType = Meldator.Bim2.Common.Models.ProductModel.Bim.Part.BevelType;
 
 namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
 {

@@ -14,6 +14,11 @@ namespace Meldator.Bim2.TeklaPlugin.Views {
     public partial class ConfigurationViewAddition : UserControl, IComponentConnector {
 		public CustomTeklaContainerModel Model { get; set; }
 
+		/// <summary>
+		/// How the product is picked: the choices of the insertion mode.
+		/// </summary>
+		public InsertionMode[] InsertionModes { get; } = Enum.GetValues<InsertionMode>();
+
 
 		public ConfigurationViewAddition(CustomTeklaContainerModel model) {
 

@@ -48,27 +48,9 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         }
         private static void CreateNumberingSeries(Assembly assembly)
         {
-            // Every call resets the series to prefix "A" before the configured values are applied.
-            assembly.AssemblyNumber = new NumberingSeries("A", 1);
+            // The panel's assembly numbering: its prefix and start number.
+            assembly.AssemblyNumber = new NumberingSeries(StaticData.CustomDataModel.AssemblyPrefix ?? string.Empty, StaticData.CustomDataModel.AssemblyNumber);
 
-            var assemblyNumberingFrom = StaticData.CustomDataModel.AssemblyNumberingFrom;
-
-            if (!string.IsNullOrEmpty(assemblyNumberingFrom) && int.TryParse(assemblyNumberingFrom, out int startNumber))
-            {
-                assembly.AssemblyNumber.StartNumber = startNumber;
-            }
-
-            var assemblyNumberingTo = StaticData.CustomDataModel.AssemblyNumberingTo;
-
-            // When both values parse, the "to" value is written last and becomes the start number;
-            // for example "5" and "9" give 9.
-            if (!string.IsNullOrEmpty(assemblyNumberingTo) && int.TryParse(assemblyNumberingTo, out int endNumber))
-            {
-                assembly.AssemblyNumber.StartNumber = endNumber;
-            }
-
-            // Zero, from a parsed "0" or an unset series, is raised to 1, so the start number is
-            // never left at 0.
             if (assembly.AssemblyNumber.StartNumber == 0)
             {
                 assembly.AssemblyNumber.StartNumber = 1;

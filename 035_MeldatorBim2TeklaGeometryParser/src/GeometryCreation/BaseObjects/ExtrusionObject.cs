@@ -3,11 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Syneria.Bim.TS.ModelObjects;
+using Develoh.Bim.TS.ModelObjects;
 using Meldator.Bim2.Common.Models.ProductModel.Bim.Common;
 using Meldator.Bim2.Common.Models.ProductModel.Bim.Part;
 using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes;
-using Tekla.BIM.Geometry;
 using Tekla.Common.Geometry;
 using Tekla.Structures;
 using Tekla.Structures.Geometry3d;

@@ -10,7 +10,6 @@ using System.Linq;
 using Tekla.Common.Geometry;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using TSD = Develoh.Bim.TS.Data;
 using TSGeo = Tekla.Structures.Geometry3d;
 using TSMO = Develoh.Bim.TS.ModelObjects;
 using TDGeo = Tekla.Common.Geometry;
@@ -56,7 +55,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             {
                 switch (r.Type)
                 {
-                    case RebarSegmentType.Circle:
+                    case RebarSegmentType.Bent:
                         Points.Add(new TDGeo.Vector3(r.CornerPoint.X * 1000, r.CornerPoint.Y * 1000, r.CornerPoint.Z * 1000));
                         // The rounding uses half the bend diameter, so a 0.064 bend diameter gives
                         // a 32 mm radius.

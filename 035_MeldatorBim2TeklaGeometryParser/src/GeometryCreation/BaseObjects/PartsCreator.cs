@@ -41,7 +41,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
 					}
 
 					break;
-				case Common.Models.ProductModel.Bim.Part.ComponentType.Revolve:
+				case Common.Models.ProductModel.Bim.Part.ComponentType.Revolution:
 					var revolveObject = new RevolveObject(component as Common.Models.ProductModel.Bim.Part.Revolve, Transformations);
 					revolveObject.AddCutouts(component, Transformations);
 					revolveObject.Create(InsertionPoint);

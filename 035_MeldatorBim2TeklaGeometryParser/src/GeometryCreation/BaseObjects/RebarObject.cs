@@ -8,7 +8,7 @@ using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.ExtraObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Syneria.Bim.TS.ModelObjects;
+using Develoh.Bim.TS.ModelObjects;
 using Tekla.Common.Geometry;
 using Tekla.Structures.Catalogs;
 using Tekla.Structures.Geometry3d;
@@ -49,7 +49,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
       {
         switch (rebarSegment.Type)
         {
-          case RebarSegmentType.BEND:
+          case RebarSegmentType.Bent:
             // Half the bend diameter in millimetres, minus 0.51. A 0.032 m diameter gives 15.49.
             // Each bend overwrites this value, so the last bend sets the radius.
             SingleRebar3.BendRadius = (rebarSegment.BendDiameter * 1000 / 2) - 0.51;

@@ -4,20 +4,15 @@ using Meldator.Bim2.Tekla.Attributes;
 using Tekla.Common.Geometry;
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.UI;
-using Obririx.EnvironementsVariable;
 using Meldator.Bim2.Tekla.Data;
 using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes;
 using Tekla.Structures.Geometry3d;
 using Beam = Tekla.Structures.Model.Beam;
-using Tekla.Structures.Geometry3d.Compatibility;
-using BrepShape = Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes.BrepShape;
-using TSAttributePart = Meldator.Bim2.Tekla.Attributes.AttributePart;
-using Meldator.Bim2.Common.Models.ProductModel.Bim.TranslationApi;
+using Meldator.Bim2.Common.Api.TranslationApi;
 using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TrigoTools;
 using Meldator.Bim2.Common.Api.AttributeApi;
 
 using Tekla.Structures;
@@ -35,7 +30,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         public List<Brep> teklaRevolves { get; set; } = new List<Brep>();
         public RevolveObject(Revolve revolve, Matrix rotations)
         {
-            Type = ComponentType.REVOLVE;
+            Type = ComponentType.Revolution;
             Name = "Revolve";
             // Any failure reading the shared model data or the translation table is swallowed,
             // leaving whichever name was set last.

@@ -10,7 +10,7 @@ using Tekla.Common.Geometry;
 using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
 using Cuboid = Meldator.Bim2.Common.Models.ProductModel.Bim.Part.Cuboid;
-using Syneria.Bim.TS.ModelObjects;
+using Develoh.Bim.TS.ModelObjects;
 using Meldator.Bim2.Tekla.Data;
 
 namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts

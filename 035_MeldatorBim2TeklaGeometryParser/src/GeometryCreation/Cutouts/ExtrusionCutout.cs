@@ -4,7 +4,7 @@ using Meldator.Bim2.Tekla.GeometryParser.Extensions;
 using System;
 using Tekla.Common.Geometry;
 using Tekla.Structures.Geometry3d;
-using Syneria.Bim.TS.ModelObjects;
+using Develoh.Bim.TS.ModelObjects;
 using Tekla.Structures.Model;
 using System.Linq;
 using Meldator.Bim2.Tekla.Data;

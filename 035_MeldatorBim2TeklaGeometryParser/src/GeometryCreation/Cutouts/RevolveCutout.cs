@@ -28,7 +28,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
 
         public RevolveCutout(Revolve revolve, global::Tekla.Structures.Geometry3d.Matrix rotations, BaseObject fatherobject)
         {
-            Type = ComponentType.Revolve;
+            Type = ComponentType.Revolution;
             Name = "MeldatorObjectNotListed";
             Revolve = revolve;
             Class = "BlOpCl";

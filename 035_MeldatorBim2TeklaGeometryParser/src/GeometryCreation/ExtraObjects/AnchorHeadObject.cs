@@ -2,7 +2,6 @@ using System;
 using Meldator.Bim2.Common.Models.ProductModel.Bim.Common;
 using Meldator.Bim2.Common.Models.ProductModel.Bim.Part;
 using Meldator.Bim2.Common.Models.ProductModel.Converters.Bim;
-using Meldator.Bim2.Tekla.Attributes.CatalogAttributes;
 using Tekla.Common.Geometry;
 using Tekla.Structures.Geometry3d;
 using Matrix = Tekla.Structures.Geometry3d.Matrix;

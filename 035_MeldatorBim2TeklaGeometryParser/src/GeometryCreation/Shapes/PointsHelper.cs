@@ -43,20 +43,20 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes
 
 						switch (pt.Type)
 						{
-							case Common.Models.ProductModel.Bim.Part.ProfilePoint.ProfilePointType.Point:
+							case Common.Models.ProductModel.Bim.Part.ProfilePoint.ProfilePointType.PolyLine_Point:
 								// Each straight edge adds both end points, so shared vertices
 								// appear twice in the output.
 								points.Add(firstPoint);
 								points.Add(pt3d);
 								break;
 
-							case Common.Models.ProductModel.Bim.Part.ProfilePoint.ProfilePointType.TangentialArc:
+							case Common.Models.ProductModel.Bim.Part.ProfilePoint.ProfilePointType.Arc_end_point:
 
 								global::Tekla.Structures.Geometry3d.Arc arc = null;
 								// Check if current point is not the last one and next one is an arc center
 								// If true, then we have a circular arc profile
 
-								if (i < profile.Count - 1 && profile[i + 1].Type == Common.Models.ProductModel.Bim.Part.ProfilePoint.ProfilePointType.Arc)
+								if (i < profile.Count - 1 && profile[i + 1].Type == Common.Models.ProductModel.Bim.Part.ProfilePoint.ProfilePointType.Arc_center_point)
 								{
                                     var arcCenter = new Vector3(profile[i + 1].X * 1000, profile[i + 1].Y * 1000, profile[i + 1].Z * 1000);
 

@@ -91,7 +91,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes
             for (int i = 1; i < ReorderedProfile.Count - 1; i++)
             {
                 // facettize arc
-                if (ReorderedProfile.ElementAt(i).Type == ProfilePoint.ProfilePointType.Arc)
+                if (ReorderedProfile.ElementAt(i).Type == ProfilePoint.ProfilePointType.Arc_center_point)
                 {
                     // An arc point needs two points before it, start and previous, to build the
                     // arc.
@@ -108,11 +108,11 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes
 
                     TesselateArc(arc);
                 }
-                else if (ReorderedProfile.ElementAt(i).Type == ProfilePoint.ProfilePointType.Line && i > 1)
+                else if (ReorderedProfile.ElementAt(i).Type == ProfilePoint.ProfilePointType.PolyLine_Point && i > 1)
                 {
                     // A line point that comes just before an arc point is skipped here, because
                     // the arc branch of the next point covers that span.
-                    if (ReorderedProfile.ElementAt(i + 1).Type == ProfilePoint.ProfilePointType.Arc) continue;
+                    if (ReorderedProfile.ElementAt(i + 1).Type == ProfilePoint.ProfilePointType.Arc_center_point) continue;
                     {
                         var p0 = new global::Tekla.Common.Geometry.Vector3(ReorderedProfile.ElementAt(i - 1).X,
                             ReorderedProfile.ElementAt(i - 1).Y, ReorderedProfile.ElementAt(i - 1).Z);
