@@ -83,8 +83,8 @@ namespace Tekla.Structures.Model
 
     public abstract class ModelObject
     {
-        private readonly Dictionary<string, object> userProperties = new Dictionary<string, object>();
-        private readonly Dictionary<string, string> dynamicProperties = new Dictionary<string, string>();
+        private Dictionary<string, object> userProperties = new Dictionary<string, object>();
+        private Dictionary<string, string> dynamicProperties = new Dictionary<string, string>();
 
         public Identifier Identifier { get; set; } = new Identifier();
 
@@ -94,10 +94,15 @@ namespace Tekla.Structures.Model
         {
             lock (ModelStore.Lock)
             {
-                if (Identifier.ID == 0)
+                if (Exists)
                 {
-                    Identifier = new Identifier(ModelStore.NextId++);
+                    // Inserting an inserted object again inserts a copy: the first one stays as it is.
+                    var first = (ModelObject)MemberwiseClone();
+                    first.userProperties = new Dictionary<string, object>(userProperties);
+                    first.dynamicProperties = new Dictionary<string, string>(dynamicProperties);
+                    ModelStore.Objects[Identifier.ID] = first;
                 }
+                Identifier = new Identifier(ModelStore.NextId++);
                 Father ??= ModelStore.RunningComponent;
                 ModelStore.Objects[Identifier.ID] = this;
             }
@@ -336,6 +341,19 @@ namespace Tekla.Structures.Model
         }
 
         public Assembly GetAssembly() => assembly;
+
+        /// <summary>
+        /// Deletes the part, and its assembly when no other part is left in it.
+        /// </summary>
+        public override bool Delete()
+        {
+            var deleted = base.Delete();
+            if (deleted && assembly != null && assembly.GetParts().Count == 0)
+            {
+                assembly.Delete();
+            }
+            return deleted;
+        }
 
         internal void SetAssembly(Assembly assembly) => this.assembly = assembly;
 

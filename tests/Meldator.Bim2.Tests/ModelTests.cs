@@ -67,7 +67,7 @@ namespace Meldator.Bim2.Tests
 
             var product = new LogFunctionHelper(functions, SoftwareType.Tekla).Evaluate(LoadProduct(), gui);
 
-            Assert.Equal(new[] { "body", "bolt", "rebar" }, product.Bim.Log.High);
+            Assert.Equal(new[] { "body", "bolt", "rebar", "stirrup" }, product.Bim.Log.High);
             Assert.Equal(new[] { "body", "rebar" }, product.Bim.Log.Medium);
             Assert.Equal(new[] { "body" }, product.Bim.Log.Low);
 

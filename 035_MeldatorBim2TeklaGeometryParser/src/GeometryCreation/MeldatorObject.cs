@@ -207,7 +207,10 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
                     }
                 }
                 // The matrix depends only on the call arguments, so it is the same for every part.
-                Matrix matrix = RotationHelper.GetRotationMatrix(InsertionPoint, DirectionPoint, bim.InsertionPoint.RotationAngle);
+                // The parts are moved to the insertion point before it applies, so it turns them
+                // about that point.
+                Matrix matrix = RotationHelper.Multiply(Translation(-InsertionPoint),
+                    RotationHelper.GetRotationMatrix(InsertionPoint, DirectionPoint, bim.InsertionPoint.RotationAngle), Translation(InsertionPoint));
                 PartsCreator.CreatePart(InsertionPoint, matrix, part, partType);
                 partIndex++;
             }
@@ -232,6 +235,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             foreach (var part in PartsCreator.TeklaObjects)
             {
                 teklaAttributeHandler.CreateAndSet(part);
+                articleAttributes.Set(part);
             }
             var parts = PartsCreator.TeklaObjects.ToList();
             // Merging runs before the helper is deleted and before the single commit, so all
@@ -239,6 +243,15 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             MergeObjects(parts);
             InsertionPointCuboid.teklaCuboid.Delete();
             return new Model().CommitChanges();
+        }
+
+        private static Matrix Translation(Vector3 vector)
+        {
+            var matrix = new Matrix();
+            matrix[3, 0] = vector.X;
+            matrix[3, 1] = vector.Y;
+            matrix[3, 2] = vector.Z;
+            return matrix;
         }
 
         /// <summary>

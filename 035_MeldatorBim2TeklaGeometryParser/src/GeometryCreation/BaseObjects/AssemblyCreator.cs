@@ -21,14 +21,15 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             // The first assembly whose name differs from the sub-part label carries the result;
             // this lambda reads Name without a null check, so a part with no assembly makes it
             // throw.
-            Assembly nameAssembly = objects.Select(x => x.GetAssembly()).FirstOrDefault(asm => asm.Name != StaticData.UITranslations["cad.tekla.subpart"]);
+            // Sub-parts carry the fixed name MeldatorObject.MergeObjects also looks for.
+            Assembly nameAssembly = objects.Select(x => x.GetAssembly()).FirstOrDefault(asm => asm.Name != "Sub-assemblies MELDATOR");
             if (nameAssembly == null)
             {
                 // Only when every assembly has the sub-part label does the first one take over,
                 // and First throws on an empty list.
                 nameAssembly = objects.Select(x => x.GetAssembly()).First();
             }
-            Part mainModelObject = objects.FirstOrDefault(aspm => aspm.Name != StaticData.UITranslations["cad.tekla.subpart"]);
+            Part mainModelObject = objects.FirstOrDefault(aspm => aspm.Name != "Sub-assemblies MELDATOR");
             for (var i = 0; i < objects.Count; i++)
             {
                 try

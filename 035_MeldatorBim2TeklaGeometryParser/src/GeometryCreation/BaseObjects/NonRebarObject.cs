@@ -234,11 +234,11 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
                 // The start and end are taken before SetRebarPoints runs, so each insert uses
                 // points from the origin before it. The first uses the points left over from
                 // Create.
+                SetRebarPoints(origin.Multiply(1000), false);
                 this.NonSingleRebar.StartPoint = Points[0];
                 this.NonSingleRebar.EndPoint = Points[1];
                 var originMatrix = RotationHelper.GetOriginMatrix(origin);
                 originMatrix = RotationHelper.Multiply(Rotations, originMatrix);
-                SetRebarPoints(origin.Multiply(1000), false);
                 if (Rebar.AnchorHead != null)
                 {
                     try

@@ -1,0 +1,175 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Meldator.Bim2.Common.Api.AttributeApi.Data;
+using Meldator.Bim2.Common.Api.TranslationApi;
+using Meldator.Bim2.Common.CadLink;
+using Meldator.Bim2.Common.CadLink.Configs;
+using Meldator.Bim2.Common.Framework.MeldatorConverters;
+using Meldator.Bim2.Common.Models.ProductModel;
+using Meldator.Bim2.Tekla.Data;
+using Meldator.Bim2.TeklaPlugin;
+using Newtonsoft.Json;
+using Tekla.Structures.Model;
+using Xunit;
+using Point = Tekla.Structures.Geometry3d.Point;
+
+namespace Meldator.Bim2.Tests
+{
+    /// <summary>
+    /// Inserting components in the Tekla stand-in, which runs the plug-ins as Tekla does.
+    /// </summary>
+    public class TeklaTests
+    {
+        static TeklaTests()
+        {
+            // The plug-ins the stand-in looks for among the loaded assemblies.
+            _ = typeof(MeldatorPlugin);
+            _ = typeof(TS.MultiPlugin.Plugin.Plugin);
+            StaticData.UITranslations = new Translation("en-GB", JsonConvert.DeserializeObject<TranslationFile>(@"{""cad"":{""tekla"":{""subpart"":""Subpart""}}}"));
+        }
+
+        private static GenerateEvent CreateEvent(Product product)
+        {
+            var attributes = new Dictionary<object, object>
+            {
+                [new TeklaAttribute { TabName = "Meldator", ParameterKey = "product_range", ParameterName = "Product range" }] = "MB",
+                [new TeklaAttribute { TabName = "Meldator", ParameterKey = "article_number", ParameterName = "Product code" }] = "47C200",
+                [new TeklaAttribute { TabName = "Meldator", ParameterKey = "reference", ParameterName = "Type" }] = product.General.Reference,
+                [new TeklaAttribute { TabName = "Meldator", ParameterKey = "fabricator", ParameterName = "Fabricator name" }] = "Meldator",
+                [new TeklaAttribute { TabName = "Tekla Common", ParameterKey = "USER_FIELD_1", ParameterName = "Remark" }] = "north"
+            };
+            return new GenerateEvent
+            {
+                General = product.General,
+                Bim = product.Bim,
+                Attributes = attributes,
+                ViewConfiguration = new ViewConfiguration { ProductData = new LoadProductData { Product = "console", Reference = product.General.Reference, GuiValues = new Dictionary<string, object> { ["height_mm"] = 300L } } }
+            };
+        }
+
+        /// <summary>
+        /// Inserts the product as TeklaCadLink.Generate does: keyed by the hash of its Bim model.
+        /// </summary>
+        private static Component Insert(GenerateEvent generateEvent, Point start, Point end)
+        {
+            var wrapper = new GenerateEventWrapper(generateEvent);
+            var key = DataHashCreator.Create64CharHash(JsonConvert.SerializeObject(wrapper.Bim));
+            new InstanceData().AddInstance(key, wrapper);
+            var component = new Component { Number = -100000, Name = "Meldator BIM Plugin" };
+            var input = new ComponentInput();
+            input.AddInputPolygon(new Polygon { Points = new ArrayList { start, end } });
+            component.SetComponentInput(input);
+            component.SetAttribute("Typeverbinding", key);
+            Assert.True(component.Insert());
+            return component;
+        }
+
+        private static List<ModelObject> Children(ModelObject modelObject)
+        {
+            var children = new List<ModelObject>();
+            var enumerator = modelObject.GetChildren();
+            while (enumerator.MoveNext())
+            {
+                children.Add(enumerator.Current);
+            }
+            return children;
+        }
+
+        private static string Property(ModelObject modelObject, string name)
+        {
+            var value = string.Empty;
+            modelObject.GetUserProperty(name, ref value);
+            return value;
+        }
+
+        [Fact]
+        public void InsertingAComponent_RunsThePlugin_BuildsPartsRebarsAssemblyAndAttributes()
+        {
+            StaticData.CustomDataModel = new CustomTeklaContainerModel { AssemblyPrefix = "MB", AssemblyNumber = 100 };
+            var product = ModelTests.LoadProduct();
+            product.Bim.InsertionPoint.SetInsertionPoint(new[] { "z_max", "y_min", "x_max" });
+
+            var component = Insert(CreateEvent(product), new Point(1000, 2000, 0), new Point(1000, 3000, 0));
+
+            var children = Children(component);
+            var body = Assert.Single(children.OfType<Beam>(), x => x.Name == "MB-C200");
+            Assert.Equal("300*200", body.Profile.ProfileString);
+            // The top of the box's right edge lies on the picked point: the beam runs along the
+            // picked direction on the top face, its axis in the middle of the box.
+            Assert.Equal(new Point(900, 2000, 0), body.StartPoint);
+            Assert.Equal(new Point(900, 3000, 0), body.EndPoint);
+            Assert.Single(children.OfType<ContourPlate>());
+            Assert.StartsWith("MeldatorShape_", Assert.Single(children.OfType<Brep>()).Profile.ProfileString);
+            var bars = children.OfType<PolyBeam>().ToList();
+            Assert.Equal(2, bars.Count);
+            Assert.All(bars, x => Assert.Equal("D12", x.Profile.ProfileString));
+            Assert.Equal(3, ((ICollection)bars[0].Contour).Count);
+            var model = new Model().GetModelObjectSelector();
+            var rebars = new List<SingleRebar>();
+            while (model.MoveNext())
+            {
+                if (model.Current is SingleRebar rebar && rebar.GetFatherComponent() == component) rebars.Add(rebar);
+            }
+            var stirrup = Assert.Single(rebars);
+            Assert.True(stirrup.Polygon.Points.Count >= 3);
+            Assert.IsAssignableFrom<Part>(stirrup.Father);
+
+            var assembly = body.GetAssembly();
+            Assert.Equal(("MB", 100), (assembly.AssemblyNumber.Prefix, assembly.AssemblyNumber.StartNumber));
+            // Body, plate, bolt, and the two bars with their anchor heads.
+            Assert.Equal(7, assembly.GetParts().Count);
+            Assert.Equal("MB", Property(assembly, "lvt_product_range"));
+            Assert.Equal("47C200", Property(body, "art_number"));
+            Assert.Equal("MB-C200", Property(body, "PRODUCT_CODE"));
+            Assert.Equal("Meldator", Property(body, "fabricator"));
+            Assert.Equal("north", Property(body, "USER_FIELD_1"));
+
+            var viewConfiguration = string.Empty;
+            Assert.True(component.GetDynamicStringProperty("lvt_ViewConfiguration", ref viewConfiguration));
+            Assert.Equal(300L, JsonConvert.DeserializeObject<ViewConfiguration>(viewConfiguration).ProductData.GuiValues["height_mm"]);
+
+            var upsideDown = ModelTests.LoadProduct();
+            upsideDown.Bim.InsertionPoint.SetInsertionPoint(new[] { "z_max", "y_min", "x_max" });
+            upsideDown.Bim.InsertionPoint.RotationAngle = 180;
+            var turned = Children(Insert(CreateEvent(upsideDown), new Point(1000, 2000, 0), new Point(1000, 3000, 0))).OfType<Beam>().Single(x => x.Name == "MB-C200");
+            // Turned about the picked direction around the product's insertion point.
+            Assert.Equal(new Point(900, 2000, -600), turned.StartPoint);
+            Assert.Equal(-180, turned.Position.RotationOffset);
+
+            Assert.True(component.Modify());
+            Assert.Equal(children.Count, Children(component).Count);
+            component.Delete();
+            Assert.Empty(Children(component));
+        }
+
+        [Fact]
+        public void MultiInsert_BuildsEachProductAtItsOrigin()
+        {
+            StaticData.CustomDataModel = new CustomTeklaContainerModel();
+            var events = new[] { 0.0, 1.5 }.Select(y =>
+            {
+                var product = ModelTests.LoadProduct();
+                product.Bim.Origin = new Common.Models.ProductModel.Bim.Common.Origin(0, y, 0);
+                product.Bim.InsertionPoint.SetDefaultInsertionPoint();
+                return CreateEvent(product);
+            }).ToList();
+            StaticData.MultiGenerateEvent = new MultiGenerateEvent { GenerateEvents = events, LDSImport = true };
+            new InstanceData().AddInstances(events);
+
+            var multi = new Component { Number = -100000, Name = "Meldator BIM MultiPlugin" };
+            var input = new ComponentInput();
+            input.AddInputPolygon(new Polygon { Points = new ArrayList { new Point(0, 0, 0), new Point(0, 1000, 0) } });
+            multi.SetComponentInput(input);
+            Assert.True(multi.Insert());
+
+            var products = Children(multi).OfType<Component>().ToList();
+            Assert.Equal(2, products.Count);
+            Assert.All(products, x => Assert.Equal("Meldator BIM Plugin", x.Name));
+            var starts = products.Select(x => Children(x).OfType<Beam>().Single(b => b.Name == "MB-C200").StartPoint.Y).ToList();
+            Assert.Equal(1500, starts[1] - starts[0], 6);
+            multi.Delete();
+        }
+    }
+}
