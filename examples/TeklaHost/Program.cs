@@ -13,14 +13,12 @@ using System.Threading;
 using Meldator.Bim2.Common.Api.AttributeApi;
 using Meldator.Bim2.Common.Api.ConfigurationApi;
 using Meldator.Bim2.Common.Api.CountrySpecificApi;
-using Meldator.Bim2.Common.Api.ExcelExportApi;
 using Meldator.Bim2.Common.Api.TranslationApi;
 using Meldator.Bim2.Common.CadLink;
 using Meldator.Bim2.Common.CadLink.Configs;
 using Meldator.Bim2.Common.Framework.MeldatorConverters;
 using Meldator.Bim2.Common.SoftwareCommons;
 using Meldator.Bim2.Tekla.Data;
-using Develoh.Bim.TS.Helpers;
 using Newtonsoft.Json;
 using Tekla.Structures.Model;
 using GeometryParser = Meldator.Bim2.Common.GeometryParser.GeometryParser;
@@ -113,11 +111,3 @@ foreach (var modelObject in Objects())
     if (text.Length > 0) Console.WriteLine($"    {text}");
 }
 
-// What the order list reads of the product's parts (TeklaCadLink.GetOrderListItems runs in Tekla).
-var orderItems = Objects().OfType<Part>().Where(x => x.GetFatherComponent() != null).Take(1).Select(part => new OrderListItem
-{
-    Position = part.GetPartMark(),
-    ArticleNumber = part.GetStringUserProperty("art_number"),
-    Product = part.GetStringUserProperty("PRODUCT_CODE"),
-    Brand = part.GetAssembly().GetStringUserProperty("lvt_product_range")
-}).ToList();

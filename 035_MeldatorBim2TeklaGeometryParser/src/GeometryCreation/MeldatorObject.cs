@@ -85,7 +85,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             PartsCreator.rebars = new List<RebarObject>();
             PartsCreator.lastObject = null;
             // A 10 mm helper cuboid marks the insertion point; it stands in as the rebar host when
-            // no part sets lastObject, and is deleted before commit.
+            // no part sets lastObject, and is deleted before commit unless it hosts rebars.
             Cuboid hiddenCuboid = new Cuboid()
             { MinPoint = new Point3D(0, 0, 0), MaxPoint = new Point3D(0.010, 0.010, 0.010) };
             hiddenCuboid.Origins = new List<Origin>() { new Origin() { X = 0, Y = 0, Z = 0 } };
@@ -241,7 +241,11 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             // Merging runs before the helper is deleted and before the single commit, so all
             // changes go into one commit.
             MergeObjects(parts);
-            InsertionPointCuboid.teklaCuboid.Delete();
+            // Rebars made on the helper, when no part could take them, would go with it.
+            if (PartsCreator.lastObject != InsertionPointCuboid || PartsCreator.rebars.Count == 0)
+            {
+                InsertionPointCuboid.teklaCuboid.Delete();
+            }
             return new Model().CommitChanges();
         }
 

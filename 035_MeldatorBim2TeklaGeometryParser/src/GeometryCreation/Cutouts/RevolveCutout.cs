@@ -50,7 +50,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
                     var vectorY = vectorX + new Vector3(10, 0, 0);
                     vectorY = existingRotations.Transform(vectorY.ToPoint()).ToVector3();
                     List<Vector3> vector3s = new List<Vector3> { vectorX, vectorY };
-                    RotationHelper.ApplyRotations(origin, vector3s);
+                    vector3s = RotationHelper.ApplyRotations(origin, vector3s);
                     vector3s = vector3s.Select(p => p + new Vector3(origin.X, origin.Y, origin.Z) * 1000).Select(p => p).ToList();
                     vector3s = existingRotations.Transform(vector3s.Select(p => p.ToPoint()).ToList()).Select(p => p.ToVector3()).ToList();
                     vector3s = vector3s.Select(p => p + insertionPoint).Select(p => p).ToList();
