@@ -87,7 +87,7 @@ namespace Meldator.Bim2.Tests
         [Fact]
         public void InsertingAComponent_RunsThePlugin_BuildsPartsRebarsAssemblyAndAttributes()
         {
-            StaticData.CustomDataModel = new CustomTeklaContainerModel { AssemblyPrefix = "MB", AssemblyNumber = 100 };
+            StaticData.CustomDataModel = new CustomTeklaContainerModel { AssemblyPrefix = "MB", AssemblyNumber = 100, PartPrefix = "K", PartNumber = 10 };
             var product = ModelTests.LoadProduct();
             product.Bim.InsertionPoint.SetInsertionPoint(new[] { "z_max", "y_min", "x_max" });
 
@@ -118,6 +118,7 @@ namespace Meldator.Bim2.Tests
 
             var assembly = body.GetAssembly();
             Assert.Equal(("MB", 100), (assembly.AssemblyNumber.Prefix, assembly.AssemblyNumber.StartNumber));
+            Assert.All(bars.Append<Part>(body), x => Assert.Equal("K10", x.GetPartMark()));
             // Body, plate, bolt, and the two bars with their anchor heads.
             Assert.Equal(7, assembly.GetParts().Count);
             Assert.Equal("MB", Property(assembly, "lvt_product_range"));

@@ -3,6 +3,13 @@ using System.Collections.Generic;
 
 namespace Meldator.Bim2.Common.CadLink.Configs
 {
+    public enum InsertionPointPosition
+    {
+        Min,
+        Mid,
+        Max
+    }
+
     public class InsertionPointConfig
     {
         public IEnumerable<string> Levels { get; set; }

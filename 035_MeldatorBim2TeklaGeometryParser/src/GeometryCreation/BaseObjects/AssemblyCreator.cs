@@ -47,6 +47,15 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             nameAssembly.Modify();
             return nameAssembly;
         }
+        /// <summary>
+        /// The panel's part numbering: its prefix ("P" when none is given) and start number.
+        /// </summary>
+        public static NumberingSeries CreatePartNumbering()
+        {
+            var model = StaticData.CustomDataModel;
+            return new NumberingSeries(string.IsNullOrEmpty(model.PartPrefix) ? "P" : model.PartPrefix, Math.Max(model.PartNumber, 1));
+        }
+
         private static void CreateNumberingSeries(Assembly assembly)
         {
             // The panel's assembly numbering: its prefix and start number.

@@ -169,7 +169,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         }
         private void CreateNumberingSeries()
         {
-            this.teklaCuboid.PartNumber = new NumberingSeries();
+            this.teklaCuboid.PartNumber = AssemblyCreator.CreatePartNumbering();
             var partNumberingPrefix = StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix");
 
             // Both values are used only when stored as int, and the later PartStartNumber wins

@@ -138,7 +138,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
     /// </summary>
     private void CreateNumberingSeries()
     {
-      teklaExtrusion.extrusionPart.PartNumber = new NumberingSeries("P", 1);
+      teklaExtrusion.extrusionPart.PartNumber = AssemblyCreator.CreatePartNumbering();
 
       var prefix = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix");
       int part;

@@ -266,7 +266,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         /// </summary>
         private void CreateNumberingSeries()
         {
-            this.NonSingleRebar.GetTeklaPart().PartNumber = new global::Tekla.Structures.Model.NumberingSeries("P", 1);
+            this.NonSingleRebar.GetTeklaPart().PartNumber = AssemblyCreator.CreatePartNumbering();
 
             var partPrefixFromModel = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix");
             int partPrefixValue;
@@ -291,7 +291,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
 
         private void CreateNumberingSeriesPoly()
         {
-            this.NonSingleRebarPoly.GetTeklaPart().PartNumber = new global::Tekla.Structures.Model.NumberingSeries("P", 1);
+            this.NonSingleRebarPoly.GetTeklaPart().PartNumber = AssemblyCreator.CreatePartNumbering();
 
             var partPrefixFromModel = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix");
             int partPrefixValue;

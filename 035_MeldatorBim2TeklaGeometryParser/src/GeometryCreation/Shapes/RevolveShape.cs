@@ -114,7 +114,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes
         /// </summary>
         private void CreateNumberingSeries(Brep brep)
         {
-            brep.PartNumber = new NumberingSeries("P", 1);
+            brep.PartNumber = BaseObjects.AssemblyCreator.CreatePartNumbering();
             var pref = StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix")?.Value;
             if (pref is int startNumberPref)
             {
