@@ -119,7 +119,6 @@ namespace Develoh.Bim.TS.ModelObjects
         {
             Polygon = new Polygon { Points = new ArrayList(Points.Select(x => x.ToPoint()).ToList()) };
             base.Size = Size.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            RadiusValues = new ArrayList { BendRadius };
             return base.Insert();
         }
     }

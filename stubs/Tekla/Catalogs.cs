@@ -42,7 +42,6 @@ namespace Tekla.Structures.Catalogs
 
         public T Current => items[index];
         public bool MoveNext() => ++index < items.Count;
-        public int GetSize() => items.Count;
     }
 
     public class MaterialItemEnumerator : CatalogEnumerator<MaterialItem>

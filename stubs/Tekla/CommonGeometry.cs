@@ -135,10 +135,8 @@ namespace Tekla.Common.Geometry
         private Angle(double radians) => Radians = radians;
 
         public double Radians { get; }
-        public double Degrees => Radians * 180 / Math.PI;
 
         public static Angle FromRadians(double radians) => new Angle(radians);
-        public static Angle FromDegrees(double degrees) => new Angle(degrees * Math.PI / 180);
     }
 
     /// <summary>

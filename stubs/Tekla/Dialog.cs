@@ -28,6 +28,5 @@ namespace Tekla.Structures.Dialog.UIControls
 
     public class MaterialCatalog
     {
-        public string SelectedMaterial { get; set; }
     }
 }

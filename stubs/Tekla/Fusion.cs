@@ -6,16 +6,14 @@ using System.ComponentModel;
 
 namespace Fusion
 {
+    /// <summary>
+    /// The side panel host: the delegates features invoke on it (show a panel, show its tab) change
+    /// nothing here, where no panel is shown.
+    /// </summary>
     public class FeatureHost
     {
-        /// <summary>
-        /// The delegates invoked, by their type name, e.g. "Panels_Show".
-        /// </summary>
-        public List<string> Invoked { get; } = new List<string>();
-
         public void Invoke<TDelegate>(Action<TDelegate> call) where TDelegate : Delegate
         {
-            Invoked.Add(typeof(TDelegate).Name);
         }
     }
 
@@ -31,8 +29,6 @@ namespace Fusion
     public class ViewModel : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -61,8 +61,6 @@ namespace Tekla.Structures.Geometry3d
 
         public double Dot(Vector other) => X * other.X + Y * other.Y + Z * other.Z;
 
-        public Vector Cross(Vector other) => new Vector(Y * other.Z - Z * other.Y, Z * other.X - X * other.Z, X * other.Y - Y * other.X);
-
         public double GetAngleBetween(Vector other)
         {
             var lengths = GetLength() * other.GetLength();
@@ -193,9 +191,6 @@ namespace Tekla.Structures.Geometry3d
 
     public class CoordinateSystem
     {
-        public Point Origin { get; set; } = new Point();
-        public Vector AxisX { get; set; } = new Vector(1, 0, 0);
-        public Vector AxisY { get; set; } = new Vector(0, 1, 0);
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ namespace Tekla.Structures
         {
         }
 
-        public Identifier(int id) => ID = id;
+        internal Identifier(int id) => ID = id;
 
         public int ID { get; set; }
     }
@@ -76,7 +76,6 @@ namespace Tekla.Structures.Model
 
         public ModelObject Current => objects[index];
         object IEnumerator.Current => Current;
-        public int GetSize() => objects.Count;
         public bool MoveNext() => ++index < objects.Count;
         public void Reset() => index = -1;
     }
@@ -159,7 +158,6 @@ namespace Tekla.Structures.Model
 
         public bool SetUserProperty(string name, string value) => Set(name, value);
         public bool SetUserProperty(string name, int value) => Set(name, value);
-        public bool SetUserProperty(string name, double value) => Set(name, value);
 
         private bool Set(string name, object value)
         {
@@ -168,8 +166,6 @@ namespace Tekla.Structures.Model
         }
 
         public bool GetUserProperty(string name, ref string value) => Get(name, ref value);
-        public bool GetUserProperty(string name, ref int value) => Get(name, ref value);
-        public bool GetUserProperty(string name, ref double value) => Get(name, ref value);
 
         private bool Get<T>(string name, ref T value)
         {
@@ -184,15 +180,6 @@ namespace Tekla.Structures.Model
         public bool GetStringUserProperties(ref Hashtable values)
         {
             foreach (var property in userProperties.Where(x => x.Value is string))
-            {
-                values[property.Key] = property.Value;
-            }
-            return true;
-        }
-
-        public bool GetAllUserProperties(ref Hashtable values)
-        {
-            foreach (var property in userProperties)
             {
                 values[property.Key] = property.Value;
             }
@@ -218,16 +205,9 @@ namespace Tekla.Structures.Model
 
     public class Model
     {
-        public bool GetConnectionStatus() => true;
-
         public bool CommitChanges() => true;
 
         public WorkPlaneHandler GetWorkPlaneHandler() => new WorkPlaneHandler();
-
-        public ModelObject SelectModelObject(Identifier identifier)
-        {
-            lock (ModelStore.Lock) return ModelStore.Objects.TryGetValue(identifier.ID, out var found) ? found : null;
-        }
 
         /// <summary>
         /// All objects of the model, in the order they were inserted.
@@ -275,9 +255,6 @@ namespace Tekla.Structures.Model
 
     public class Offset
     {
-        public double Dx { get; set; }
-        public double Dy { get; set; }
-        public double Dz { get; set; }
     }
 
     public class Position
@@ -297,17 +274,6 @@ namespace Tekla.Structures.Model
     public class Chamfer
     {
         public enum ChamferTypeEnum { CHAMFER_NONE, CHAMFER_LINE, CHAMFER_ROUNDING, CHAMFER_ARC }
-
-        public Chamfer()
-        {
-        }
-
-        public Chamfer(double x, double y, ChamferTypeEnum type)
-        {
-            X = x;
-            Y = y;
-            Type = type;
-        }
 
         public ChamferTypeEnum Type { get; set; }
         public double X { get; set; }
@@ -399,8 +365,6 @@ namespace Tekla.Structures.Model
 
     public class Assembly : ModelObject
     {
-        private readonly List<Assembly> subAssemblies = new List<Assembly>();
-
         internal Part Main { get; set; }
 
         public string Name { get; set; } = string.Empty;
@@ -430,7 +394,6 @@ namespace Tekla.Structures.Model
             lock (ModelStore.Lock) return ModelStore.Objects.Values.OfType<Part>().Where(x => ReferenceEquals(x.GetAssembly(), this)).OrderBy(x => x.Identifier.ID).ToList();
         }
 
-        public List<Assembly> GetSubAssemblies() => subAssemblies;
     }
 
     public class BooleanPart : ModelObject
@@ -469,12 +432,6 @@ namespace Tekla.Structures.Model
             return true;
         }
 
-        public bool AddOneInputPosition(Point point)
-        {
-            inputs.Add(point);
-            return true;
-        }
-
         public IEnumerator GetEnumerator() => inputs.GetEnumerator();
     }
 
@@ -485,25 +442,17 @@ namespace Tekla.Structures.Model
         public string Name { get; set; } = string.Empty;
         public int Number { get; set; }
 
-        public bool SetAttribute(string name, string value) => SetValue(name, value);
-        public bool SetAttribute(string name, int value) => SetValue(name, value);
-        public bool SetAttribute(string name, double value) => SetValue(name, value);
-
-        private bool SetValue(string name, object value)
+        public bool SetAttribute(string name, string value)
         {
             attributes[name] = value;
             return true;
         }
 
-        public bool GetAttribute(string name, ref string value) => GetValue(name, ref value);
-        public bool GetAttribute(string name, ref int value) => GetValue(name, ref value);
-        public bool GetAttribute(string name, ref double value) => GetValue(name, ref value);
-
-        private bool GetValue<T>(string name, ref T value)
+        public bool GetAttribute(string name, ref string value)
         {
-            if (attributes.TryGetValue(name, out var stored) && stored is T typed)
+            if (attributes.TryGetValue(name, out var stored) && stored is string text)
             {
-                value = typed;
+                value = text;
                 return true;
             }
             return false;
@@ -525,8 +474,6 @@ namespace Tekla.Structures.Model
             this.input = input;
             return true;
         }
-
-        public ComponentInput GetComponentInput() => input;
 
         public override bool Insert()
         {
@@ -649,6 +596,5 @@ namespace Tekla.Structures.Model
     {
         public Polygon Polygon { get; set; } = new Polygon();
         public string Size { get; set; } = string.Empty;
-        public ArrayList RadiusValues { get; set; } = new ArrayList();
     }
 }

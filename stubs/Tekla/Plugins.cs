@@ -44,10 +44,6 @@ namespace Tekla.Structures.Plugins
 
         public InputDefinition(ArrayList points) => input = points;
 
-        public InputDefinition(Geometry3d.Point start, Geometry3d.Point end) => input = new ArrayList { start, end };
-
-        public InputDefinition(Identifier identifier) => input = identifier;
-
         public object GetInput() => input;
     }
 
@@ -112,7 +108,7 @@ namespace Tekla.Structures.Plugins
             var arguments = constructor.GetParameters().Select(x => CreateData(x.ParameterType, component)).ToArray();
             var plugin = (PluginBase)constructor.Invoke(arguments);
 
-            var inputs = input.Cast<object>().Select(x => x is Polygon polygon ? new InputDefinition(polygon.Points) : new InputDefinition(new ArrayList { x })).ToList();
+            var inputs = input.Cast<Polygon>().Select(x => new InputDefinition(x.Points)).ToList();
             var previous = ModelStore.RunningComponent;
             ModelStore.RunningComponent = component;
             try
@@ -133,7 +129,7 @@ namespace Tekla.Structures.Plugins
                 var attributeName = field.GetCustomAttribute<StructuresFieldAttribute>()?.AttributeName;
                 if (attributeName != null && component.Attributes.TryGetValue(attributeName, out var value))
                 {
-                    field.SetValue(data, Convert.ChangeType(value, field.FieldType));
+                    field.SetValue(data, value);
                 }
             }
             return data;
