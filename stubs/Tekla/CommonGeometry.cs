@@ -194,17 +194,10 @@ namespace Tekla.Common.Geometry
 
 namespace Tekla.Common.Geometry.Primitives
 {
+    /// <summary>
+    /// Only named by the code (an alias), never built or read.
+    /// </summary>
     public struct Point
     {
-        public Point(double x, double y, double z)
-        {
-            X = x;
-            Y = y;
-            Z = z;
-        }
-
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
     }
 }
