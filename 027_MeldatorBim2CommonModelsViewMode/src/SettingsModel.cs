@@ -33,7 +33,7 @@ namespace Meldator.Bim2.Common.Models.ViewModel
         private string projectSettingsPath = string.Empty;
         private string projectSettingsFilename = "Meldator BIM Plugin settings";
         private string language = "en";
-        private string country = "en-de";
+        private string country = "en-DE";
         private string installationLanguage = string.Empty;
         private string fileVersion = string.Empty;
         /// <summary>

@@ -1,3 +1,4 @@
+using Meldator.Bim2.Common.Api.CountrySpecificApi;
 using Meldator.Bim2.Common.Api.CountrySpecificApi.Data;
 using Meldator.Bim2.Common.Api.UpdateApi;
 using Meldator.Bim2.Common.Api.UpdateApi.Api;
@@ -113,6 +114,10 @@ namespace Meldator.Bim2.Common.Views.MainView
             // Runs before InitializeComponent, so the first bindings already see the default
             // paths.
             InitSettings();
+
+            // The pages read the selected country's data while they are built, so it is loaded
+            // here the way the settings page loads it.
+            ViewModel.CountrySpecificsChanged(new CountrySpecificsClient(FileHelper.GeneralFolder, FileHelper.FilePassword).GetCountrySpecifics(ViewModel.Settings.SelectedCountry));
 
             InitializeComponent();
             libraryView.OnProductFamilySelected += LibraryView_OnProductFamilySelected;
@@ -485,6 +490,7 @@ namespace Meldator.Bim2.Common.Views.MainView
                 }
                 UpdateAvailable = true;
                 OnPropertyChanged(nameof(UpdateAvailable));
+                UpdateMandatory = update.IsMandatory(currentDateTime);
                 var language = ViewModel.Settings.SelectedLanguage;
                 var softwareUpdate = GetVersion(update);
                 PluginUpdateTitle = GetText(softwareUpdate.Title, language);

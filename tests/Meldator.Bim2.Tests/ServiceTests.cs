@@ -37,7 +37,7 @@ namespace Meldator.Bim2.Tests
         [Fact]
         public async System.Threading.Tasks.Task News_InTheLanguage_WithEnglishFallback()
         {
-            var german = (await new NewsClient().GetNews("de")).ToList();
+            var german = (await new NewsClient().GetNews("de-DE")).ToList();
             Assert.Equal("Meldator BIM 2 erschienen", german[0].Title);
             Assert.Equal("https://www.vendor.example/de/news/bim2", german[0].Link);
             Assert.False(german[1].HasLink);

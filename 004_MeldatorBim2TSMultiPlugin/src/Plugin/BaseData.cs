@@ -7,8 +7,8 @@ namespace Meldator.Bim2.TS.MultiPlugin.Plugin
         /// </summary>
         public const string PLUGIN_NAME = "Meldator BIM MultiPlugin";
         /// <summary>
-        /// Matches the view class name.
+        /// Matches the view class's full name.
         /// </summary>
-        public const string PLUGIN_WINDOW_NAME = "Meldator_MainView";
+        public const string PLUGIN_WINDOW_NAME = "Meldator.Bim2.TS.MultiPlugin.UI.Meldator_MainView";
     }
 }
