@@ -23,6 +23,12 @@ namespace Meldator.Bim2.Common.Models.ProductModel
         [JsonProperty("elements")]
         public IEnumerable<Element> Elements { get; set; }
 
+        /// <summary>
+        /// The insertion points of the whole solution, around all its products
+        /// </summary>
+        [JsonProperty("insertion_points")]
+        public InsertionPoint.InsertionPoint InsertionPoint { get; set; }
+
         [JsonProperty("override_chaining_point")]
         public bool OverrideChainingPoint { get; set; }
 

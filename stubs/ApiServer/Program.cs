@@ -69,8 +69,9 @@ app.MapGet("/api/v2/connectors/{reference}", (HttpRequest request, string refere
     {
         return Results.Json(item);
     }
-    // A configured product carries the option values it was chosen by.
+    // A configured product carries its product key and the option values it was chosen by.
     var product = item["product"].DeepClone();
+    product["product_key"] = item["product_key"].DeepClone();
     product["options"] = new JsonObject(item["options"].AsObject().Select(x => KeyValuePair.Create(x.Key, (JsonNode)new JsonArray(x.Value.DeepClone()))));
     return Results.Json(product);
 });

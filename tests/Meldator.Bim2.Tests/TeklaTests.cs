@@ -2,17 +2,23 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Meldator.Bim2.Common.Api.AttributeApi;
 using Meldator.Bim2.Common.Api.AttributeApi.Data;
 using Meldator.Bim2.Common.Api.TranslationApi;
 using Meldator.Bim2.Common.CadLink;
 using Meldator.Bim2.Common.CadLink.Configs;
 using Meldator.Bim2.Common.Framework.MeldatorConverters;
 using Meldator.Bim2.Common.Models.ProductModel;
+using Meldator.Bim2.Common.Models.ProductModel.Bim.Common;
+using Meldator.Bim2.Common.SoftwareCommons;
+using Meldator.Bim2.Common.Views.MainView.Services;
+using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation;
 using Meldator.Bim2.Tekla.Data;
 using Meldator.Bim2.TeklaPlugin;
 using Newtonsoft.Json;
 using Tekla.Structures.Model;
 using Xunit;
+using GeometryParser = Meldator.Bim2.Common.GeometryParser.GeometryParser;
 using Point = Tekla.Structures.Geometry3d.Point;
 
 namespace Meldator.Bim2.Tests
@@ -145,20 +151,70 @@ namespace Meldator.Bim2.Tests
             Assert.Empty(Children(component));
         }
 
+        private static Beam InsertConsole(GenerateEvent generateEvent, string name = "MB-C200") =>
+            Children(Insert(generateEvent, new Point(0, 0, 0), new Point(0, 1000, 0))).OfType<Beam>().Single(x => x.Name == name);
+
         [Fact]
-        public void MultiInsert_BuildsEachProductAtItsOrigin()
+        public void ManualOffset_MovesTheInsertedParts()
         {
             StaticData.CustomDataModel = new CustomTeklaContainerModel();
-            var events = new[] { 0.0, 1.5 }.Select(y =>
+            Point Start(Point3D manualOffset)
             {
                 var product = ModelTests.LoadProduct();
-                product.Bim.Origin = new Common.Models.ProductModel.Bim.Common.Origin(0, y, 0);
                 product.Bim.InsertionPoint.SetDefaultInsertionPoint();
-                return CreateEvent(product);
-            }).ToList();
-            StaticData.MultiGenerateEvent = new MultiGenerateEvent { GenerateEvents = events, LDSImport = true };
-            new InstanceData().AddInstances(events);
+                product.Bim.InsertionPoint.ManualOffset = manualOffset;
+                return InsertConsole(CreateEvent(product)).StartPoint;
+            }
+            var plain = Start(null);
+            Assert.Equal(new Point(plain.X + 100, plain.Y, plain.Z + 50), Start(new Point3D(0.1, 0, 0.05)));
+        }
 
+        [Fact]
+        public void PanelNameMaterialAndClass_TakeThePlaceOfTheProductsOwn()
+        {
+            StaticData.CustomDataModel = new CustomTeklaContainerModel();
+            var product = ModelTests.LoadProduct();
+            product.Bim.InsertionPoint.SetDefaultInsertionPoint();
+            var own = InsertConsole(CreateEvent(product));
+            Assert.Equal((MeldatorObject.HardcodedMaterial, MeldatorObject.HardcodedClass), (own.Material.MaterialString, own.Class));
+
+            StaticData.CustomDataModel = new CustomTeklaContainerModel { Name = "North console", Material = "S355J2", Class = 3 };
+            var panel = InsertConsole(CreateEvent(product), "North console");
+            Assert.Equal(("S355J2", "3"), (panel.Material.MaterialString, panel.Class));
+        }
+
+        [Fact]
+        public void AssemblyAttributes_FromTheDataPackage_InMillimetres()
+        {
+            StaticData.CustomDataModel = new CustomTeklaContainerModel();
+            var product = ModelTests.LoadProduct();
+            product.Bim.InsertionPoint.SetDefaultInsertionPoint();
+            product.General.Attributes["height"] = 200.0;
+            var sets = new AttributeClient("console", TestFiles.Repository("data", "package", "attributes"), "de-DE", "de-DE", StaticData.UITranslations,
+                new SoftwareKeys { PluginVersion = "2.0.0", SoftwareType = SoftwareType.Tekla }).GetAttributes(product, new Dictionary<string, object>(), null).Result;
+            var generateEvent = CreateEvent(product);
+            generateEvent.Attributes = GeometryParser.GetSoftwareAttributes(sets, SoftwareType.Tekla);
+
+            Assert.Equal("200", Property(InsertConsole(generateEvent).GetAssembly(), "lvt_height"));
+        }
+
+        [Fact]
+        public void ConfiguredMultiPartProduct_InsertsOneComponentPerProduct_AtItsOrigin()
+        {
+            StaticData.CustomDataModel = new CustomTeklaContainerModel();
+            var balcony = new MultiPartSelectorService("console", "ec2", "de-DE", AppEnvironment.Testing).GetProduct("MP-B2").Result;
+            balcony.Bim.InsertionPoint.SetDefaultInsertionPoint();
+            var parser = new GeometryParser((product, key, software, gui, useAttributes) => System.Threading.Tasks.Task.FromResult(CreateEvent(product)));
+            parser.SetSoftwareType(SoftwareType.Tekla);
+            MultiGenerateEvent multiEvent = null;
+            var raised = new System.Threading.ManualResetEventSlim();
+            parser.GenerateMultiPart += x => { multiEvent = x; raised.Set(); };
+            parser.SetProduct(balcony, null, Array.Empty<AttributeSet>(), new ViewConfiguration { ProductData = new LoadProductData { GuiValues = new Dictionary<string, object>() } });
+            Assert.True(raised.Wait(TimeSpan.FromSeconds(10)));
+
+            // Handed on as TeklaCadLink.GenerateMulti does.
+            StaticData.MultiGenerateEvent = multiEvent;
+            new InstanceData().AddInstances(multiEvent.GenerateEvents);
             var multi = new Component { Number = -100000, Name = "Meldator BIM MultiPlugin" };
             var input = new ComponentInput();
             input.AddInputPolygon(new Polygon { Points = new ArrayList { new Point(0, 0, 0), new Point(0, 1000, 0) } });
@@ -166,10 +222,9 @@ namespace Meldator.Bim2.Tests
             Assert.True(multi.Insert());
 
             var products = Children(multi).OfType<Component>().ToList();
-            Assert.Equal(2, products.Count);
             Assert.All(products, x => Assert.Equal("Meldator BIM Plugin", x.Name));
-            var starts = products.Select(x => Children(x).OfType<Beam>().Single(b => b.Name == "MB-C200").StartPoint.Y).ToList();
-            Assert.Equal(1500, starts[1] - starts[0], 6);
+            var starts = products.Select(x => Children(x).OfType<Beam>().Single(b => b.Name.StartsWith("MB-C")).StartPoint.Y);
+            Assert.Equal(new[] { 0.0, 1000.0 }, starts);
             multi.Delete();
         }
     }

@@ -5,6 +5,7 @@ using Meldator.Bim.Common.Functions.LogFunctions;
 using Meldator.Bim2.Common.Framework.MeldatorConverters;
 using Meldator.Bim2.Common.Models.GenericUiModel.Collections;
 using Meldator.Bim2.Common.Models.ProductModel;
+using Meldator.Bim2.Common.Models.ProductModel.Bim;
 using Meldator.Bim2.Common.Views.ConfigurationView.VirtualBinding;
 using System;
 using System.Collections.Generic;
@@ -50,6 +51,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Services
             foreach (var element in solution.Elements)
             {
                 var product = await Client.GetProduct(element.Reference);
+                product.Bim.Origin = element.Origin ?? product.Bim.Origin;
                 
                 if (solution.OverrideChainingPoint)
                 {
@@ -83,6 +85,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Services
             return new Product
             {
                 General = solution.General,
+                Bim = new BimModel { InsertionPoint = solution.InsertionPoint },
                 Products = products,
                 ProductKey = product_key
             };

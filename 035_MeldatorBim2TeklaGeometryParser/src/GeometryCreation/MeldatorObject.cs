@@ -41,7 +41,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
 
         /// <summary>
         /// Offsets are in metres and points in millimetres, hence the factor 1000; an offset of
-        /// (0.1, 0, 0) moves both points by 100 mm along -X.
+        /// (0.1, 0, 0) moves both points by 100 mm along -X, and a manual offset of (0.1, 0, 0) by
+        /// 100 mm along +X.
         /// </summary>
         public bool Create(Vector3 ClickedPoint, Vector3 DirectionPoint)
         {
@@ -52,6 +53,11 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             {
                 offsetPoint -= new Vector3(insertionPoint.Offset.X, insertionPoint.Offset.Y, insertionPoint.Offset.Z) * 1000;
                 lastPoint -= new Vector3(insertionPoint.Offset.X, insertionPoint.Offset.Y, insertionPoint.Offset.Z) * 1000;
+            }
+            if (insertionPoint?.ManualOffset != null)
+            {
+                offsetPoint += new Vector3(insertionPoint.ManualOffset.X, insertionPoint.ManualOffset.Y, insertionPoint.ManualOffset.Z) * 1000;
+                lastPoint += new Vector3(insertionPoint.ManualOffset.X, insertionPoint.ManualOffset.Y, insertionPoint.ManualOffset.Z) * 1000;
             }
             return Create(offsetPoint, lastPoint, StaticData.BimModel);
         }
@@ -232,10 +238,18 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
                 var assembly = AssemblyCreator.CreateAssembly(PartsCreator.TeklaObjects);
                 teklaAttributeHandler.CreateAndSet(assembly);
             }
+            var panel = StaticData.CustomDataModel;
             foreach (var part in PartsCreator.TeklaObjects)
             {
                 teklaAttributeHandler.CreateAndSet(part);
                 articleAttributes.Set(part);
+                // A material or class given in the panel takes the place of the product's own.
+                if (!string.IsNullOrEmpty(panel.Material) || panel.Class >= 0)
+                {
+                    part.Material.MaterialString = string.IsNullOrEmpty(panel.Material) ? part.Material.MaterialString : panel.Material;
+                    part.Class = panel.Class >= 0 ? panel.Class.ToString() : part.Class;
+                    part.Modify();
+                }
             }
             var parts = PartsCreator.TeklaObjects.ToList();
             // Merging runs before the helper is deleted and before the single commit, so all
@@ -293,11 +307,12 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
                 // Throws on an empty list, which the outer catch turns into false.
                 var merges = teklaParts.Where(b => b != reversFiltered.First()).ToList();
                 var target = reversFiltered.First();
-                // The target takes the general model reference as its name, so the merged part
-                // carries it.
-                if (target.Name != StaticData.GeneralModel.Reference)
+                // The target takes the panel's name, or else the general model reference, so the
+                // merged part carries it.
+                var name = string.IsNullOrEmpty(StaticData.CustomDataModel.Name) ? StaticData.GeneralModel.Reference : StaticData.CustomDataModel.Name;
+                if (target.Name != name)
                 {
-                    target.Name = StaticData.GeneralModel.Reference;
+                    target.Name = name;
                     target.Modify();
                 }
                 foreach (var item in merges)

@@ -41,7 +41,7 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Layouts
                 points.Children.Add(button);
             }
 
-            link.PropertyChanged += (s, e) => Dispatcher.BeginInvoke((Action)Refresh);
+            link.PropertyChanged += (s, e) => Dispatcher.BeginInvoke((Action)(() => Refresh(true)));
             Loaded += (s, e) => ChildrenLoaded?.Invoke();
         }
 
@@ -49,9 +49,10 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Layouts
 
         /// <summary>
         /// Shows the product's insertion point: the buttons of the points its available points offer
-        /// on the selected level, the selected one checked.
+        /// on the selected level, the selected one checked. The level is taken from the product's point
+        /// unless the user has just checked another one.
         /// </summary>
-        private void Refresh()
+        private void Refresh(bool levelFromProduct)
         {
             var insertionPoint = link.Product?.Bim?.InsertionPoint;
             IsEnabled = insertionPoint != null;
@@ -63,9 +64,12 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Layouts
             try
             {
                 var selected = insertionPoint.SelectedInsertionPoint;
-                levelMin.IsChecked = selected.IsMin;
-                levelMid.IsChecked = selected.IsMid;
-                levelMax.IsChecked = selected.IsMax || !(selected.IsMin || selected.IsMid);
+                if (levelFromProduct)
+                {
+                    levelMin.IsChecked = selected.IsMin;
+                    levelMid.IsChecked = selected.IsMid;
+                    levelMax.IsChecked = selected.IsMax || !(selected.IsMin || selected.IsMid);
+                }
                 foreach (var button in points.Children.OfType<System.Windows.Controls.RadioButton>())
                 {
                     var wrapper = new PositionWrapper { Level = SelectedLevel, Position = (InsertionPointPosition)button.Tag };
@@ -92,7 +96,7 @@ namespace Meldator.Bim2.Common.Views.ConfigurationView.Layouts
         {
             if (!refreshing)
             {
-                Refresh();
+                Refresh(false);
             }
         }
 
