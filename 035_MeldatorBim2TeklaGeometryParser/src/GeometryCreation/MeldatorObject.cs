@@ -56,8 +56,9 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             }
             if (insertionPoint?.ManualOffset != null)
             {
-                offsetPoint += new Vector3(insertionPoint.ManualOffset.X, insertionPoint.ManualOffset.Y, insertionPoint.ManualOffset.Z) * 1000;
-                lastPoint += new Vector3(insertionPoint.ManualOffset.X, insertionPoint.ManualOffset.Y, insertionPoint.ManualOffset.Z) * 1000;
+                var manualOffset = new Vector3(insertionPoint.ManualOffset.X, insertionPoint.ManualOffset.Y, insertionPoint.ManualOffset.Z) * 1000;
+                offsetPoint += manualOffset;
+                lastPoint += manualOffset;
             }
             return Create(offsetPoint, lastPoint, StaticData.BimModel);
         }
