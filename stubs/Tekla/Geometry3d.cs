@@ -93,13 +93,13 @@ namespace Tekla.Structures.Geometry3d
     public static class MatrixFactory
     {
         /// <summary>
-        /// Rotation by the angle (radians, counter-clockwise) about the axis through the origin.
+        /// Rotation by the angle (radians, clockwise seen from the axis' tip) about the axis through the origin.
         /// </summary>
         public static Matrix Rotate(double angle, Vector axis)
         {
             var u = axis.GetNormal();
             var c = Math.Cos(angle);
-            var s = Math.Sin(angle);
+            var s = -Math.Sin(angle);
             var t = 1 - c;
             // Column form R; the row-vector matrix is its transpose.
             double[,] r =
@@ -169,7 +169,7 @@ namespace Tekla.Structures.Geometry3d
     }
 
     /// <summary>
-    /// An arc around a centre, from its start point about the normal by the angle (radians).
+    /// An arc around a centre, from its start point counter-clockwise about the normal by the angle (radians).
     /// </summary>
     public class Arc
     {
@@ -186,7 +186,7 @@ namespace Tekla.Structures.Geometry3d
         public Vector Normal { get; }
         public double Angle { get; }
         public double Radius => new Vector(StartPoint - CenterPoint).GetLength();
-        public Point EndPoint => MatrixFactory.Rotate(Angle, Normal).Transform(StartPoint - CenterPoint) + CenterPoint;
+        public Point EndPoint => MatrixFactory.Rotate(-Angle, Normal).Transform(StartPoint - CenterPoint) + CenterPoint;
     }
 
     public class CoordinateSystem

@@ -199,11 +199,26 @@ namespace Meldator.Bim2.Tests
         }
 
         [Fact]
-        public void ConfiguredMultiPartProduct_InsertsOneComponentPerProduct_AtItsOrigin()
+        public void PickedAlongX_TheProductRunsFromThePickedPointAlongX()
+        {
+            StaticData.CustomDataModel = new CustomTeklaContainerModel();
+            var product = ModelTests.LoadProduct();
+            product.Bim.InsertionPoint.SetDefaultInsertionPoint();
+            var body = Children(Insert(CreateEvent(product), new Point(0, 0, 0), new Point(1000, 0, 0))).OfType<Beam>().Single(x => x.Name == "MB-C200");
+            // The insertion point's offset (0.1 m along X) is taken off in global axes, as along Y.
+            Assert.Equal((-100.0, 0.0, 900.0, 0.0), (Math.Round(body.StartPoint.X), Math.Round(body.StartPoint.Y), Math.Round(body.EndPoint.X), Math.Round(body.EndPoint.Y)));
+        }
+
+        /// <summary>
+        /// Configures the balcony and inserts it as TeklaCadLink.GenerateMulti does; the body of
+        /// each of its products, in the balcony's order.
+        /// </summary>
+        private static List<Beam> InsertBalcony(Point start, Point end, Action<Product> choose)
         {
             StaticData.CustomDataModel = new CustomTeklaContainerModel();
             var balcony = new MultiPartSelectorService("console", "ec2", "de-DE", AppEnvironment.Testing).GetProduct("MP-B2").Result;
             balcony.Bim.InsertionPoint.SetDefaultInsertionPoint();
+            choose(balcony);
             var parser = new GeometryParser((product, key, software, gui, useAttributes) => System.Threading.Tasks.Task.FromResult(CreateEvent(product)));
             parser.SetSoftwareType(SoftwareType.Tekla);
             MultiGenerateEvent multiEvent = null;
@@ -212,20 +227,47 @@ namespace Meldator.Bim2.Tests
             parser.SetProduct(balcony, null, Array.Empty<AttributeSet>(), new ViewConfiguration { ProductData = new LoadProductData { GuiValues = new Dictionary<string, object>() } });
             Assert.True(raised.Wait(TimeSpan.FromSeconds(10)));
 
-            // Handed on as TeklaCadLink.GenerateMulti does.
             StaticData.MultiGenerateEvent = multiEvent;
             new InstanceData().AddInstances(multiEvent.GenerateEvents);
             var multi = new Component { Number = -100000, Name = "Meldator BIM MultiPlugin" };
             var input = new ComponentInput();
-            input.AddInputPolygon(new Polygon { Points = new ArrayList { new Point(0, 0, 0), new Point(0, 1000, 0) } });
+            input.AddInputPolygon(new Polygon { Points = new ArrayList { start, end } });
             multi.SetComponentInput(input);
             Assert.True(multi.Insert());
 
             var products = Children(multi).OfType<Component>().ToList();
             Assert.All(products, x => Assert.Equal("Meldator BIM Plugin", x.Name));
-            var starts = products.Select(x => Children(x).OfType<Beam>().Single(b => b.Name.StartsWith("MB-C")).StartPoint.Y);
+            return products.Select(x => Children(x).OfType<Beam>().Single(b => b.Name.StartsWith("MB-C"))).ToList();
+        }
+
+        [Fact]
+        public void ConfiguredMultiPartProduct_InsertsOneComponentPerProduct_AtItsOrigin()
+        {
+            var starts = InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x => { }).Select(x => x.StartPoint.Y);
             Assert.Equal(new[] { 0.0, 1000.0 }, starts);
-            multi.Delete();
+        }
+
+        [Fact]
+        public void ConfiguredMultiPartProduct_PickedAlongX_LiesAlongX()
+        {
+            var bodies = InsertBalcony(new Point(0, 0, 0), new Point(1000, 0, 0), x => { });
+            Assert.Equal(new[] { (0.0, 0.0, 1000.0), (1000.0, 0.0, 2000.0) },
+                bodies.Select(x => (Math.Round(x.StartPoint.X), Math.Round(x.StartPoint.Y), Math.Round(x.EndPoint.X))));
+        }
+
+        [Fact]
+        public void SharedRotationAndManualOffset_MoveAndTurnTheGroup()
+        {
+            var plain = InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x => { });
+            var turned = InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x =>
+            {
+                x.Bim.InsertionPoint.RotationAngle = 180;
+                x.Bim.InsertionPoint.ManualOffset = new Point3D(0.5, 0, 0);
+            });
+            Assert.All(turned, x => Assert.Equal(-180, x.Position.RotationOffset));
+            Assert.Equal(plain.Select(x => x.StartPoint.X + 500), turned.Select(x => x.StartPoint.X));
+            // Each product turned about its own insertion point, as a single product is.
+            Assert.Equal(new[] { (200.0, -200.0), (0.0, -600.0) }, plain.Zip(turned, (a, b) => (a.StartPoint.Z, Math.Round(b.StartPoint.Z))));
         }
     }
 }

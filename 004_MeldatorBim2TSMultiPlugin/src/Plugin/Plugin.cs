@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Meldator.Bim2.Tekla.Data;
+using Meldator.Bim2.Tekla.GeometryParser;
+using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation;
 using Meldator.Bim2.TS.MultiPlugin.Viewmodels;
 using Newtonsoft.Json;
 using Tekla.Structures.Model;
@@ -12,7 +14,8 @@ namespace Meldator.Bim2.TS.MultiPlugin.Plugin
 {
     /// <summary>
     /// The "Meldator BIM MultiPlugin" component's plug-in: inserts one "Meldator BIM Plugin" component
-    /// for each product of the multi generate event, at its own origin (in metres) from the input points.
+    /// for each product of the multi generate event, at its own origin (in metres) from the input points,
+    /// the origins turned to the picked direction and the shared insertion point's rotation.
     /// </summary>
     [Plugin(BaseData.PLUGIN_NAME)]
     [PluginUserInterface(BaseData.PLUGIN_WINDOW_NAME)]
@@ -36,20 +39,42 @@ namespace Meldator.Bim2.TS.MultiPlugin.Plugin
             }
             var start = (Point)points[0];
             var end = (Point)points[1];
+            // The shared insertion point moves the picked points as MeldatorObject.Create moves a
+            // product's own (metres to millimetres), and its angle turns the whole group.
+            var insertionPoint = StaticData.MultiGenerateEvent.InsertionPoint;
+            if (insertionPoint?.Offset != null)
+            {
+                var offset = new Point(insertionPoint.Offset.X * 1000, insertionPoint.Offset.Y * 1000, insertionPoint.Offset.Z * 1000);
+                start -= offset;
+                end -= offset;
+            }
+            if (insertionPoint?.ManualOffset != null)
+            {
+                var manualOffset = new Point(insertionPoint.ManualOffset.X * 1000, insertionPoint.ManualOffset.Y * 1000, insertionPoint.ManualOffset.Z * 1000);
+                start += manualOffset;
+                end += manualOffset;
+            }
+            var rotation = RotationHelper.GetRotationMatrix(start.ToVector3(), end.ToVector3(), insertionPoint?.RotationAngle ?? 0);
 
             var result = true;
             foreach (var generateEvent in generateEvents.Where(x => x?.Bim != null))
             {
+                // The key under which InstanceData.AddInstances holds this product, taken before
+                // the shared angle is set on it.
+                var key = DataHashCreator.Create64CharHash(JsonConvert.SerializeObject(generateEvent.Bim));
+                if (insertionPoint != null)
+                {
+                    generateEvent.Bim.InsertionPoint.RotationAngle = insertionPoint.RotationAngle;
+                }
                 var origin = generateEvent.Bim.Origin;
-                var offset = new Point(origin.X * 1000, origin.Y * 1000, origin.Z * 1000);
+                var offset = rotation.Transform(new Point(origin.X * 1000, origin.Y * 1000, origin.Z * 1000));
                 var polygon = new Polygon { Points = new ArrayList { start + offset, end + offset } };
                 var input = new ComponentInput();
                 input.AddInputPolygon(polygon);
 
                 var component = new Component { Number = -100000, Name = PRODUCT_PLUGIN_NAME };
                 component.SetComponentInput(input);
-                // The key under which InstanceData.AddInstances holds this product.
-                component.SetAttribute("Typeverbinding", DataHashCreator.Create64CharHash(JsonConvert.SerializeObject(generateEvent.Bim)));
+                component.SetAttribute("Typeverbinding", key);
                 result &= component.Insert();
             }
             return result;
