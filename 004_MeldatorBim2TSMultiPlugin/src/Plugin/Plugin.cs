@@ -42,18 +42,9 @@ namespace Meldator.Bim2.TS.MultiPlugin.Plugin
             // The shared insertion point moves the picked points as MeldatorObject.Create moves a
             // product's own (metres to millimetres), and its angle turns the whole group.
             var insertionPoint = StaticData.MultiGenerateEvent.InsertionPoint;
-            if (insertionPoint?.Offset != null)
-            {
-                var offset = new Point(insertionPoint.Offset.X * 1000, insertionPoint.Offset.Y * 1000, insertionPoint.Offset.Z * 1000);
-                start -= offset;
-                end -= offset;
-            }
-            if (insertionPoint?.ManualOffset != null)
-            {
-                var manualOffset = new Point(insertionPoint.ManualOffset.X * 1000, insertionPoint.ManualOffset.Y * 1000, insertionPoint.ManualOffset.Z * 1000);
-                start += manualOffset;
-                end += manualOffset;
-            }
+            var shift = MeldatorObject.GetPickShift(insertionPoint).ToPoint();
+            start += shift;
+            end += shift;
             var rotation = RotationHelper.GetRotationMatrix(start.ToVector3(), end.ToVector3(), insertionPoint?.RotationAngle ?? 0);
 
             var result = true;

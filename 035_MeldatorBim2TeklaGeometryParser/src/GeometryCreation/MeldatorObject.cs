@@ -46,21 +46,26 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
         /// </summary>
         public bool Create(Vector3 ClickedPoint, Vector3 DirectionPoint)
         {
-            var insertionPoint = StaticData.BimModel?.InsertionPoint;
-            var offsetPoint = ClickedPoint;
-            var lastPoint = DirectionPoint;
+            var shift = GetPickShift(StaticData.BimModel?.InsertionPoint);
+            return Create(ClickedPoint + shift, DirectionPoint + shift, StaticData.BimModel);
+        }
+
+        /// <summary>
+        /// What the insertion point adds to the picked points: its offset taken off and its manual
+        /// offset added, metres to millimetres.
+        /// </summary>
+        public static Vector3 GetPickShift(Meldator.Bim2.Common.Models.ProductModel.InsertionPoint.InsertionPoint insertionPoint)
+        {
+            var shift = new Vector3();
             if (insertionPoint?.Offset != null)
             {
-                offsetPoint -= new Vector3(insertionPoint.Offset.X, insertionPoint.Offset.Y, insertionPoint.Offset.Z) * 1000;
-                lastPoint -= new Vector3(insertionPoint.Offset.X, insertionPoint.Offset.Y, insertionPoint.Offset.Z) * 1000;
+                shift -= new Vector3(insertionPoint.Offset.X, insertionPoint.Offset.Y, insertionPoint.Offset.Z) * 1000;
             }
             if (insertionPoint?.ManualOffset != null)
             {
-                var manualOffset = new Vector3(insertionPoint.ManualOffset.X, insertionPoint.ManualOffset.Y, insertionPoint.ManualOffset.Z) * 1000;
-                offsetPoint += manualOffset;
-                lastPoint += manualOffset;
+                shift += new Vector3(insertionPoint.ManualOffset.X, insertionPoint.ManualOffset.Y, insertionPoint.ManualOffset.Z) * 1000;
             }
-            return Create(offsetPoint, lastPoint, StaticData.BimModel);
+            return shift;
         }
 
         /// <summary>
