@@ -210,10 +210,9 @@ namespace Meldator.Bim2.Tests
         }
 
         /// <summary>
-        /// Configures the balcony and inserts it as TeklaCadLink.GenerateMulti does; the body of
-        /// each of its products, in the balcony's order.
+        /// Configures the balcony and inserts it as TeklaCadLink.GenerateMulti does; the multi component.
         /// </summary>
-        private static List<Beam> InsertBalcony(Point start, Point end, Action<Product> choose)
+        private static Component InsertBalcony(Point start, Point end, Action<Product> choose)
         {
             StaticData.CustomDataModel = new CustomTeklaContainerModel();
             var balcony = new MultiPartSelectorService("console", "ec2", "de-DE", AppEnvironment.Testing).GetProduct("MP-B2").Result;
@@ -234,7 +233,14 @@ namespace Meldator.Bim2.Tests
             input.AddInputPolygon(new Polygon { Points = new ArrayList { start, end } });
             multi.SetComponentInput(input);
             Assert.True(multi.Insert());
+            return multi;
+        }
 
+        /// <summary>
+        /// The body of each product of a multi component, in the balcony's order.
+        /// </summary>
+        private static List<Beam> Bodies(Component multi)
+        {
             var products = Children(multi).OfType<Component>().ToList();
             Assert.All(products, x => Assert.Equal("Meldator BIM Plugin", x.Name));
             return products.Select(x => Children(x).OfType<Beam>().Single(b => b.Name.StartsWith("MB-C"))).ToList();
@@ -243,14 +249,14 @@ namespace Meldator.Bim2.Tests
         [Fact]
         public void ConfiguredMultiPartProduct_InsertsOneComponentPerProduct_AtItsOrigin()
         {
-            var starts = InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x => { }).Select(x => x.StartPoint.Y);
+            var starts = Bodies(InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x => { })).Select(x => x.StartPoint.Y);
             Assert.Equal(new[] { 0.0, 1000.0 }, starts);
         }
 
         [Fact]
         public void ConfiguredMultiPartProduct_PickedAlongX_LiesAlongX()
         {
-            var bodies = InsertBalcony(new Point(0, 0, 0), new Point(1000, 0, 0), x => { });
+            var bodies = Bodies(InsertBalcony(new Point(0, 0, 0), new Point(1000, 0, 0), x => { }));
             Assert.Equal(new[] { (0.0, 0.0, 1000.0), (1000.0, 0.0, 2000.0) },
                 bodies.Select(x => (Math.Round(x.StartPoint.X), Math.Round(x.StartPoint.Y), Math.Round(x.EndPoint.X))));
         }
@@ -258,16 +264,21 @@ namespace Meldator.Bim2.Tests
         [Fact]
         public void SharedRotationAndManualOffset_MoveAndTurnTheGroup()
         {
-            var plain = InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x => { });
-            var turned = InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x =>
+            var plain = Bodies(InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x => { }));
+            var multi = InsertBalcony(new Point(0, 0, 0), new Point(0, 1000, 0), x =>
             {
                 x.Bim.InsertionPoint.RotationAngle = 180;
                 x.Bim.InsertionPoint.ManualOffset = new Point3D(0.5, 0, 0);
             });
+            var turned = Bodies(multi);
             Assert.All(turned, x => Assert.Equal(-180, x.Position.RotationOffset));
             Assert.Equal(plain.Select(x => x.StartPoint.X + 500), turned.Select(x => x.StartPoint.X));
             // Each product turned about its own insertion point, as a single product is.
             Assert.Equal(new[] { (200.0, -200.0), (0.0, -600.0) }, plain.Zip(turned, (a, b) => (a.StartPoint.Z, Math.Round(b.StartPoint.Z))));
+            // Run again, as Tekla does when the points move: each product is found and rebuilt in place.
+            Assert.True(multi.Modify());
+            Assert.Equal(turned.Select(x => (x.StartPoint.X, x.StartPoint.Y, x.StartPoint.Z, x.EndPoint.X, x.EndPoint.Y, x.EndPoint.Z)),
+                Bodies(multi).Select(x => (x.StartPoint.X, x.StartPoint.Y, x.StartPoint.Z, x.EndPoint.X, x.EndPoint.Y, x.EndPoint.Z)));
         }
     }
 }

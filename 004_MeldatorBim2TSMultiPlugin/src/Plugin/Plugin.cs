@@ -50,13 +50,12 @@ namespace Meldator.Bim2.TS.MultiPlugin.Plugin
             var result = true;
             foreach (var generateEvent in generateEvents.Where(x => x?.Bim != null))
             {
-                // The key under which InstanceData.AddInstances holds this product, taken before
-                // the shared angle is set on it.
-                var key = DataHashCreator.Create64CharHash(JsonConvert.SerializeObject(generateEvent.Bim));
                 if (insertionPoint != null)
                 {
                     generateEvent.Bim.InsertionPoint.RotationAngle = insertionPoint.RotationAngle;
                 }
+                var key = DataHashCreator.Create64CharHash(JsonConvert.SerializeObject(generateEvent.Bim));
+                new InstanceData().AddInstance(key, new GenerateEventWrapper(generateEvent));
                 var origin = generateEvent.Bim.Origin;
                 var offset = rotation.Transform(new Point(origin.X * 1000, origin.Y * 1000, origin.Z * 1000));
                 var polygon = new Polygon { Points = new ArrayList { start + offset, end + offset } };
