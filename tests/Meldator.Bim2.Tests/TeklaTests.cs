@@ -277,8 +277,7 @@ namespace Meldator.Bim2.Tests
             Assert.Equal(new[] { (200.0, -200.0), (0.0, -600.0) }, plain.Zip(turned, (a, b) => (a.StartPoint.Z, Math.Round(b.StartPoint.Z))));
             // Run again, as Tekla does when the points move: each product is found and rebuilt in place.
             Assert.True(multi.Modify());
-            Assert.Equal(turned.Select(x => (x.StartPoint.X, x.StartPoint.Y, x.StartPoint.Z, x.EndPoint.X, x.EndPoint.Y, x.EndPoint.Z)),
-                Bodies(multi).Select(x => (x.StartPoint.X, x.StartPoint.Y, x.StartPoint.Z, x.EndPoint.X, x.EndPoint.Y, x.EndPoint.Z)));
+            Assert.Equal(turned.Select(x => (x.StartPoint, x.EndPoint)), Bodies(multi).Select(x => (x.StartPoint, x.EndPoint)));
         }
     }
 }
