@@ -42,7 +42,7 @@ namespace Meldator.Bim2.Common.Api.ApiClientBase
 
             this.httpClient = new HttpClient(this.clientHandler)
             {
-                BaseAddress = new Uri($"{config.ApiUrl.Scheme}://{config.ApiUrl.Host}"),
+                BaseAddress = new Uri($"{config.ApiUrl.Scheme}://{config.ApiUrl.Authority}"),
                 Timeout = new TimeSpan(0, 0, 2, 0)
             };
             addressPrefix = config.ApiUrl.LocalPath;
@@ -139,6 +139,9 @@ namespace Meldator.Bim2.Common.Api.ApiClientBase
                 return;
 
             this.cancellationTokenSource.Cancel();
+            this.httpClient.Dispose();
+            this.clientHandler.Dispose();
+            this.cancellationTokenSource.Dispose();
             disposed = true;
         }
     }

@@ -84,8 +84,8 @@ namespace Meldator.Bim2.Common.Api.AttributeApi
                 // Each customer file is prepended, so the list ends up with the most-dotted
                 // customer file first and all customer files ahead of the standard files. The
                 // later ordering is stable, so among files with equal dot counts, customer files
-                // still come first.
-                customerFiles.OrderBy(x => x.Count(y => y == '.')).ToList().ForEach(file => files = files.Prepend(file));
+                // still come first. Only the dots of the file name count, not of its folders.
+                customerFiles.OrderBy(x => Path.GetFileName(x).Count(y => y == '.')).ToList().ForEach(file => files = files.Prepend(file));
 
                 customerAttributes = values;
             }
@@ -106,7 +106,7 @@ namespace Meldator.Bim2.Common.Api.AttributeApi
                 name.Equals(collection + ".common.customer.json") ||
                 name.Equals(collection + "." + type + ".common.customer.json") ||
                 name.Equals(collection + "." + type + "." + subType + ".customer.json");
-            }).OrderByDescending(x => x.Count(y => y == '.')).ToList();
+            }).OrderByDescending(x => Path.GetFileName(x).Count(y => y == '.')).ToList();
 
             var attributes = new Dictionary<string, AttributeSet>();
 

@@ -56,8 +56,8 @@ public class CountrySpecificsClient : FileClientBase.FileClientBase, ICountrySpe
         }
 
         var json = await GetFileContent("country_specifics.json", false, true);
-        // A missing file yields an empty map, and Countries stays null.
-        if (json == null) return new Dictionary<string, CountrySpecifics>();
+        // No content yields an empty map, which Countries then holds.
+        if (json == null) return Countries = new Dictionary<string, CountrySpecifics>();
 
         var countries = JsonConvert.DeserializeObject<IDictionary<string, CountrySpecifics>>(json);
         // The country code comes only from the JSON key, so it is copied onto each entry here.

@@ -94,10 +94,10 @@ namespace Meldator.Bim2.Common.Api.TranslationApi {
                             }
                             var usage = seg.ElementAt(1);
                             var cadTranslation = seg.ElementAt(2);
-                            // Unlike other sections, CAD lookups are case-sensitive on stored
-                            // keys; a missing usage or entry throws KeyNotFoundException, reported
-                            // as not found.
-                            return File.CadTranslations[usage][cadTranslation];
+                            // Like the other sections, CAD lookups ignore the case of stored keys;
+                            // a missing usage or entry throws KeyNotFoundException, reported as
+                            // not found.
+                            return GetDictionaryValue(GetCadTranslations(usage), cadTranslation);
 
                         default:
                             throw new KeyNotFoundException();

@@ -81,8 +81,8 @@ namespace Meldator.Bim2.Common.GeometryParser
                 // multi part
                 if (product.Products.Count > 0)
                 {
-                    // Returns at once, and GenerateMultiPart is raised later on a thread-pool
-                    // thread, not the caller's.
+                    // Returns once GenerateMultiPart has been raised on a thread-pool thread,
+                    // not the caller's.
                     InvokeMultiPart(product, generateEvent);
                 }
                 else
@@ -95,12 +95,12 @@ namespace Meldator.Bim2.Common.GeometryParser
         private void InvokeMultiPart(Product product, GenerateEvent generateEvent)
         {
             // If any sub-part lookup fails, x.Result throws inside the continuation, and
-            // GenerateMultiPart is then not raised.
+            // GenerateMultiPart is then not raised; the wait hands the error to the caller.
             Task.Run((async () => { return await this.InvokeMultiPlacement(product, softwareType, generateEvent); })).ContinueWith(x =>
             {
                 var multiGenerateEvent = x.Result;
                 GenerateMultiPart?.Invoke(multiGenerateEvent);
-            });
+            }).Wait();
 
         }
 

@@ -158,7 +158,7 @@ namespace Meldator.Bim2.Common.Models.ViewModel
             get { return language; }
             set
             {
-                if (language != value && language != null && !language.Equals(value))
+                if (language != value && (language == null || !language.Equals(value)))
                 {
                     language = value;
                     // PropertyChanged comes first, then LanguageChanged. Both run after the field
@@ -304,7 +304,7 @@ namespace Meldator.Bim2.Common.Models.ViewModel
             // ToUpper makes the check case-insensitive. "production", "Production" and
             // "PRODUCTION" all give true, while "prod" gives false. ApiEnvironment must not be
             // null here, or the call throws NullReferenceException.
-            return ApiEnvironment.ToUpper().Equals(PRODUCTION_IDENTIFIER);
+            return ApiEnvironment.ToUpperInvariant().Equals(PRODUCTION_IDENTIFIER);
         }
 
         /// <summary>

@@ -269,9 +269,13 @@ namespace Meldator.Bim2.Common.Views.MainView
         {
             // A repeated switch to the same view and uuid does nothing, so re-selecting a tab
             // never notifies the host twice. The state starts as Configuration, so the first
-            // SwitchView(Configuration) also returns here. The pair is stored before the
-            // Configuration check below, so it is recorded even when that switch is blocked.
+            // SwitchView(Configuration) also returns here. A switch to Configuration while it is
+            // disabled is blocked before the pair is stored, so it is not recorded.
             if (view == LastViewOpened && LastViewUuid.Equals(uuid))
+            {
+                return;
+            }
+            if (view == ViewState.Configuration && !ViewModel.IsConfigurationEnabled)
             {
                 return;
             }
@@ -283,10 +287,6 @@ namespace Meldator.Bim2.Common.Views.MainView
             if (saveCurrentView)
             {
                 ViewModel.LastViewState = ViewModel.CurrentView;
-            }
-            if (view == ViewState.Configuration && !ViewModel.IsConfigurationEnabled)
-            {
-                return;
             }
             logger.Information("Switching view {0}", view.ToString());
             // The view change is queued on the UI thread, so CurrentView still holds the old view

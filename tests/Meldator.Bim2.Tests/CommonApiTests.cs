@@ -22,7 +22,7 @@ namespace Meldator.Bim2.Tests
             using var files = new TestFiles();
             files.Write("de-DE.json", @"{""gui_general"":{""Download"":""Herunterladen""},
                 ""products"":{""Cor"":{""type_name"":{""fk"":""Kragplatte""},""code"":""C1""}},
-                ""cad"":{""tekla"":{""subpart"":""Teil""}}}");
+                ""cad"":{""tekla"":{""subpart"":""Teil""},""Revit"":{""SubPart"":""Unterteil""}}}");
             files.Write("en-GB.json", @"{""gui_general"":{""download"":""Download""}}");
 
             var client = new TranslationClient(files.Path, "");
@@ -33,6 +33,7 @@ namespace Meldator.Bim2.Tests
             Assert.Equal("Kragplatte", translation["products.cor.type_name.fk"]);
             Assert.Equal("C1", translation["products.cor.code"]);
             Assert.Equal("Teil", translation["cad.tekla.subpart"]);
+            Assert.Equal("Unterteil", translation["cad.Revit.SubPart"]);
             Assert.Equal("notfound: gui_general.upload", translation["gui_general.upload"]);
             Assert.Equal("notfound: products.other.code", translation["products.other.code"]);
             Assert.Equal("invalid: gui_general", translation["gui_general"]);

@@ -115,8 +115,8 @@ namespace Meldator.Bim2.Tests
             var translation = new Translation("de-DE", JsonConvert.DeserializeObject<TranslationFile>(
                 @"{""products"":{""console"":{""type_name"":{""console"":""Konsole""}}}}"));
 
-            var client = new AttributeClient("console", files.Path, "de-DE", "de", translation,
-                new SoftwareKeys { PluginVersion = "2.1.0", SoftwareType = SoftwareType.Tekla });
+            var keys = new SoftwareKeys { PluginVersion = "2.1.0", SoftwareType = SoftwareType.Tekla };
+            var client = new AttributeClient("console", files.Path, "de-DE", "de", translation, keys);
             var sets = client.GetAttributes(LoadProduct(), new Dictionary<string, object> { ["height"] = 250.0 }, null).Result;
 
             var tekla = GeometryParser.GetSoftwareAttributes(sets, SoftwareType.Tekla)
@@ -133,6 +133,30 @@ namespace Meldator.Bim2.Tests
             Assert.False(tekla.ContainsKey("lvt_unknown"));
             Assert.False(tekla.ContainsKey("lvt_other"));
             Assert.Throws<UnsupportedSoftwareTypeException>(() => GeometryParser.GetSoftwareAttributes(sets, SoftwareType.None));
+
+            // A customer file ranks by the dots of its name, not of its folder's: the product's
+            // own file still comes first.
+            files.Write("customer.v1.2/customer_attributes.json", "{}");
+            files.Write("customer.v1.2/acme/Attributes/common.customer.json", @"{""version"":1,""engineeringDB"":{
+                    ""general.reference"":{""tekla"":[{""parameterKey"":""lvt_customer_reference"",""type"":""string""}]}}}");
+            var withCustomer = new AttributeClient("console", files.Path, "de-DE", "de", translation, keys, Path.Combine(files.Path, "customer.v1.2"))
+                .GetAttributes(LoadProduct(), new Dictionary<string, object>(), null).Result;
+            var customerTekla = GeometryParser.GetSoftwareAttributes(withCustomer, SoftwareType.Tekla).Keys.Select(x => ((TeklaAttribute)x).ParameterKey);
+            Assert.Contains("lvt_reference", customerTekla);
+            Assert.DoesNotContain("lvt_customer_reference", customerTekla);
+
+            // Numbers keep their value under a culture with a decimal comma.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, AttributeType.DOUBLE.ToType(1.5));
+                Assert.Equal(2, AttributeType.INTEGER.ToType(2.7));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -143,6 +167,10 @@ namespace Meldator.Bim2.Tests
             var requested = new List<(string, string)>();
             var parser = new GeometryParser((product, key, software, gui, useAttributes) =>
             {
+                if (key == "broken")
+                {
+                    throw new KeyNotFoundException("no entry point for " + key);
+                }
                 requested.Add((product.General.Reference, key));
                 return System.Threading.Tasks.Task.FromResult(new GenerateEvent { General = product.General });
             });
@@ -174,6 +202,12 @@ namespace Meldator.Bim2.Tests
             Assert.Equal(("MB-SUB", "sub"), requested.Single());
             Assert.Equal("MB-SUB", multi.GenerateEvents.Single().General.Reference);
             Assert.Equal("MB-C200", multi.Reference);
+
+            // A sub-part that cannot be looked up fails the placement for the caller.
+            sub.ProductKey = "broken";
+            multi = null;
+            Assert.ThrowsAny<Exception>(() => parser.SetProduct(main, null, attributes, viewConfiguration));
+            Assert.Null(multi);
 
             var withoutBrand = LoadProduct();
             withoutBrand.General.Attributes.Remove("brand");

@@ -34,6 +34,13 @@ namespace Meldator.Bim2.Tests
             public RegionEndpoint RegionEndpoint => RegionEndpoint.EUCentral1;
         }
 
+        private sealed class SelectorOnPort : HitSelectorConfig, Meldator.Bim2.Common.Api.ApiClientBase.IConfig
+        {
+            private readonly int port;
+            public SelectorOnPort(int port) => this.port = port;
+            Uri Meldator.Bim2.Common.Api.ApiClientBase.IConfig.ApiUrl => new Uri($"http://127.0.0.1:{port}/api/v2/connectors");
+        }
+
         [Fact]
         public async System.Threading.Tasks.Task News_InTheLanguage_WithEnglishFallback()
         {
@@ -64,6 +71,17 @@ namespace Meldator.Bim2.Tests
 
             var refused = await Assert.ThrowsAsync<RequestFailedException>(() => client.GetProduct("HIT-999", null));
             Assert.Contains("Unknown Product Reference", refused.Message);
+
+            // A service on a port of its own is asked on that port, and its refusal reaches the caller.
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using var service = new System.Net.HttpListener();
+            service.Prefixes.Add($"http://127.0.0.1:{port}/");
+            service.Start();
+            _ = service.GetContextAsync().ContinueWith(x => { x.Result.Response.StatusCode = 404; x.Result.Response.Close(); });
+            await Assert.ThrowsAsync<RequestFailedException>(() => new HitSelectorClient(new SelectorOnPort(port)).GetProduct("HIT-200", null));
         }
 
         [Fact]

@@ -17,6 +17,7 @@ namespace Meldator.Bim2.Common.Api.ApiClientBase.Exceptions
         public RequestFailedException(Uri url)
             : base(url.ToString())
         {
+            this.Uri = url;
         }
 
         public RequestFailedException(Uri url, HttpStatusCode statusCode)
@@ -27,6 +28,7 @@ namespace Meldator.Bim2.Common.Api.ApiClientBase.Exceptions
         public RequestFailedException(Uri url, HttpStatusCode statusCode, string body)
             : base(url.ToString())
         {
+            this.Uri = url;
             this.StatusCode = statusCode;
             this.RequestMessage = body;
         }

@@ -60,7 +60,9 @@ namespace Meldator.Bim2.Common.Api.AttributeApi.Data
                 return value.ToString();
             }
 
-            string str = value.ToString();
+            // A number is written invariantly, so it reads back with the parses below on any
+            // machine.
+            string str = Convert.ToString(value, CultureInfo.InvariantCulture);
 
             if (attributeType.Equals(AttributeType.DOUBLE))
             {

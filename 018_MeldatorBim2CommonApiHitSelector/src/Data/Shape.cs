@@ -1,3 +1,4 @@
+using System.Globalization;
 using Newtonsoft.Json;
 
 namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
@@ -17,7 +18,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
                     return 0.0;
                 }
 
-                if (double.TryParse(xstr, out double result))
+                if (double.TryParse(xstr, NumberStyles.Any, CultureInfo.InvariantCulture, out double result))
                 {
                     return result;
                 }
@@ -26,7 +27,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
             }
             set
             {
-                xstr = value.ToString();
+                xstr = value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -49,7 +50,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
                     return 0.0;
                 }
 
-                if (double.TryParse(ystr, out double result))
+                if (double.TryParse(ystr, NumberStyles.Any, CultureInfo.InvariantCulture, out double result))
                 {
                     return result;
                 }
@@ -58,7 +59,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
             }
             set
             {
-                ystr = value.ToString();
+                ystr = value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -81,7 +82,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
                     return 0.0;
                 }
 
-                if (double.TryParse(zstr, out double result))
+                if (double.TryParse(zstr, NumberStyles.Any, CultureInfo.InvariantCulture, out double result))
                 {
                     return result;
                 }
@@ -90,7 +91,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
             }
             set
             {
-                zstr = value.ToString();
+                zstr = value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -113,7 +114,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
                     return 0.0;
                 }
 
-                if (double.TryParse(dstr, out double result))
+                if (double.TryParse(dstr, NumberStyles.Any, CultureInfo.InvariantCulture, out double result))
                 {
                     return result;
                 }
@@ -122,7 +123,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
             }
             set
             {
-                dstr = value.ToString();
+                dstr = value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -145,7 +146,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
                     return 0.0;
                 }
 
-                if (double.TryParse(rstr, out double result))
+                if (double.TryParse(rstr, NumberStyles.Any, CultureInfo.InvariantCulture, out double result))
                 {
                     return result;
                 }
@@ -154,7 +155,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Data
             }
             set
             {
-                rstr = value.ToString();
+                rstr = value.ToString(CultureInfo.InvariantCulture);
             }
         }
 

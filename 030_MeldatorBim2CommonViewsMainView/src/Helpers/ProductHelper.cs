@@ -37,14 +37,15 @@ namespace Meldator.Bim2.Common.Views.MainView.Helpers
 
             var client = new AttributeClient(collection, FileHelper.AttributePath, selectedCountry, selectedLanguage, translation, softwareKeys, FileHelper.CustomerFolder, FileHelper.FilePassword);
             IEnumerable<AttributeSet> attributes = null;
-            // Any failure while fetching attributes is swallowed, and null attributes are passed
-            // to the parser.
+            // A failure while fetching attributes is logged and handed on to the caller.
             try
             {
                 attributes = await client.GetAttributes(product, guiValues, countrySpecifics);
             }
-            catch
+            catch (Exception ex)
             {
+                Framework.Logger.MeldatorLoggerFactory.Instance.GetLogger().Error("Failed to get attributes, reason: {0}", ex.Message);
+                throw;
             }
 
             return GeometryParser.GeometryParser.GetSoftwareAttributes(attributes, software);

@@ -129,6 +129,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Import {
                 var productKey = solution.ProductKey;
                 var softwareType = MainViewModel.SoftwareType;
                 Task.Run(async () => {
+                    string error = null;
                     try {
                         var generateEvent = await InvokeMultiPlacement(productKey, softwareType);
                         generateEvent.LDSImport = true;
@@ -136,13 +137,18 @@ namespace Meldator.Bim2.Common.Views.MainView.Import {
                             CadLink.GenerateMulti(generateEvent);
                         });
                     }
-                    catch (Exception) {
+                    catch (Exception ex) {
+                        error = ex.Message;
+                        Logger.Error("Import failed with reason: {0}", ex.Message);
                     }
                     finally {
                         // The wait dialog always closes, two seconds after generation finishes or
-                        // fails.
+                        // fails. A failure is then shown.
                         await Task.Delay(2000);
                         Dispatcher.Invoke(() => MainView.Instance.HideDialog());
+                    }
+                    if (error != null) {
+                        Dispatcher.Invoke(() => MainView.Instance.ShowErrorDialog(MainViewModel.CurrentTranslation["gui_general.import_failed"], error));
                     }
                 });
             }

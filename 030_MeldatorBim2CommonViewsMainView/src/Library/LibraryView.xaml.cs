@@ -163,7 +163,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Library
 			// deselects it.
 			var wasSelected = product.IsSelected;
 
-			Collections.ToList().ForEach(x =>
+			AllCollections.ToList().ForEach(x =>
 			{
 				x.Types.ToList().ForEach(y => { y.IsSelected = false; });
 			});

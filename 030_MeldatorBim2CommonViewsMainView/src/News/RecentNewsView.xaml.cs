@@ -18,11 +18,20 @@ namespace Meldator.Bim2.Common.Views.MainView.News
   {
     /// <summary>
     /// Registered as "MainViewModel" to match the CLR wrapper. Each assignment reloads the news and
-    /// also reloads it on every language change.
+    /// also reloads it on every language change, of the current Settings and of any that replace
+    /// them.
     /// </summary>
     public static readonly DependencyProperty SharedModelProperty = DependencyProperty.Register("MainViewModel", typeof(MainViewModel), MethodBase.GetCurrentMethod().DeclaringType, new PropertyMetadata(null, (s, e) =>
             {
               var view = s as RecentNewsView;
+              view.MainViewModel.PropertyChanged += (s1, e1) =>
+              {
+                if (e1.PropertyName == nameof(view.MainViewModel.Settings))
+                {
+                  view.MainViewModel.Settings.LanguageChanged += () => view.UpdateNews();
+                  view.UpdateNews();
+                }
+              };
               view.UpdateNews();
               view.MainViewModel.Settings.LanguageChanged += () =>
               {

@@ -33,7 +33,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Settings
                 if (Cultures.All(x => x.Culture.Name != MainViewModel.Settings.SelectedLanguage)) { throw new CultureNotFoundException(); }
             }
             catch {
-                var culture = Cultures.FirstOrDefault(x => x.Culture.Name.Contains(MainViewModel.Settings.SelectedLanguage))?.Culture;
+                var culture = MainViewModel.Settings.SelectedLanguage == null ? null : Cultures.FirstOrDefault(x => x.Culture.Name.Contains(MainViewModel.Settings.SelectedLanguage))?.Culture;
                 if (culture == null)
                     culture = Cultures.FirstOrDefault(x => x.Culture.Name.Contains("en"))?.Culture;
                 if (culture == null)
@@ -146,7 +146,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Settings
             string previousPath = GetPath(type);
             string path = SelectFolder(previousPath);
 
-            if (path.Equals(previousPath))
+            if (string.Equals(path, previousPath))
                 return;
 
             switch (type)

@@ -29,8 +29,8 @@ namespace Meldator.Bim2.TeklaPlugin.Views {
 
 		public void Update(CustomTeklaContainerModel model) {
 
-			Model = model;
 			Model.CadLink.CurrentTranslation = model.CadLink.CurrentTranslation;
+			Model = model;
 
 		}
 

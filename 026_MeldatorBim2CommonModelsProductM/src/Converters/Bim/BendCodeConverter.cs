@@ -183,9 +183,9 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
 
         private void CalculateSegmentsAndParts()
         {
-            // The heading angle is reset, but RebarParts is not cleared, so parts from earlier
-            // calls stay in the list.
+            // The heading angle and the parts of earlier calls are reset.
             endAngle = 0;
+            RebarParts.Clear();
 
             var head = RebarSegments.First;
             Point3D lastPointEnd = new Point3D(0.0, 0.0, 0.0);
