@@ -9,6 +9,7 @@ namespace Meldator.Bim2.Common.Framework.Logger
     {
         private readonly IFormatProvider _formatProvider;
         private readonly string LogFile;
+        private readonly object _lock = new object();
 
         public MeldatorFileSink(string logDirectory, string software, IFormatProvider formatProvider)
         {
@@ -28,7 +29,8 @@ namespace Meldator.Bim2.Common.Framework.Logger
         {
             string message = logEvent.RenderMessage(_formatProvider);
             // The file is opened and closed for each event, so nothing stays buffered and the file
-            // is not held open between writes.
+            // is not held open between writes. One event is written at a time.
+            lock (_lock)
             using (StreamWriter sw = File.AppendText(LogFile))
             {
                 sw.WriteLine(String.Format("{0:HH:mm:ss} [{1}] {2}", logEvent.Timestamp, logEvent.Level, message));

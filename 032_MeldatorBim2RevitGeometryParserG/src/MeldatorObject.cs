@@ -35,7 +35,7 @@ public class MeldatorObject
     /// <summary>
     /// Creates 3D geometries of family
     /// </summary>
-    /// <returns>True, if geometry has been created</returns>
+    /// <returns>True, if the geometry of every part has been created</returns>
     public bool Create(Document activeDoc, List<RevitFeature> allVisibilities, XYZ InsertionPoint, bool createGroup = true)
     {
         // Every part is created with the same offset and transformation; both stay at identity and
@@ -55,6 +55,7 @@ public class MeldatorObject
         var createBoundingBox = !bim.Parts.ContainsKey("rebar_bounding_box")
             && !bim.Parts.ContainsKey("rebars_bounding_box");
         var rebarsBoundingBoxHelper = new RebarsBBHelper(Document);
+        var allPartsCreated = true;
         foreach (var part in bim.Parts)
         {
             if (part.Value == null)
@@ -84,8 +85,8 @@ public class MeldatorObject
             {
                 if (parameterVisibilitiesByPart.ContainsKey(part.Key))
                     partParameter = parameterVisibilitiesByPart[part.Key];
-                // A part that throws leaves created null, is skipped from CreatedIds and from the
-                // rebar box, and the transaction still commits.
+                // A part that throws is rolled back, skipped from CreatedIds and from the rebar
+                // box, and makes Create return false.
                 created = PartsCreator.CreatePart(part.Value, totalOffset, totalTransformation, Document, visibility, partParameter, true);
                 CreatedIds.AddRange(created.CreatedIds);
                 
@@ -100,6 +101,9 @@ public class MeldatorObject
             }
             catch (Exception e)
             {
+                createPart.RollBack();
+                allPartsCreated = false;
+                continue;
             }
                 
             createPart.Commit();
@@ -123,7 +127,7 @@ public class MeldatorObject
             }
             group.Commit();
         }
-        return true;
+        return allPartsCreated;
     }
 
     /// <summary>

@@ -38,23 +38,29 @@ namespace Meldator.Bim2.Revit.Parameters
 
             var definitions = new List<ExternalDefinition>();
             
-            App.SharedParametersFilename = SharedParameterFilePath;
-            // If the file cannot be opened, defFile is null and the next line throws before any
-            // restore, leaving the application on the new path.
-            var defFile = App.OpenSharedParameterFile();
-
-            var defGroups = defFile.Groups;
-
-            foreach (var group in defGroups)
+            try
             {
-                foreach (ExternalDefinition def in group.Definitions)
+                App.SharedParametersFilename = SharedParameterFilePath;
+                // If the file cannot be opened, defFile is null and the next line throws; the previous
+                // file is still put back when restore is true.
+                var defFile = App.OpenSharedParameterFile();
+
+                var defGroups = defFile.Groups;
+
+                foreach (var group in defGroups)
                 {
-                    definitions.Add(def);
+                    foreach (ExternalDefinition def in group.Definitions)
+                    {
+                        definitions.Add(def);
+                    }
                 }
             }
-            if (restore)
+            finally
             {
-                App.SharedParametersFilename = oldSharedParameterFile;
+                if (restore)
+                {
+                    App.SharedParametersFilename = oldSharedParameterFile;
+                }
             }
             return definitions;
         }

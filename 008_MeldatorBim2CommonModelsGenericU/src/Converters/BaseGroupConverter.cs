@@ -40,7 +40,7 @@ namespace Meldator.Bim2.Common.Models.GenericUiModel.Converters
 
                 BaseGroup baseGroup = null;
                 // Matching ignores case, so "Generic" and "GENERIC" both match.
-                switch (item["type"].Value<string>().ToLower())
+                switch (item["type"].Value<string>()?.ToLower())
                 {
                     case "generic":
                     {

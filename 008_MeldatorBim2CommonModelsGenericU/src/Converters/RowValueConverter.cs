@@ -74,10 +74,10 @@ namespace Meldator.Bim2.Common.Models.GenericUiModel.Converters
 
             if (jsonRow.ContainsKey("setters"))
             {
-                // A setters field that is JSON null gives a null sequence, and the loop below then
-                // throws. Null entries inside the list are skipped by ParseProperty.
+                // A setters field that is JSON null gives a null sequence, which the loop below
+                // skips. Null entries inside the list are skipped by ParseProperty.
                 row.Setters = jsonRow["setters"].ToObject<IEnumerable<Property>>();
-                foreach(var setter in row.Setters)
+                foreach(var setter in row.Setters ?? new List<Property>())
                 {
                     ParseProperty(setter);
                 }

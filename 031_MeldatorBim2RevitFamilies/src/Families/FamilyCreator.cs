@@ -87,9 +87,9 @@ public class FamilyCreator
 				var childFamily = GetFamily(fatherDocument, childFamilyName);
 				if(childFamily is not null)
 				{
-					family = ActiveDocument.EditFamily(childFamily);
+					family = fatherDocument.EditFamily(childFamily);
 					var orean = GetFamily(family, geometryFamilyName);
-					document = ActiveDocument.EditFamily(orean);
+					document = family.EditFamily(orean);
 				}
 
 				fatherSymbol = GetSymbol(fatherFamily, rootSymbolName);
@@ -106,7 +106,7 @@ public class FamilyCreator
 					if(childSymbol is not null)
 					{
 						var geometryVisibilityParameter = childSymbol.LookupParameter(geometryVisibilityName);
-						var thirdfatherDocument = ActiveDocument.EditFamily(childSymbol.Family);
+						var thirdfatherDocument = secondfatherDocument.EditFamily(childSymbol.Family);
 						var thridFatherFamilyList = new FilteredElementCollector(thirdfatherDocument)
 							.OfClass(typeof(FamilyInstance))
 							.ToList();

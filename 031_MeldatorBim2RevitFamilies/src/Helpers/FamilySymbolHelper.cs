@@ -38,7 +38,7 @@ public class FamilySymbolHelper
     {
         if (fam != null && projectDoc != null)
         {
-            var trans = new Transaction(projectDoc, "Rename Family");
+            using var trans = new Transaction(projectDoc, "Rename Family");
             trans.Start();
 
             try

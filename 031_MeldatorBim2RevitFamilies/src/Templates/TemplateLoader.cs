@@ -152,8 +152,10 @@ public class TemplateLoader
 
             new ParameterHelper().SetTypeVisibility(familyManager, typeName, true);
 
+            // The family document's transaction is closed before loading, which Revit requires.
             // Loads with overwrite enabled, so reloading replaces the family and its parameter
             // values already in the project.
+            transaction.Commit();
             family = newFamTemp.LoadFamily(ActiveDocument, new FamilyLoaderHelper(true));
 
             if (!familyExists)
@@ -180,8 +182,10 @@ public class TemplateLoader
                 }
             }
 
-            // Throws when no type named typeName exists. The catch below then rolls back the whole
-            // step.
+            // The type in the project is changed in a project transaction. Throws when no type
+            // named typeName exists; the catch below then rolls back this step.
+            transaction = new Transaction(ActiveDocument);
+            transaction.Start("StoreViewConfiguration");
             var customDataMeldatorParamater = result.LookupParameter("Custom Data MELDATOR");
 
             if (customDataMeldatorParamater is not null)
@@ -200,7 +204,10 @@ public class TemplateLoader
         }
         catch (Exception)
         {
-            transaction.RollBack();
+            if (transaction.GetStatus() == TransactionStatus.Started)
+            {
+                transaction.RollBack();
+            }
         }
 
 
@@ -251,7 +258,7 @@ public class TemplateLoader
 
         try
         {
-            CreateTypeVisibilityFamily(childDocument, TemplatePath, typeName);
+            CreateTypeVisibilityFamily(fatherDocument, TemplatePath, typeName);
         }
         catch
         {

@@ -72,7 +72,7 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
                 // here when a visibility parameter is given.
                 if (customVisParam != null)
                 {
-                    var param = createdElement.get_Parameter(BuiltInParameter.ELEM_PARTITION_PARAM);
+                    var param = createdElement.get_Parameter(BuiltInParameter.IS_VISIBLE_PARAM);
                     Document.FamilyManager.AssociateElementParameterToFamilyParameter(param, customVisParam);
                 }
 

@@ -132,7 +132,7 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
             EndAngle = bendCodeConverter.EndAngle;
 
             // Entferne alle Elemente, bis das erste Element mit Type = 1 ist
-            while (RebarSegments.ElementAt(0).Type != RebarSegmentType.Arc && RebarSegments.Count>0)
+            while (RebarSegments.Any(x => x.Type == RebarSegmentType.Arc) && RebarSegments.ElementAt(0).Type != RebarSegmentType.Arc)
             {
                 RebarSegments.RemoveFirst();
             }
@@ -140,7 +140,7 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
             SweepPathCurveLoop = BendPathConverter.ToCurveLoop(RebarSegments);
 
             // The profile is a circle of half the diameter placed on the first remaining segment,
-            // which is always an arc after the loop above.
+            // which is an arc after the loop above, or the first line of a bar without arcs.
             SweepProfileCurveLoop = BendPathConverter.GetSwepProfile(RebarSegments.ElementAt(0), bendCodeConverter.Diameter / 2);
 
             CreateSweepRebar(customVisParam);
@@ -205,7 +205,7 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
 
                 if (customVisParam != null)
                 {
-                    var param = createdElement.get_Parameter(BuiltInParameter.ELEM_PARTITION_PARAM);
+                    var param = createdElement.get_Parameter(BuiltInParameter.IS_VISIBLE_PARAM);
                     Document.FamilyManager.AssociateElementParameterToFamilyParameter(param, customVisParam);
                 }
 

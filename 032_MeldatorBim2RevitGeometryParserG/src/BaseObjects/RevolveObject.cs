@@ -44,9 +44,9 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
             AxisDirections = Revolve.AxisDirections.ToXYZ().Normalize();
 
             // Profile plane defaults to the XZ plane; an axis along Y would lie in that plane, so
-            // the XY plane is used then. Only an exact Y of 1 switches it.
+            // the XY plane is used then. Only an exact Y of 1 or -1 switches it.
             ProfilePlaneNormal = XYZ.BasisY;
-            if (AxisDirections.Y == 1)
+            if (System.Math.Abs(AxisDirections.Y) == 1)
             {
                 ProfilePlaneNormal = XYZ.BasisZ;
             }

@@ -7,18 +7,18 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.Helpers
     public class BoundingBoxHelper
     {
         /// <summary>
-        /// The starting box is a new BoundingBoxXYZ, whose own extents are merged in together with
-        /// the elements' boxes.
+        /// The first element's box starts the union, so only the elements' boxes are merged; no
+        /// elements give null.
         /// </summary>
         public static BoundingBoxXYZ GetElementsBB(List<ElementId> elements, Document doc)
         {
-            var bb = new BoundingBoxXYZ();
+            BoundingBoxXYZ bb = null;
             foreach (var elemId in elements)
             {
                 // A null view gives the model bounding box; an element with no box makes
                 // AddBoundingBox throw.
                 var boundingbox = doc.GetElement(elemId).get_BoundingBox(null);
-                bb = AddBoundingBox(bb, boundingbox);
+                bb = bb == null ? boundingbox : AddBoundingBox(bb, boundingbox);
             }
             return bb;
         }

@@ -104,7 +104,7 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.Helpers
 
         /// <summary>
         /// Builds one transform that matches the order used by the other ToOrigin overloads.
-        /// Multiply applies the right-hand operand first, so each step runs Y, then Z, then X, and
+        /// Multiply applies the right-hand operand first, so each step runs Z, then X, then Y, and
         /// earlier rotations run before later ones.
         /// </summary>
         public static Transform GetOriginTransformation(Origin origin)
@@ -116,7 +116,7 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.Helpers
                 var transformX = Transform.CreateRotation(XYZ.BasisX, -rotation.Beta);
                 var transformY = Transform.CreateRotation(XYZ.BasisY, -rotation.Gamma);
                 var transformZ = Transform.CreateRotation(XYZ.BasisZ, rotation.Alpha);
-                translation = transformX.Multiply(transformZ).Multiply(transformY).Multiply(translation);
+                translation = transformY.Multiply(transformX).Multiply(transformZ).Multiply(translation);
             }
             translation = Transform.CreateTranslation(translationVector).Multiply(translation);
             return translation;
