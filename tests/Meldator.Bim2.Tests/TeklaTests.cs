@@ -13,6 +13,7 @@ using Meldator.Bim2.Common.Models.ProductModel.Bim.Common;
 using Meldator.Bim2.Common.SoftwareCommons;
 using Meldator.Bim2.Common.Views.MainView.Services;
 using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation;
+using Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes;
 using Meldator.Bim2.Tekla.Data;
 using Meldator.Bim2.TeklaPlugin;
 using Newtonsoft.Json;
@@ -20,6 +21,7 @@ using Tekla.Structures.Model;
 using Xunit;
 using GeometryParser = Meldator.Bim2.Common.GeometryParser.GeometryParser;
 using Point = Tekla.Structures.Geometry3d.Point;
+using BimPart = Meldator.Bim2.Common.Models.ProductModel.Bim.Part;
 
 namespace Meldator.Bim2.Tests
 {
@@ -173,14 +175,51 @@ namespace Meldator.Bim2.Tests
         public void PanelNameMaterialAndClass_TakeThePlaceOfTheProductsOwn()
         {
             StaticData.CustomDataModel = new CustomTeklaContainerModel();
+            // A HIT product: only its insulation is the main part, and its rules end with it.
+            var hit = ModelTests.LoadProduct();
+            hit.Bim.InsertionPoint.SetDefaultInsertionPoint();
+            hit.General.Hierarchy["level_4"] = "HIT";
+            hit.Bim.Parts = new Dictionary<string, BimPart.Component> { ["insulation"] = hit.Bim.Parts["body"], ["direction_arrow"] = ModelTests.LoadProduct().Bim.Parts["body"] };
+            var hitBeams = Children(Insert(CreateEvent(hit), new Point(0, 0, 0), new Point(0, 1000, 0))).OfType<Beam>();
+            Assert.Equal(new[] { "MB-C200", "Subpart" }, hitBeams.Select(x => x.Name).OrderBy(x => x));
+
             var product = ModelTests.LoadProduct();
             product.Bim.InsertionPoint.SetDefaultInsertionPoint();
-            var own = InsertConsole(CreateEvent(product));
-            Assert.Equal((MeldatorObject.HardcodedMaterial, MeldatorObject.HardcodedClass), (own.Material.MaterialString, own.Class));
+            var generateEvent = CreateEvent(product);
+            generateEvent.Attributes[new TeklaAttribute { ParameterKey = "PartPrefix" }] = "Q";
+            var ownParts = Children(Insert(generateEvent, new Point(0, 0, 0), new Point(0, 1000, 0)));
+            var own = ownParts.OfType<Beam>().Single(x => x.Name == "MB-C200");
+            Assert.Equal(("Misc_Undefined", "9999"), (own.Material.MaterialString, own.Class));
+            Assert.All(new Part[] { own, ownParts.OfType<Brep>().Single() }, x => Assert.StartsWith("Q", x.GetPartMark()));
 
             StaticData.CustomDataModel = new CustomTeklaContainerModel { Name = "North console", Material = "S355J2", Class = 3 };
             var panel = InsertConsole(CreateEvent(product), "North console");
             Assert.Equal(("S355J2", "3"), (panel.Material.MaterialString, panel.Class));
+        }
+
+        [Fact]
+        public void RevolveProfiles_EdgeMidpointsAndArcs_GiveRingsAtTheirCorners()
+        {
+            StaticData.CustomDataModel = new CustomTeklaContainerModel();
+            var product = ModelTests.LoadProduct();
+            product.Bim.InsertionPoint.SetDefaultInsertionPoint();
+            // A profile point in the middle of an edge.
+            var bolt = (BimPart.Revolve)product.Bim.Parts["bolt"];
+            bolt.Profile.Insert(2, new BimPart.ProfilePoint { X = 0.01, Y = 0, Z = 0.05 });
+
+            Assert.Single(Children(Insert(CreateEvent(product), new Point(1000, 2000, 0), new Point(1000, 3000, 0))).OfType<Brep>());
+
+            // An arc's end point gets a ring; its centre gets none.
+            var converter = new RevolveProfileConverter();
+            converter.TesselateProfile(new List<BimPart.ProfilePoint>
+            {
+                new BimPart.ProfilePoint { X = 0, Y = 0, Z = 0 }, new BimPart.ProfilePoint { X = 0.01, Y = 0, Z = 0 }, new BimPart.ProfilePoint { X = 0.02, Y = 0, Z = 0.01 },
+                new BimPart.ProfilePoint(new Point3D(0.01, 0, 0.01), BimPart.ProfilePoint.ProfilePointType.Arc_center_point),
+                new BimPart.ProfilePoint { X = 0.02, Y = 0, Z = 0.05 }, new BimPart.ProfilePoint { X = 0, Y = 0, Z = 0.05 }
+            }, RevolveProfileConverter.SEGMENTS_COUNT);
+            bool Ring(double radius, double z) => converter.Vertices.Any(v => Math.Abs(Math.Sqrt(v.X * v.X + v.Y * v.Y) - radius) < 0.01 && Math.Abs(v.Z - z) < 0.01);
+            Assert.True(Ring(20, 10));
+            Assert.False(Ring(10, 10));
         }
 
         [Fact]

@@ -85,9 +85,12 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
 
         public bool Create(Vector3 InsertionPoint, Vector3 DirectionPoint, Meldator.Bim2.Common.Models.ProductModel.Bim.BimModel bim)
         {
-            // The static flags carry over between calls and between parts, so each rule below
-            // overwrites only what it sets; values from an earlier part persist otherwise.
+            // Each call starts from the defaults. Within a call the static flags carry over between
+            // parts, so each rule below overwrites only what it sets; values from an earlier part
+            // persist otherwise.
             IsMainPart = false;
+            HardcodedMaterial = "Misc_Undefined";
+            HardcodedClass = "9999";
             if (bim == null)
             {
                 return false;
@@ -157,6 +160,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
                 }
                 if (productName.StartsWith("HIT"))
                 {
+                    // Only the insulation is the main part.
+                    MeldatorObject.IsMainPart = false;
                     switch (item.Key)
                     {
                         case "insulation":

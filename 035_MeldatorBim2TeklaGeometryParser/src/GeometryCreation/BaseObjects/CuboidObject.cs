@@ -172,11 +172,10 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             this.teklaCuboid.PartNumber = AssemblyCreator.CreatePartNumbering();
             var partNumberingPrefix = StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix");
 
-            // Both values are used only when stored as int, and the later PartStartNumber wins
-            // when both are present.
-            if (partNumberingPrefix?.Value is int startNumberPrefix)
+            // PartPrefix sets the prefix; PartStartNumber is used only when stored as int.
+            if (partNumberingPrefix?.Value != null)
             {
-                this.teklaCuboid.PartNumber.StartNumber = startNumberPrefix;
+                this.teklaCuboid.PartNumber.Prefix = partNumberingPrefix.Value.ToString();
             }
 
             var partNumberingStartNumber = StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartStartNumber");
@@ -210,9 +209,10 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         public CuboidObject Clone()
         {
             CuboidObject newCuboid = new CuboidObject(Cuboid, existingRotations);
-            // The copy is built from the same cuboid and rotations, and Create on it inserts
-            // further beams with a default insertion point.
-            newCuboid.Create(newCuboid.InsertionPoint);
+            // The copy is built from the same cuboid, rotations and cutouts, and Create on it
+            // inserts further beams at this object's insertion point.
+            newCuboid.Cutouts = new List<BaseObject>(Cutouts);
+            newCuboid.Create(InsertionPoint);
             return newCuboid;
         }
         object ICloneable.Clone()

@@ -191,7 +191,9 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
 
     public object Clone()
     {
-      return this;
+      var clone = new ExtrusionObject(Extrusion, existingRotations, Subtype);
+      clone.Create(InsertionPoint);
+      return clone;
     }
   }
 }

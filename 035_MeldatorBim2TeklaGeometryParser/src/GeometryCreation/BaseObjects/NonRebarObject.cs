@@ -82,10 +82,10 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         }
         public object Clone()
         {
-            // The clone shares the same Rebar and builds its parts at once from its own insertion
-            // point.
-            var cloned = new NonRebarObject(Rebar, Rotations);
-            cloned.Create(cloned.InsertionPoint);
+            // The clone shares the same Rebar and rotations and builds its parts at once at this
+            // object's insertion point.
+            var cloned = new NonRebarObject(Rebar, existingRotations);
+            cloned.Create(InsertionPoint);
             return cloned;
         }
         public override bool Create(TDGeo.Vector3 insertionPoint)

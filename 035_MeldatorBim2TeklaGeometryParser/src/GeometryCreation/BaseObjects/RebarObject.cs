@@ -77,8 +77,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
 
     public object Clone()
     {
-      var rebarObject = new RebarObject(Rebar, Rotations);
-      rebarObject.Create(rebarObject.SingleRebar3.Father, rebarObject.InsertionPoint);
+      var rebarObject = new RebarObject(Rebar, existingRotations);
+      rebarObject.Create(SingleRebar3.Father, InsertionPoint);
       return rebarObject;
     }
 

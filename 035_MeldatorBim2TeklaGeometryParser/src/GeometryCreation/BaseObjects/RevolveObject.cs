@@ -109,9 +109,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         public RevolveObject Clone()
         {
             RevolveObject clone = new RevolveObject(Revolve, existingRotations);
-            // The clone is built from InsertionPoint, so it only matches the source if that
-            // property already holds the position used.
-            clone.Create(clone.InsertionPoint);
+            // The clone is built at this object's insertion point.
+            clone.Create(InsertionPoint);
             return clone;
         }
         object System.ICloneable.Clone() => Clone();

@@ -132,9 +132,9 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
         public new CuboidCutout Clone()
         {
             var cloned = new CuboidCutout(Cuboid, existingRotations, FatherObject);
-            // The clone is created again at its own insertion point, which means a second boolean
-            // cut goes into the model.
-            cloned.Create(cloned.InsertionPoint);
+            // The clone is created again at this cutout's insertion point, which means a second
+            // boolean cut goes into the model.
+            cloned.Create(InsertionPoint);
             return cloned;
         }
 

@@ -106,7 +106,9 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
 
         public new object Clone()
         {
-            return this;
+            var cloned = new ExtrusionCutout(Extrusion, existingRotations, FatherObject);
+            cloned.Create(InsertionPoint);
+            return cloned;
         }
     }
 }

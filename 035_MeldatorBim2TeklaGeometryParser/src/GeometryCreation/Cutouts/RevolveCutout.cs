@@ -44,11 +44,9 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
                 {
                     var revolveShape = new RevolveShape();
                     // The two points fix the revolve axis: the local origin and a point 10 mm
-                    // along X. The additional rotations are applied to the second point first and
-                    // then again to both.
+                    // along X. The additional rotations are applied to both once they are placed.
                     var vectorX = new Vector3();
                     var vectorY = vectorX + new Vector3(10, 0, 0);
-                    vectorY = existingRotations.Transform(vectorY.ToPoint()).ToVector3();
                     List<Vector3> vector3s = new List<Vector3> { vectorX, vectorY };
                     vector3s = RotationHelper.ApplyRotations(origin, vector3s);
                     vector3s = vector3s.Select(p => p + new Vector3(origin.X, origin.Y, origin.Z) * 1000).Select(p => p).ToList();
@@ -76,22 +74,21 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
                     // equal profiles produce the same name.
                     var hash = DataHashCreator.Create64CharHash(Newtonsoft.Json.JsonConvert.SerializeObject(Revolve.Profile));
                     revolveShape.CreateBrepShape(Revolve.Profile, vectorX, vectorY, "MeldatorShape_" + hash);
-                    // Only the shape from the last origin is kept. The single boolean cut after
-                    // the loop uses that shape, and it needs at least one origin.
+                    // Each origin's shape makes its own boolean cut.
                     teklaRevolve = revolveShape.Shape;
+                    var boolParts = new BooleanPart();
+                    boolParts.Father = FatherObject.GetModelObject();
+                    boolParts.SetOperativePart(teklaRevolve);
+                    boolParts.Insert();
+                    teklaRevolve.Delete();
                 }
             }
-            var boolParts = new BooleanPart();
-            boolParts.Father = FatherObject.GetModelObject();
-            boolParts.SetOperativePart(teklaRevolve);
-            boolParts.Insert();
-            teklaRevolve.Delete();
             return true;
         }
-        public new RevolveObject Clone()
+        public new RevolveCutout Clone()
         {
-            var cloned = new RevolveObject(Revolve, existingRotations);
-            cloned.Create(cloned.InsertionPoint);
+            var cloned = new RevolveCutout(Revolve, existingRotations, FatherObject);
+            cloned.Create(InsertionPoint);
             return cloned;
         }
         object ICloneable.Clone()

@@ -107,11 +107,15 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes
                     Arc arc = ArcHelper.GetArc(c, p1, p0);
 
                     TesselateArc(arc);
+                    // The arc ends at the point before its centre, which gets its ring here; the
+                    // centre itself makes none.
+                    GenerateVertices(p0.ToPoint());
+                    continue;
                 }
                 else if (ReorderedProfile.ElementAt(i).Type == ProfilePoint.ProfilePointType.PolyLine_Point && i > 1)
                 {
                     // A line point that comes just before an arc point is skipped here, because
-                    // the arc branch of the next point covers that span.
+                    // the arc branch of the next point covers that span and adds its ring.
                     if (ReorderedProfile.ElementAt(i + 1).Type == ProfilePoint.ProfilePointType.Arc_center_point) continue;
                     {
                         var p0 = new global::Tekla.Common.Geometry.Vector3(ReorderedProfile.ElementAt(i - 1).X,
@@ -121,8 +125,10 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes
                             ReorderedProfile.ElementAt(i - 2).Y, ReorderedProfile.ElementAt(i - 2).Z);
                         Arc arc = null;
                         
-                        ArcHelper.GetTangentArc(p2, p0, p1, out arc);
-                        TesselateArc(arc);
+                        if (ArcHelper.GetTangentArc(p2, p0, p1, out arc))
+                        {
+                            TesselateArc(arc);
+                        }
                     }
                 }
 

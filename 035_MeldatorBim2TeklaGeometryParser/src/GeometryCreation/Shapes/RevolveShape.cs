@@ -109,16 +109,16 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Shapes
         }
 
         /// <summary>
-        /// The prefix "P" is fixed, and PartStartNumber wins over PartPrefix because it is applied
-        /// last.
+        /// The panel's numbering applies unless PartPrefix gives the prefix or PartStartNumber the
+        /// start number.
         /// </summary>
         private void CreateNumberingSeries(Brep brep)
         {
             brep.PartNumber = BaseObjects.AssemblyCreator.CreatePartNumbering();
             var pref = StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix")?.Value;
-            if (pref is int startNumberPref)
+            if (pref != null)
             {
-                brep.PartNumber.StartNumber = (int)startNumberPref;
+                brep.PartNumber.Prefix = pref.ToString();
             }
 
             var num = StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartStartNumber")?.Value;

@@ -68,6 +68,7 @@ namespace Meldator.Bim2.TeklaPlugin.GeometryCreation
             }
             this.dummyBeam.StartPointOffset = new Offset();
             this.dummyBeam.EndPointOffset = new Offset();
+            this.CustomPart.SetInputPositions(this.dummyBeam.StartPoint, this.dummyBeam.EndPoint);
         }
 
         public Point StartPoint
