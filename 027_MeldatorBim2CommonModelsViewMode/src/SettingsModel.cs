@@ -158,7 +158,7 @@ namespace Meldator.Bim2.Common.Models.ViewModel
             get { return language; }
             set
             {
-                if (language != value && (language == null || !language.Equals(value)))
+                if (language != value)
                 {
                     language = value;
                     // PropertyChanged comes first, then LanguageChanged. Both run after the field

@@ -89,8 +89,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             // parts, so each rule below overwrites only what it sets; values from an earlier part
             // persist otherwise.
             IsMainPart = false;
-            HardcodedMaterial = "Misc_Undefined";
-            HardcodedClass = "9999";
+            HardcodedMaterial = DEFAULT_MATERIAL;
+            HardcodedClass = DEFAULT_CLASS;
             if (bim == null)
             {
                 return false;
@@ -359,7 +359,9 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
         /// rule applies.
         /// </summary>
         public static bool IsMainPart { get; set; } = false;
-        public static string HardcodedMaterial { get; set; } = "Misc_Undefined";
-        public static string HardcodedClass { get; set; } = "9999";
+        public static string HardcodedMaterial { get; set; } = DEFAULT_MATERIAL;
+        public static string HardcodedClass { get; set; } = DEFAULT_CLASS;
+        private const string DEFAULT_MATERIAL = "Misc_Undefined";
+        private const string DEFAULT_CLASS = "9999";
     }
 }
