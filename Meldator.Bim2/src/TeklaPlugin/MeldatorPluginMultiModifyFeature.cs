@@ -77,7 +77,6 @@ namespace Meldator.Bim2.TeklaPlugin
                     return;
 
                 string viewconfig = "";
-                string part = "";
                 var TeklaObj = selectedObjects.First();
                 TeklaObj.GetDynamicStringProperty("lvt_ViewConfiguration", ref viewconfig);
                 // Only the grouped component is handled; any other selected component returns
