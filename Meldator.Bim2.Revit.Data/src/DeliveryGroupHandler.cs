@@ -44,16 +44,16 @@ namespace Meldator.Bim2.Revit.Data
         /// </summary>
         public string GetDeliveryGroupName(int id)
         {
-            string f = "";
+            string name = "";
             foreach (var d in DeliveryGroups)
             {
                
                 if(d.Items.Count(x=>x==id)>0)
                 {
-                    f = d.Name;
+                    name = d.Name;
                 }
             }
-            return f;
+            return name;
         }
 
         static public DeliveryGroup CurrentSelection = new DeliveryGroup();
@@ -190,11 +190,11 @@ namespace Meldator.Bim2.Revit.Data
 
                 }
 
-                foreach (var bim in this.DeliveryGroups)
+                foreach (var deliveryGroup in this.DeliveryGroups)
                 {
-                    if (bim.Items.Count > 0)
+                    if (deliveryGroup.Items.Count > 0)
                     {
-                        foreach (var id in bim.Items)
+                        foreach (var id in deliveryGroup.Items)
                         {
                             usedIds.Add(id);
                         }
