@@ -38,11 +38,11 @@ namespace Meldator.Bim2.Tekla.Attributes
                             if (attribute.Attribute.TabName == "Meldator")
                             {
                                 key = key.ToLower();
-                                var result = teklaPart.SetDynamicAttribute(key, value.ToString());
+                                teklaPart.SetDynamicAttribute(key, value.ToString());
                             }
                             else
                             {
-                                var result = teklaPart.SetUserProperty(key, value.ToString());
+                                teklaPart.SetUserProperty(key, value.ToString());
                             }
                         
                     }
@@ -84,9 +84,9 @@ namespace Meldator.Bim2.Tekla.Attributes
                             teklaAssembly.SetUserProperty(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
 
-                        if (attribute.Value is string value1)
+                        if (attribute.Value is string text)
                         {
-                            teklaAssembly.SetUserProperty(key, value1);
+                            teklaAssembly.SetUserProperty(key, text);
                         }
                     }
                 }
