@@ -78,14 +78,14 @@ namespace Meldator.Bim2.TeklaPlugin.Views {
 
 		}
 
-		private void Button_Click(object sender, RoutedEventArgs e) {
+		private void OkButton_Click(object sender, RoutedEventArgs e) {
 
 			DialogResult = true;
 			Close();
 
 		}
 
-		private void Button_Click_1(object sender, RoutedEventArgs e) {
+		private void CancelButton_Click(object sender, RoutedEventArgs e) {
 
             DialogResult = false;
             Close();

@@ -72,21 +72,19 @@ namespace Meldator.Bim2.TeklaPlugin.Views {
 
         private void Material_Click(object sender, RoutedEventArgs e) {
 
-			var c = new CatalogHandler();
-			var p = new MaterialCatalog();
-			var f = new MaterialCatalogView();
+			var catalogView = new MaterialCatalogView();
 			
 			var point = TransformToAncestor(Application.Current.MainWindow).Transform(new Point(0, 0));
 			// 330 is the dialog's Width in its XAML, so the dialog's right edge lands at the X
 			// from TransformToAncestor. An X of 900 gives Left 570.
-			f.Left = point.X - 330;
-			f.Top = point.Y;
-			f.Height = ActualHeight;
+			catalogView.Left = point.X - 330;
+			catalogView.Top = point.Y;
+			catalogView.Height = ActualHeight;
 
 			// Only OK returns true. If no material was picked, SelectedMaterial is still "" and
 			// the field becomes empty.
-			if (f.ShowDialog() == true) {
-				Model.Material = f.SelectedMaterial;
+			if (catalogView.ShowDialog() == true) {
+				Model.Material = catalogView.SelectedMaterial;
 			}
 
 		}

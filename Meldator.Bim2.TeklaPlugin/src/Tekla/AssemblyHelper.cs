@@ -52,7 +52,7 @@ namespace Meldator.Bim2.Tekla
                 // subfolder.
                 if (path.EndsWith(currName))
                     continue;
-                Assembly ass = Assembly.LoadFrom(path);
+                Assembly.LoadFrom(path);
             }
         }
 
@@ -77,11 +77,11 @@ namespace Meldator.Bim2.Tekla
             // Matching is by file name only, so version and public key token in the requested name
             // are ignored; the first file that ends with that name wins.
             string assemblyName = new AssemblyName(args.Name).Name + ".dll";
-            var sAssembly = referenceFiles.Where(x => x.EndsWith(assemblyName)).FirstOrDefault();
-            if (sAssembly != null)
+            var assemblyFile = referenceFiles.Where(x => x.EndsWith(assemblyName)).FirstOrDefault();
+            if (assemblyFile != null)
             {
                 // Returning null lets other handlers or the default probing try next.
-                return Assembly.LoadFrom(sAssembly);
+                return Assembly.LoadFrom(assemblyFile);
             }
             else
                 return null;

@@ -100,8 +100,7 @@ namespace Meldator.Bim2.TeklaPlugin
                             points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_POLYGON, "Click one or two points, to place the product.");
                             break;
                         case InsertionMode.SnapToElement:
-                            var parent = new global::Tekla.Structures.Model.UI.Picker().PickObject(global::Tekla.Structures.Model.UI.Picker.PickObjectEnum.PICK_ONE_PART, "Select the main element");
-                            parentElement = parent;
+                            parentElement = new global::Tekla.Structures.Model.UI.Picker().PickObject(global::Tekla.Structures.Model.UI.Picker.PickObjectEnum.PICK_ONE_PART, "Select the main element");
                             points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_POLYGON, "Click one or two points, to place the product.");
                             break;
 
@@ -157,8 +156,8 @@ namespace Meldator.Bim2.TeklaPlugin
                                 {
                                     if(insertedCon.Current is Beam beam)
                                     {
-                                        var ass = partParent.GetAssembly();
-                                        ass.Add(beam.GetAssembly());
+                                        var parentAssembly = partParent.GetAssembly();
+                                        parentAssembly.Add(beam.GetAssembly());
                                         // The IFC entity user property is only written when the
                                         // product attributes contain an "IFC_ENTITY_USER"
                                         // parameter.
@@ -168,7 +167,7 @@ namespace Meldator.Bim2.TeklaPlugin
                                             beam.SetUserProperty("IFC_ENTITY_USER", 12);
                                             beam.Modify();
                                         }
-                                        ass.Modify();
+                                        parentAssembly.Modify();
                                     }
                                 }
                                
@@ -250,8 +249,8 @@ namespace Meldator.Bim2.TeklaPlugin
                     }
                     if (item is Part part)
                     {
-                        var checkFabi = "";
-                        part.GetUserProperty("fabricator", ref checkFabi);
+                        var fabricator = "";
+                        part.GetUserProperty("fabricator", ref fabricator);
                         var comp = part.GetFatherComponent();
                         if (comp != null)
                         {
@@ -266,18 +265,18 @@ namespace Meldator.Bim2.TeklaPlugin
                     }
                     // Anything that is not a plugin component stops here. Assemblies and parts
                     // were already resolved to their father component above.
-                    if (!(item is Component multiComponent) || multiComponent.Name != "Meldator BIM Plugin")
+                    if (!(item is Component childComponentomponent) || childComponentomponent.Name != "Meldator BIM Plugin")
                         continue;
 
-                    if (selectedParts.Count(x => x.Identifier.ID == (item as Component).Identifier.ID) == 0)
+                    if (selectedParts.Count(x => x.Identifier.ID == childComponentomponent.Identifier.ID) == 0)
                     {
-                        selectedParts.Add(item as Component);
+                        selectedParts.Add(childComponentomponent);
                     }
                 }
                
-                foreach (var O in selectedParts)
+                foreach (var selectedPart in selectedParts)
                 {
-                    if (!(O is Component component))
+                    if (!(selectedPart is Component component))
                         continue;
                     if (component.Name != "Meldator BIM Plugin")
                         continue;
@@ -320,13 +319,13 @@ namespace Meldator.Bim2.TeklaPlugin
             StaticData.UITranslations = CurrentTranslation;
             var SelectedObjects = global::Tekla.Structures.TeklaStructures.Model.SelectedObjects.ToList();
             List<OrderListItem> items = new List<OrderListItem>();
-            var partsD = new List<Part>();
+            var fabricatorParts = new List<Part>();
             // Fabricator names are compared after ToUpper, so these entries must stay in uppercase
             // for the comparison to match.
             var fabricatorNames = new List<string> {"MELDATOR", "DALNONO", "RENLEVO AG", "RENLEVO", "MELDATOR AG", "GARTETO", "GARTETO GROUP", "INFO@SUPPLIER.EXAMPLE"};
-            var containter = new List<BaseComponent>();
-            // This loop collects plugin components into containter. Third-party parts whose
-            // fabricator is in the list go into partsD.
+            var pluginComponents = new List<BaseComponent>();
+            // This loop collects plugin components into pluginComponents. Third-party parts whose
+            // fabricator is in the list go into fabricatorParts.
             foreach (var item in SelectedObjects)
             {
                 if (item is global::Tekla.Structures.Model.Assembly assembly)
@@ -334,11 +333,11 @@ namespace Meldator.Bim2.TeklaPlugin
                     var comp = assembly.GetMainObject().GetFatherComponent();
                     if (comp != null)
                     {
-                        if (containter.Count(x => x.Identifier.ID == comp.Identifier.ID) == 0)
+                        if (pluginComponents.Count(x => x.Identifier.ID == comp.Identifier.ID) == 0)
                         {
                             if (comp.Name == "Meldator BIM Plugin")
                             {
-                                containter.Add(comp);
+                                pluginComponents.Add(comp);
                             }
                             else
                             {
@@ -350,11 +349,11 @@ namespace Meldator.Bim2.TeklaPlugin
                                 {
                                     if (children.Current is Part partSub)
                                     {
-                                        var checkFabi = "";
-                                        partSub.GetUserProperty("fabricator", ref checkFabi);
-                                        if (fabricatorNames.Contains(checkFabi.ToUpper()))
+                                        var fabricator = "";
+                                        partSub.GetUserProperty("fabricator", ref fabricator);
+                                        if (fabricatorNames.Contains(fabricator.ToUpper()))
                                         {
-                                            partsD.Add(partSub);
+                                            fabricatorParts.Add(partSub);
                                             break;
                                         }
                                     }
@@ -366,22 +365,22 @@ namespace Meldator.Bim2.TeklaPlugin
                 }
                 if (item is Part part)
                 {
-                    var checkFabi = "";
-                    part.GetUserProperty("fabricator", ref checkFabi);
+                    var fabricator = "";
+                    part.GetUserProperty("fabricator", ref fabricator);
                     var comp = part.GetFatherComponent();
                     if (comp != null)
                     {
-                        if (containter.Count(x => x.Identifier.ID == comp.Identifier.ID) == 0)
+                        if (pluginComponents.Count(x => x.Identifier.ID == comp.Identifier.ID) == 0)
                         {
                             if (comp.Name == "Meldator BIM Plugin")
                             {
-                                containter.Add(comp);
+                                pluginComponents.Add(comp);
                             }
                            else
                            {
-                               if (fabricatorNames.Contains(checkFabi.ToUpper()))
+                               if (fabricatorNames.Contains(fabricator.ToUpper()))
                                {
-                                   partsD.Add(part);
+                                   fabricatorParts.Add(part);
                                }
                            }
                             
@@ -390,9 +389,9 @@ namespace Meldator.Bim2.TeklaPlugin
                     }
                     else
                     {
-                        if (fabricatorNames.Contains(checkFabi.ToUpper()))
+                        if (fabricatorNames.Contains(fabricator.ToUpper()))
                         {
-                            partsD.Add(part);
+                            fabricatorParts.Add(part);
                         }
                     }
                 }
@@ -404,13 +403,13 @@ namespace Meldator.Bim2.TeklaPlugin
                 var children2 = component.GetChildren();
                 while (children2.MoveNext())
                 {
-                    if (children2.Current is Component multiC)
+                    if (children2.Current is Component childComponent)
                     {
-                        if (multiC.Name == "Meldator BIM Plugin")
+                        if (childComponent.Name == "Meldator BIM Plugin")
                         {
-                            if (containter.Count(x => x.Identifier.ID == multiC.Identifier.ID) == 0)
+                            if (pluginComponents.Count(x => x.Identifier.ID == childComponent.Identifier.ID) == 0)
                             {
-                                containter.Add(multiC);
+                                pluginComponents.Add(childComponent);
                             }
                         }
                     }
@@ -418,11 +417,11 @@ namespace Meldator.Bim2.TeklaPlugin
                     {
                         if (children2.Current is Part partSub)
                         {
-                            var checkFabi = "";
-                            partSub.GetUserProperty("fabricator", ref checkFabi);
-                            if (fabricatorNames.Contains(checkFabi.ToUpper()))
+                            var fabricator = "";
+                            partSub.GetUserProperty("fabricator", ref fabricator);
+                            if (fabricatorNames.Contains(fabricator.ToUpper()))
                             {
-                                partsD.Add(partSub);
+                                fabricatorParts.Add(partSub);
                                 break;    
                             }
                         }         
@@ -433,14 +432,14 @@ namespace Meldator.Bim2.TeklaPlugin
 
                 // The selected component itself is added even if its name is not "Meldator BIM
                 // Plugin".
-                if (containter.Count(x => x.Identifier.ID == (item as Component).Identifier.ID) == 0)
+                if (pluginComponents.Count(x => x.Identifier.ID == component.Identifier.ID) == 0)
                 {
-                    containter.Add(item as Component);
+                    pluginComponents.Add(component);
                 }
             }
             // Each component yields at most one order item: the first child part that produces
             // one, after which the loop breaks.
-            foreach (var con in containter)
+            foreach (var con in pluginComponents)
             {
                 var children = con.GetChildren();
                 while (children.MoveNext())
@@ -519,8 +518,8 @@ namespace Meldator.Bim2.TeklaPlugin
             // Third-party parts are reduced to one per father component, or one per part when
             // there is no father, so a component reached both through its assembly and through its
             // parts is listed once.
-            partsD = partsD.Select(g => g).GroupBy(p => p.GetFatherComponent()?.Identifier.ID ?? p.Identifier.ID).Select(grp => grp.First()).ToList();
-            foreach (var part in partsD)
+            fabricatorParts = fabricatorParts.GroupBy(p => p.GetFatherComponent()?.Identifier.ID ?? p.Identifier.ID).Select(grp => grp.First()).ToList();
+            foreach (var part in fabricatorParts)
             {
                 var orderListItem = new OrderListItem
                 {
@@ -579,19 +578,19 @@ namespace Meldator.Bim2.TeklaPlugin
                 ConfigurationViewAddition.Clear();
                 StaticData.CustomDataModel = ConfigurationViewAddition.Model;
                 string value = configuration.ProductData.GuiValues["TeklaAdded"].ToString();
-                CustomTeklaContainerModel model1 =
+                CustomTeklaContainerModel storedModel =
                     JsonConvert.DeserializeObject<CustomTeklaContainerModel>(value);
 
                 // The fields are copied one by one onto the existing model, so the panel instance
                 // stays the same. Only the fields listed here are restored.
-                ConfigurationViewAddition.Model.Name = model1.Name;
-                ConfigurationViewAddition.Model.InsertionMode = model1.InsertionMode;
-                ConfigurationViewAddition.Model.Material = model1.Material;
-                ConfigurationViewAddition.Model.PartPrefix = model1.PartPrefix;
-                ConfigurationViewAddition.Model.PartNumber = model1.PartNumber;
-                ConfigurationViewAddition.Model.AssemblyPrefix = model1.AssemblyPrefix;
-                ConfigurationViewAddition.Model.AssemblyNumber = model1.AssemblyNumber;
-                ConfigurationViewAddition.Model.Class = model1.Class;
+                ConfigurationViewAddition.Model.Name = storedModel.Name;
+                ConfigurationViewAddition.Model.InsertionMode = storedModel.InsertionMode;
+                ConfigurationViewAddition.Model.Material = storedModel.Material;
+                ConfigurationViewAddition.Model.PartPrefix = storedModel.PartPrefix;
+                ConfigurationViewAddition.Model.PartNumber = storedModel.PartNumber;
+                ConfigurationViewAddition.Model.AssemblyPrefix = storedModel.AssemblyPrefix;
+                ConfigurationViewAddition.Model.AssemblyNumber = storedModel.AssemblyNumber;
+                ConfigurationViewAddition.Model.Class = storedModel.Class;
 
 
                 StaticData.CustomDataModel = ConfigurationViewAddition.Model;
@@ -608,11 +607,11 @@ namespace Meldator.Bim2.TeklaPlugin
             // A new panel is created every time the groups are requested, and it replaces the one
             // that Generate and Modify read their settings from.
             ConfigurationViewAddition = new ConfigurationViewAddition(StaticData.CustomDataModel);
-            var controlls = new List<UIElement>
+            var controls = new List<UIElement>
             {
                 ConfigurationViewAddition
             };
-            return controlls;
+            return controls;
         }
 
         public override void GenerateMulti(MultiGenerateEvent multiGenerateEvent)
@@ -648,8 +647,7 @@ namespace Meldator.Bim2.TeklaPlugin
                             points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_POLYGON, "Click one or two points, to place the product.");
                             break;
                         case InsertionMode.SnapToElement:
-                            var parent = new global::Tekla.Structures.Model.UI.Picker().PickObject(global::Tekla.Structures.Model.UI.Picker.PickObjectEnum.PICK_ONE_PART, "Select the main element");
-                            parentElement = parent;
+                            parentElement = new global::Tekla.Structures.Model.UI.Picker().PickObject(global::Tekla.Structures.Model.UI.Picker.PickObjectEnum.PICK_ONE_PART, "Select the main element");
                             points = new global::Tekla.Structures.Model.UI.Picker().PickPoints(global::Tekla.Structures.Model.UI.Picker.PickPointEnum.PICK_POLYGON, "Click one or two points, to place the product.");
                             break;
 
@@ -688,7 +686,7 @@ namespace Meldator.Bim2.TeklaPlugin
 
                     try
                     {
-                        var check = component.Insert();
+                        component.Insert();
                         
                     }
                     catch (Exception e)
