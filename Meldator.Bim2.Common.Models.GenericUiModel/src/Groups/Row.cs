@@ -29,7 +29,7 @@ namespace Meldator.Bim2.Common.Models.GenericUiModel.Groups
         public bool IsSelectable { get; set; } = true;
 
         [JsonProperty("is_seperator_visible")]
-        public bool IsSepereratorVisible { get; set; } = false;
+        public bool IsSeparatorVisible { get; set; } = false;
 
         /// <summary>
         /// Must be unique across the whole Ui, because Ui.Validate rejects duplicates in any group.
