@@ -97,8 +97,7 @@ namespace Meldator.Bim2.Common.Api.ApiClientBase
                     string errorMessage = await response.Content.ReadAsStringAsync();
                     throw new RequestFailedException(new Uri(this.config.ApiUrl?.ToString() + url), response.StatusCode, errorMessage);
                 }
-                string result = await response.Content.ReadAsStringAsync();
-                return result;
+                return await response.Content.ReadAsStringAsync();
             }
         }
 
@@ -111,8 +110,7 @@ namespace Meldator.Bim2.Common.Api.ApiClientBase
                     string errorMessage = await response.Content.ReadAsStringAsync();
                     throw new RequestFailedException(new Uri(this.config.ApiUrl?.ToString() + url), response.StatusCode, errorMessage);
                 }
-                string result = await response.Content.ReadAsStringAsync();
-                return result;
+                return await response.Content.ReadAsStringAsync();
             }
         }
 
