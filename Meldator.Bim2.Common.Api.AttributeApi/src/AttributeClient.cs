@@ -566,10 +566,10 @@ namespace Meldator.Bim2.Common.Api.AttributeApi
                         if (dict == null)
                             throw new KeyNotFoundException();
 
-                        string key1 = values.ElementAt(2);
-                        if (dict.ContainsKey(key1))
+                        string classificationKey = values.ElementAt(2);
+                        if (dict.ContainsKey(classificationKey))
                         {
-                            return dict[key1];
+                            return dict[classificationKey];
                         }
                     }
                 }
