@@ -28,12 +28,12 @@ namespace Meldator.Bim2.Common.Api.Common
                 return value;
             }
 
-            // Rate is the count of this unit in one base unit, so dividing by fac1 gives base
-            // units and multiplying by fac2 gives the target. For example, 2500 mm is 2500 / 1000
+            // Rate is the count of this unit in one base unit, so dividing by fromRate gives base
+            // units and multiplying by toRate gives the target. For example, 2500 mm is 2500 / 1000
             // * 1 = 2.5 m.
-            double fac1 = from.GetAttributeOfType<UnitAttribute>().Rate;
-            double fac2 = to.GetAttributeOfType<UnitAttribute>().Rate;
-            double factor = 0.0;
+            double fromRate = from.GetAttributeOfType<UnitAttribute>().Rate;
+            double toRate = to.GetAttributeOfType<UnitAttribute>().Rate;
+            double number = 0.0;
 
             // A JValue is unwrapped, and a JSON null yields null rather than a number.
             if (value is JValue val)
@@ -47,25 +47,25 @@ namespace Meldator.Bim2.Common.Api.Common
 
             if(value is double valueDouble)
             {
-                factor = valueDouble;
+                number = valueDouble;
             }
             else if(value is int valueInt)
             {
-                factor = valueInt;
+                number = valueInt;
             }
-            else if(double.TryParse(value.ToString(), out double _double))
+            else if(double.TryParse(value.ToString(), out double parsedDouble))
             {
-                factor = _double;
+                number = parsedDouble;
             }
-            else if (int.TryParse(value.ToString(), out int _int))
+            else if (int.TryParse(value.ToString(), out int parsedInt))
             {
-                factor = _int;
+                number = parsedInt;
             }
 
             // The result is always a double, even when the input was an int or a string.
-            factor /= fac1;
-            factor *= fac2;
-            return factor;
+            number /= fromRate;
+            number *= toRate;
+            return number;
         }
 
         /// <summary>
