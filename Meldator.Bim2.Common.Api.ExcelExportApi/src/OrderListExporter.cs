@@ -28,18 +28,18 @@ namespace Meldator.Bim2.Common.Api.ExcelExportApi {
 			base.ActivateSheet(0);
 
 			// Rows are written from 47 downward with no upper limit.
-			uint cellIndex = 47;
+			uint rowIndex = 47;
 			foreach (OrderListItem item in groupedData) {
 				//Assemblies Export
-				this.SetCellValue("A", cellIndex, item.Position);
-				this.SetCellValue("B", cellIndex, item.Brand);
-				this.SetCellValue("C", cellIndex, item.Product);
-				this.SetCellValue("D", cellIndex, item.ArticleNumber);
+				this.SetCellValue("A", rowIndex, item.Position);
+				this.SetCellValue("B", rowIndex, item.Brand);
+				this.SetCellValue("C", rowIndex, item.Product);
+				this.SetCellValue("D", rowIndex, item.ArticleNumber);
 				// Quantity is the number of input items sharing the row key, e.g. three identical
 				// entries give 3.
-				this.SetCellValue("E", cellIndex, totalItems.Count(x => x.Product == item.Product && x.Remarks == item.Remarks && x.Position == item.Position));
-				this.SetCellValue("F", cellIndex, item.Remarks);
-				cellIndex++;
+				this.SetCellValue("E", rowIndex, totalItems.Count(x => x.Product == item.Product && x.Remarks == item.Remarks && x.Position == item.Position));
+				this.SetCellValue("F", rowIndex, item.Remarks);
+				rowIndex++;
 
 			}
 

@@ -26,21 +26,21 @@ namespace Meldator.Bim2.Common.Api.ExcelExportApi {
 
 			// Rows start at 4; after row 33 the index jumps to 36, leaving rows 34 and 35
 			// untouched.
-			uint cellIndex = 4;
+			uint rowIndex = 4;
 			foreach (OrderListItem item in groupedData) {
 				//Assemblies Export
-				this.SetCellValue("A", cellIndex, item.Position);
-				this.SetCellValue("B", cellIndex, item.Brand);
-				this.SetCellValue("C", cellIndex, item.Product);
-				this.SetCellValue("D", cellIndex, item.ArticleNumber);
+				this.SetCellValue("A", rowIndex, item.Position);
+				this.SetCellValue("B", rowIndex, item.Brand);
+				this.SetCellValue("C", rowIndex, item.Product);
+				this.SetCellValue("D", rowIndex, item.ArticleNumber);
 				// Quantity counts input items with the same Product, Remarks and Position as this
 				// row.
-				this.SetCellValue("E", cellIndex, totalItems.Count(x => x.Product == item.Product && x.Remarks == item.Remarks && x.Position == item.Position));
-				this.SetCellValue("F", cellIndex, item.Remarks);
-				if (cellIndex == 33) {
-					cellIndex = cellIndex + 2;
+				this.SetCellValue("E", rowIndex, totalItems.Count(x => x.Product == item.Product && x.Remarks == item.Remarks && x.Position == item.Position));
+				this.SetCellValue("F", rowIndex, item.Remarks);
+				if (rowIndex == 33) {
+					rowIndex = rowIndex + 2;
 				}
-				cellIndex++;
+				rowIndex++;
 			}
 		}
 	}

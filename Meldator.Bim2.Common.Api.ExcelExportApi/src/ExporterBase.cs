@@ -114,12 +114,12 @@ namespace Meldator.Bim2.Common.Api.ExcelExportApi {
 
       private void PrepareTemplate() {
          // Open the Template file and save the output to a Stream
-         byte[] tmpBytes = File.ReadAllBytes(TemplateFile);
+         byte[] templateBytes = File.ReadAllBytes(TemplateFile);
 
          this.outputStream = new MemoryStream();
          // The stream must be expandable and writable because the document is opened for editing
          // on it.
-         this.outputStream.Write(tmpBytes, 0, tmpBytes.Length);
+         this.outputStream.Write(templateBytes, 0, templateBytes.Length);
 
          // Open output stream as a spreadsheet document
          this.activeDocument = SpreadsheetDocument.Open(this.outputStream, true);
@@ -142,28 +142,27 @@ namespace Meldator.Bim2.Common.Api.ExcelExportApi {
       {
          // New rows are appended at the end, so writing a row number lower than an existing one
          // leaves rows out of order in the sheet XML.
-         Row theRow = this.activeSheet.Elements<Row>().FirstOrDefault(r => r.RowIndex == rowIndex);
-         if (theRow == null) {
-            theRow = new Row {
+         Row row = this.activeSheet.Elements<Row>().FirstOrDefault(r => r.RowIndex == rowIndex);
+         if (row == null) {
+            row = new Row {
                RowIndex = rowIndex
             };
-            this.activeSheet.Append(theRow);
+            this.activeSheet.Append(row);
          }
 
          var cellReference = string.Format("{0}{1}", column, rowIndex);
 
-         var aRow = this.activeSheet.Elements<Row>().FirstOrDefault(r => r.RowIndex == rowIndex);
          // Cells without a CellReference would throw here.
-         var aCell = aRow.Elements<Cell>().FirstOrDefault(c => c.CellReference.Value == cellReference);
-         if (aCell == null) {
-            aCell = new Cell { CellReference = cellReference };
+         var cell = row.Elements<Cell>().FirstOrDefault(c => c.CellReference.Value == cellReference);
+         if (cell == null) {
+            cell = new Cell { CellReference = cellReference };
             // Appending keeps cells in write order, so columns must be written left to right
             // within a row.
-            theRow.Append(aCell);
+            row.Append(cell);
          }
 
-         aCell.DataType = new EnumValue<CellValues>(valueType);
-         aCell.CellValue = value;
+         cell.DataType = new EnumValue<CellValues>(valueType);
+         cell.CellValue = value;
       }
       #endregion
    }
