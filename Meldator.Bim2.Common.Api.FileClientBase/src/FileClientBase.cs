@@ -74,7 +74,7 @@ namespace Meldator.Bim2.Common.Api.FileClientBase
         {
             var iv = new byte[16];
 
-            var array = Convert.FromBase64String(cipherText);
+            var buffer = Convert.FromBase64String(cipherText);
 
             using (Aes aes = Aes.Create())
             {
@@ -82,9 +82,9 @@ namespace Meldator.Bim2.Common.Api.FileClientBase
                 aes.IV = iv;
                 ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);
 
-                using (var memoryStream = new MemoryStream(array))
-                using (var cryptoStream = new CryptoStream((Stream)memoryStream, decryptor, CryptoStreamMode.Read))
-                using (var streamReader = new StreamReader((Stream)cryptoStream))
+                using (var memoryStream = new MemoryStream(buffer))
+                using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
+                using (var streamReader = new StreamReader(cryptoStream))
                 {
                     return streamReader.ReadToEnd();
                 }
