@@ -156,20 +156,20 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
             {
                 for (int i = 0; i < hitItem.mounting_rebars.Count(); i++)
                 {
-                    var mounting_rebar = hitItem.mounting_rebars.ElementAt(i);
+                    var mountingRebar = hitItem.mounting_rebars.ElementAt(i);
 
-                    if (mounting_rebar.positions == null)
+                    if (mountingRebar.positions == null)
                      {
                        // A mounting rebar without positions gets a single position at 0, so it is
                        // still drawn once instead of being dropped by the positions check. This
                        // writes into the item itself.
-                       mounting_rebar.positions = new double[1];
+                       mountingRebar.positions = new double[1];
                      }
 
 
                     // The index suffix keeps keys unique, e.g. "rebar_mounting_rebars_0",
                     // "rebar_mounting_rebars_1".
-                    ParseAndAdd("mounting_rebars" + $"_{i}", mounting_rebar);
+                    ParseAndAdd("mounting_rebars" + $"_{i}", mountingRebar);
                 }
             }
 
@@ -186,17 +186,17 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
             // generic objects checking for angle brackets
             if (hitItem.generic_objects != null && hitItem.generic_objects.Length != 0)
             {
-                foreach (var go in hitItem.generic_objects)
+                foreach (var genericObject in hitItem.generic_objects)
                 {
-                    if (go == null)
+                    if (genericObject == null)
                         continue;
 
-                    if (string.IsNullOrEmpty(go.name))
+                    if (string.IsNullOrEmpty(genericObject.name))
                         continue;
 
                     // Only these two bracket names produce a body. Other generic objects are
                     // ignored.
-                    if (!go.name.Equals("angled_slotted_bracket_M16") && !go.name.Equals("angled_slotted_bracket_M22"))
+                    if (!genericObject.name.Equals("angled_slotted_bracket_M16") && !genericObject.name.Equals("angled_slotted_bracket_M22"))
                         continue;
 
                     // create a new body
@@ -211,9 +211,9 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
                     {
                         Origins = new[]
                         {
-                            new Origin(go.origin.x - dx, go.origin.y - dz / 2, go.origin.z)
+                            new Origin(genericObject.origin.x - dx, genericObject.origin.y - dz / 2, genericObject.origin.z)
                             {
-                                Rotations = RebarConverter.ParseRotations(go.origin).ToList()
+                                Rotations = RebarConverter.ParseRotations(genericObject.origin).ToList()
                             }
                         },
                         MinPoint = new Point3D(0, 0, 0),
@@ -329,10 +329,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
 
 		internal static Component ParseCsBs(FullHitItem hitItem, Point3D point)
         {
-            var parts = new Dictionary<string, Component>();
-            var concrete_cover = ToMeter(hitItem.concrete_cover_mm, hitItem.concrete_cover);
             var width = ToMeter(hitItem.thickness_mm, hitItem.thickness);
-            var height = ToMeter(hitItem.height_mm, hitItem.height);
 			// This reads the thickness again, the same value as width.
 			var diameter = ToMeter(hitItem.thickness_mm, hitItem.thickness);
 
@@ -346,19 +343,19 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
 			// extrusion has none until then.
 			var extrusion = CreateCsbsExtrusion(+0.0233, diameter, csbsZPos, csbLength);
 
-			var x_locs_csb = new List<Origin>();
+			var csbsOrigins = new List<Origin>();
 
-			foreach (var e_pos in hitItem.csbs.positions)
+			foreach (var position in hitItem.csbs.positions)
 			{
-				x_locs_csb.Add(new Origin
+				csbsOrigins.Add(new Origin
 				{
 					X = point.X - 0.0233 - diameter / 2,
-					Y = point.Y + e_pos - MM2M(20), // Y offset stems from csbs relativ
+					Y = point.Y + position - MM2M(20), // Y offset stems from csbs relativ
 					Z = point.Z + csbsZPos,
 				});
 			}
 
-			extrusion.Origins = x_locs_csb;
+			extrusion.Origins = csbsOrigins;
 
             return extrusion;
         }
@@ -408,14 +405,12 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
         {
             // The styles are lazy LINQ queries over the given keys. They are evaluated when read,
             // not here. A key may fall into more than one style if it holds more than one tag.
-            var tmp = new Dictionary<string, IEnumerable<string>>
+            return new Dictionary<string, IEnumerable<string>>
             {
                 { "steel", parts.Where(x => x.ToLower().Contains("rebar")) },
                 { "csbs", parts.Where(x => x.ToLower().Contains("csbs")) },
                 { "common", parts.Where(x => x.ToLower().Contains(INSULATION_BODY_NAME) || x.ToLower().Contains("direction_arrow")) }
             };
-
-            return tmp;
         }
 
         internal static LogModel ParseLog(IEnumerable<string> parts)
@@ -425,24 +420,24 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi.Converter
             var low = parts.Where(x => x.ToLower().Contains("csbs"));
 
 			// This holds every insulation body, the main one and the bracket ones.
-			var last_body = parts.Where(x => x.ToLower().Contains(INSULATION_BODY_NAME));
+			var bodies = parts.Where(x => x.ToLower().Contains(INSULATION_BODY_NAME));
 
 
 			// Medium and Low get the same content: all bodies plus the arrow. Rebars and csbs
 			// appear only in High. The computed low list is not included in either.
-			var high_medium = new List<string>();
-            high_medium.AddRange(last_body);
-            high_medium.AddRange(medium);
+			var mediumParts = new List<string>();
+            mediumParts.AddRange(bodies);
+            mediumParts.AddRange(medium);
 
-            var medium_low = new List<string>();
-            medium_low.AddRange(last_body);
-            medium_low.AddRange(medium);
+            var lowParts = new List<string>();
+            lowParts.AddRange(bodies);
+            lowParts.AddRange(medium);
 
 			return new LogModel()
             {
                 High = parts.ToList(),
-                Medium = high_medium,
-                Low = medium_low
+                Medium = mediumParts,
+                Low = lowParts
             };
         }
     }

@@ -30,8 +30,7 @@ namespace Meldator.Bim2.Common.Api.HitSelectorApi
         public async Task<IEnumerable<FilterItem>> GetFilter(IDictionary<string, object> options)
         {
             string result = await PostRequest(FILTER_URL, new HitItemPayload(options));
-            IEnumerable<FilterItem> response = JsonConvert.DeserializeObject<IEnumerable<FilterItem>>(result);
-            return response;
+            return JsonConvert.DeserializeObject<IEnumerable<FilterItem>>(result);
         }
 
         public async Task<IDictionary<string, IEnumerable<object>>> GetOptions(IDictionary<string, object> options)
