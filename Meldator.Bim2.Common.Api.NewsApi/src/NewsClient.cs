@@ -35,8 +35,7 @@ namespace Meldator.Bim2.Common.Api.NewsApi
             // Select is lazy, so GetItem runs each time the result is enumerated and any missing
             // dictionary fails then, not here. The enabled flag is not checked, so disabled
             // entries are returned too.
-            var items = news.Select(x => x.GetItem(language));
-            return items;
+            return news.Select(x => x.GetItem(language));
 
         }
     }
