@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
 
-namespace Meldator.Bim2.Common.Api.TranslationApi.Converterrs {
+namespace Meldator.Bim2.Common.Api.TranslationApi.Converters {
     /// <summary>
     /// The first value must be a Translation; the rest are joined with dots into a key, e.g.
     /// "products", "x", "code".
@@ -13,8 +13,7 @@ namespace Meldator.Bim2.Common.Api.TranslationApi.Converterrs {
             if (values.Length <= 1) {
                 return "invalid translation";
             }
-            var first = values.ElementAt(0);
-            var translation = first as Translation;
+            var translation = values.ElementAt(0) as Translation;
             // Unlike a too-short value list, a wrong first value throws instead of returning text.
             if (translation == null) {
                 throw new ArgumentException($"Translation expected at 0");

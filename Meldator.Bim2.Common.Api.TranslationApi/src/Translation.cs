@@ -36,7 +36,7 @@ namespace Meldator.Bim2.Common.Api.TranslationApi {
                 }
                 var internalKey = key.ToLower();
                 try {
-                    var seg = internalKey.Split('.');
+                    var segments = internalKey.Split('.');
 
                     // A key without a dot, such as "gui_general", is invalid rather than not
                     // found.
@@ -44,56 +44,56 @@ namespace Meldator.Bim2.Common.Api.TranslationApi {
                         throw new FormatException();
                     }
 
-                    if (seg.Length < 1) {
+                    if (segments.Length < 1) {
                         throw new FormatException();
                     }
 
-                    switch (seg[0]) {
+                    switch (segments[0]) {
 
                         case "gui_general":
                             // Only the second segment is used; "gui_general.save.extra" reads
                             // "save".
-                            return GetDictionaryValue(File.GuiGeneral, seg[1]);
+                            return GetDictionaryValue(File.GuiGeneral, segments[1]);
 
                         case "gui_configuration":
-                            return GetDictionaryValue(File.GuiConfiguration, seg[1]);
+                            return GetDictionaryValue(File.GuiConfiguration, segments[1]);
 
                         case "products": {
 
                                 // Three segments pass this check, but the named sections need a
                                 // fourth; "products.x.material" falls to IndexOutOfRange and
                                 // reports invalid.
-                                if (seg.Length < 3) {
+                                if (segments.Length < 3) {
                                     throw new FormatException();
                                 }
 
-                                var product = seg[1];
+                                var product = segments[1];
                                 // Linear scan comparing lowercased keys, because the stored keys
                                 // keep their file casing.
                                 if (File.Products.Any(x => x.Key.ToLower().Equals(product))) {
                                     ProductTranslation translation = File.Products.First(x => x.Key.ToLower().Equals(product)).Value;
-                                    switch (seg[2]) {
+                                    switch (segments[2]) {
                                         case "type_description":
-                                            return GetDictionaryValue(translation.TypeDescription, seg[3]);
+                                            return GetDictionaryValue(translation.TypeDescription, segments[3]);
                                         case "type_name":
-                                            return GetDictionaryValue(translation.TypeName, seg[3]);
+                                            return GetDictionaryValue(translation.TypeName, segments[3]);
                                         case "material":
-                                            return GetDictionaryValue(translation.Material, seg[3]);
+                                            return GetDictionaryValue(translation.Material, segments[3]);
                                         case "sub_type_description":
-                                            return GetDictionaryValue(translation.SubTypeDescription, seg[3]);
+                                            return GetDictionaryValue(translation.SubTypeDescription, segments[3]);
                                         default:
                                             // Unknown section names are looked up directly in
                                             // Other, e.g. "products.x.code".
-                                            return GetDictionaryValue(translation.Other, seg[2]);
+                                            return GetDictionaryValue(translation.Other, segments[2]);
                                     }
                                 } else throw new KeyNotFoundException();
                             }
                         case "cad":
-                            if (seg.Length < 3) {
+                            if (segments.Length < 3) {
                                 throw new FormatException();
                             }
-                            var usage = seg.ElementAt(1);
-                            var cadTranslation = seg.ElementAt(2);
+                            var usage = segments.ElementAt(1);
+                            var cadTranslation = segments.ElementAt(2);
                             // Like the other sections, CAD lookups ignore the case of stored keys;
                             // a missing usage or entry throws KeyNotFoundException, reported as
                             // not found.

@@ -56,20 +56,20 @@ namespace Meldator.Bim2.Common.Api.TranslationApi {
                 return translation;
             }
 
-            foreach (var o in other) {
+            foreach (var entry in other) {
                 // Only these two sections are skipped; type_name and sub_type_description objects
                 // are stored in Other as their JSON text.
-                if (o.Key == "type_description"
-                    || o.Key == "material") {
+                if (entry.Key == "type_description"
+                    || entry.Key == "material") {
                     continue;
                 }
 
-                if (o.Value == null) {
+                if (entry.Value == null) {
                     continue;
                 }
 
                 // A duplicate key here throws; JSON keys within one object come through once each.
-                translation.Other.Add(o.Key, o.Value.ToString());
+                translation.Other.Add(entry.Key, entry.Value.ToString());
             }
 
             

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
 
-namespace Meldator.Bim2.Common.Api.TranslationApi.Converterrs {
+namespace Meldator.Bim2.Common.Api.TranslationApi.Converters {
     /// <summary>
     /// Takes translation, CAD name and entry key, and builds "cad.{cad}.{entry}" for the
     /// translation indexer.

@@ -44,10 +44,10 @@ namespace Meldator.Bim2.Common.Api.TranslationApi {
             // waiting here.
             Task.Run(async () => {
                 var content = await GetFileContent(file, false, true);
-                TranslationFile translations = JsonConvert.DeserializeObject<TranslationFile>(content);
+                TranslationFile translationFile = JsonConvert.DeserializeObject<TranslationFile>(content);
 
                 // The requested culture string is stored, not the matched file code.
-                translation = new Translation(culture, translations);
+                translation = new Translation(culture, translationFile);
             }).Wait();
 
             return translation;
