@@ -210,12 +210,12 @@ namespace Meldator.Bim2.Common.CadLink
         /// <summary>
         /// Method to invoke the change of the active family
         /// </summary>
-        /// <param name="familyy"></param>
-        public void NotifyFamilyChanged(string familyy)
+        /// <param name="family"></param>
+        public void NotifyFamilyChanged(string family)
         {
             // The name is passed through unchanged, including null, and handlers run synchronously
             // as with NotifyProductChange.
-            OnFamilyChanged?.Invoke(familyy);
+            OnFamilyChanged?.Invoke(family);
         }
         /// <summary>
         /// Object containing strings translated for the active language
