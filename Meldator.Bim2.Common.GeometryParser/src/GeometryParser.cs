@@ -184,7 +184,7 @@ namespace Meldator.Bim2.Common.GeometryParser
                     (kvp) =>
                     {
                         var unitValue = UnitExtensions.ConvertTo(Unit.mm, kvp.id.Unit, kvp.Item2);
-                        return (object)kvp.id.Type.ToType(unitValue);
+                        return kvp.id.Type.ToType(unitValue);
                     });
         }
 
@@ -196,7 +196,7 @@ namespace Meldator.Bim2.Common.GeometryParser
                     (kvp) =>
                     {
                         var unitValue = UnitExtensions.ConvertTo(Unit.mm, kvp.id.Unit, kvp.Item2);
-                        return (object)kvp.id.Type.ToType(unitValue);
+                        return kvp.id.Type.ToType(unitValue);
                     });
         }
 
