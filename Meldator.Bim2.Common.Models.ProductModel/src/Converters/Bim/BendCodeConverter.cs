@@ -41,7 +41,7 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
 
         private double bendDiameter;
         private double lastDeltaEndTrim;
-        private Matrix4x4 BBmatrix = Matrix4x4.Identity;
+        private Matrix4x4 twistMatrix = Matrix4x4.Identity;
 
 
 
@@ -119,9 +119,9 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
                         NumberStyles.Any, CultureInfo.InvariantCulture,
                         out double length))
                     {
-                        var lineSegement = new RebarSegment(RebarSegmentType.Straight);
-                        lineSegement.Length = length / 1000.0;
-                        RebarSegments.AddLast(lineSegement);
+                        var lineSegment = new RebarSegment(RebarSegmentType.Straight);
+                        lineSegment.Length = length / 1000.0;
+                        RebarSegments.AddLast(lineSegment);
                     }
                 }
                 else if (code.ElementAt(splitIndex) == 'w')
@@ -199,7 +199,7 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
                         {
                             // This must run before lastCornerPoint is built, because the call also
                             // sets lastDeltaEndTrim for the following bend.
-                            head.Value.Length -= GetStraigthTrim(head); // line shrinken because of bending radius
+                            head.Value.Length -= GetStraightTrim(head); // line shrinken because of bending radius
 
                             head.Value.StartPoint = lastPointEnd;
                             // A bend turns the heading by half its angle, and the straight after
@@ -270,9 +270,9 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
         /// </summary>
         private void CleanRebarSegmentList()
         {
-            var cleantList = new LinkedList<RebarSegment>();
+            var cleanList = new LinkedList<RebarSegment>();
 
-            BBmatrix = Matrix4x4.Identity;
+            twistMatrix = Matrix4x4.Identity;
 
             foreach (var segment in RebarSegments)
             {
@@ -289,25 +289,25 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
 
                 // The twists gathered so far are applied before this segment's own twist is added,
                 // so a twist moves only what follows it.
-                if (!BBmatrix.IsIdentity)
-                    TransformSegment(segment, BBmatrix);
+                if (!twistMatrix.IsIdentity)
+                    TransformSegment(segment, twistMatrix);
 
                 if (segment.Type == RebarSegmentType.Straight && segment.DeltaAngle != 0)
                 {
                     Matrix4x4 matrix = GetRotationMatrix(segment.StartPoint, segment.EndPoint, segment.DeltaAngle);
                     // With System.Numerics row vectors, Multiply(A, B) applies A first. Older
                     // twists act first and the newest one is applied last.
-                    BBmatrix = Matrix4x4.Multiply(BBmatrix, matrix);
+                    twistMatrix = Matrix4x4.Multiply(twistMatrix, matrix);
                 }
 
-                cleantList.AddLast(segment);
+                cleanList.AddLast(segment);
                 TestAllplanList.Add(segment);
             }
 
-            endPoint = cleantList.Last().EndPoint;
+            endPoint = cleanList.Last().EndPoint;
 
             RebarSegments.Clear();
-            RebarSegments = cleantList;
+            RebarSegments = cleanList;
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
         /// (bendDiameter/2 + diameter), capped at bendDiameter/2 + diameter. Example: a 90° bend
         /// with bend diameter 0.04 and bar diameter 0.01 gives tan 45° × 0.03 = 0.03.
         /// </summary>
-        private double GetStraigthTrim(LinkedListNode<RebarSegment> head)
+        private double GetStraightTrim(LinkedListNode<RebarSegment> head)
         {
             double firstTrim = 0.0;
             if (head.Previous != null)
@@ -368,11 +368,11 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
         /// </summary>
         private Point3D GetBendingEndPoint(RebarSegment bowSegment, double currentAngle)
         {
-            double factor = Math.Abs(((bowSegment.BendDiameter / 2.0) + (diameter / 2.0)) * Math.Sin(bowSegment.DeltaAngle / 2.0) * 2.0);
+            double chordLength = Math.Abs(((bowSegment.BendDiameter / 2.0) + (diameter / 2.0)) * Math.Sin(bowSegment.DeltaAngle / 2.0) * 2.0);
             var endPoint = new Point3D(
-                bowSegment.StartPoint.X + Math.Cos(currentAngle) * factor,
+                bowSegment.StartPoint.X + Math.Cos(currentAngle) * chordLength,
                 0.0,
-                bowSegment.StartPoint.Z + Math.Sin(currentAngle) * factor);
+                bowSegment.StartPoint.Z + Math.Sin(currentAngle) * chordLength);
 
             return endPoint;
         }
@@ -447,13 +447,13 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
         /// The path runs along local Z for the trimmed length. The Z rotation of π/2 − angle turns
         /// it onto the heading in the XZ plane.
         /// </summary>
-        private Extrusion CreateCylinder(RebarSegment straigth, double currentAngle)
+        private Extrusion CreateCylinder(RebarSegment straight, double currentAngle)
         {
             var extrusion = new Extrusion();
 
-            var origin = new Origin(straigth.StartPoint.X,
+            var origin = new Origin(straight.StartPoint.X,
                 0.0,
-                straigth.StartPoint.Z, //origin
+                straight.StartPoint.Z, //origin
                 new List<Rotation>() { new Rotation(0, 0, Math.PI / 2 - currentAngle) }//axis rotation
                 );
 
@@ -463,7 +463,7 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
                                 new Point3D(),
                                 ProfilePoint.ProfilePointType.PolyLine_Point),
                          new ProfilePoint(
-                                new Point3D(0.0, 0.0, straigth.Length),
+                                new Point3D(0.0, 0.0, straight.Length),
                                 ProfilePoint.ProfilePointType.PolyLine_Point)
             };
 
@@ -496,18 +496,18 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
         /// <summary>
         /// Row-vector product: the point times the matrix, with M41 to M43 as the translation.
         /// </summary>
-        private Point3D MultiplyVectorMatrix(Point3D point, Matrix4x4 BBmatrix)
+        private Point3D MultiplyVectorMatrix(Point3D point, Matrix4x4 twistMatrix)
         {
             var newPoint = new Point3D(
-                BBmatrix.M11 * point.X +
-                BBmatrix.M21 * point.Y +
-                BBmatrix.M31 * point.Z + BBmatrix.M41,
-                BBmatrix.M12 * point.X +
-                BBmatrix.M22 * point.Y +
-                BBmatrix.M32 * point.Z + BBmatrix.M42,
-                BBmatrix.M13 * point.X +
-                BBmatrix.M23 * point.Y +
-                BBmatrix.M33 * point.Z + BBmatrix.M43);
+                twistMatrix.M11 * point.X +
+                twistMatrix.M21 * point.Y +
+                twistMatrix.M31 * point.Z + twistMatrix.M41,
+                twistMatrix.M12 * point.X +
+                twistMatrix.M22 * point.Y +
+                twistMatrix.M32 * point.Z + twistMatrix.M42,
+                twistMatrix.M13 * point.X +
+                twistMatrix.M23 * point.Y +
+                twistMatrix.M33 * point.Z + twistMatrix.M43);
 
             return newPoint;
         }
@@ -515,23 +515,23 @@ namespace Meldator.Bim2.Common.Models.ProductModel.Converters.Bim
         /// All four points are moved, including ones a straight never sets, so they stay consistent
         /// for every segment type.
         /// </summary>
-        private void TransformSegment(RebarSegment segment, Matrix4x4 BBmatrix)
+        private void TransformSegment(RebarSegment segment, Matrix4x4 twistMatrix)
         {
-            segment.StartPoint = MultiplyVectorMatrix(segment.StartPoint, BBmatrix);
-            segment.EndPoint = MultiplyVectorMatrix(segment.EndPoint, BBmatrix);
-            segment.CenterPoint = MultiplyVectorMatrix(segment.CenterPoint, BBmatrix);
-            segment.CornerPoint = MultiplyVectorMatrix(segment.CornerPoint, BBmatrix);
+            segment.StartPoint = MultiplyVectorMatrix(segment.StartPoint, twistMatrix);
+            segment.EndPoint = MultiplyVectorMatrix(segment.EndPoint, twistMatrix);
+            segment.CenterPoint = MultiplyVectorMatrix(segment.CenterPoint, twistMatrix);
+            segment.CornerPoint = MultiplyVectorMatrix(segment.CornerPoint, twistMatrix);
         }
 
         private FreeRotation CreateFreeRotationComponent(RebarSegment segment)
         {
-            var fr = new FreeRotation();
+            var freeRotation = new FreeRotation();
 
-            fr.StartPoint = segment.StartPoint;
-            fr.EndPoint = segment.EndPoint;
-            fr.RotationAngle = segment.DeltaAngle;
+            freeRotation.StartPoint = segment.StartPoint;
+            freeRotation.EndPoint = segment.EndPoint;
+            freeRotation.RotationAngle = segment.DeltaAngle;
 
-            return fr;
+            return freeRotation;
         }
     }
 }
