@@ -12,10 +12,10 @@ namespace Meldator.Bim2.Common.SoftwareCommons
                 return AppEnvironment.Production;
 
             var environments = System.Enum.GetValues(typeof(AppEnvironment));
-            foreach (var env2 in environments)
+            foreach (var environment in environments)
             {
-                if (env2.ToString().ToLower() == str.ToLower())
-                    return (AppEnvironment)env2;
+                if (environment.ToString().ToLower() == str.ToLower())
+                    return (AppEnvironment)environment;
             }
             // Unknown names fall back to Production.
             return AppEnvironment.Production;
