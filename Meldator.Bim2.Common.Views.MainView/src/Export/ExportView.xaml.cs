@@ -38,9 +38,9 @@ namespace Meldator.Bim2.Common.Views.MainView.Export
     MethodBase.GetCurrentMethod().DeclaringType,
     new PropertyMetadata(null, (s, e) =>
     {
-        var sender = s as ExportView;
-        sender.MainViewModel.OnCountrySpecificsChanged += sender.UpdateTemplateList;
-        sender.UpdateTemplateList(sender.MainViewModel.CountrySpecifics);
+        var view = s as ExportView;
+        view.MainViewModel.OnCountrySpecificsChanged += view.UpdateTemplateList;
+        view.UpdateTemplateList(view.MainViewModel.CountrySpecifics);
 
     })); public MainViewModel MainViewModel
         {
@@ -194,22 +194,22 @@ namespace Meldator.Bim2.Common.Views.MainView.Export
         }
 
         /// <summary>
-        /// The country argument receives the item's Template value. Write must come before Save.
+        /// The template is the item's Template value. Write must come before Save.
         /// </summary>
-        private void ExportPartList(string path, string country, IEnumerable<OrderListItem> orderListItems)
+        private void ExportPartList(string path, string template, IEnumerable<OrderListItem> orderListItems)
         {
             var templatesPath = FileHelper.PartListTemplatesPath;
-            var pl = new PartListExporter(templatesPath, country, FALLBACK_LANGUAGE);
-            pl.Write(orderListItems);
-            pl.Save(path);
+            var exporter = new PartListExporter(templatesPath, template, FALLBACK_LANGUAGE);
+            exporter.Write(orderListItems);
+            exporter.Save(path);
         }
 
-        private void ExportOrderList(string path, string country, IEnumerable<OrderListItem> orderListItems)
+        private void ExportOrderList(string path, string template, IEnumerable<OrderListItem> orderListItems)
         {
             var templatesPath = FileHelper.OrderListTemplatesPath;
-            var ol = new OrderListExporter(templatesPath, country, FALLBACK_LANGUAGE);
-            ol.Write(orderListItems);
-            ol.Save(path);
+            var exporter = new OrderListExporter(templatesPath, template, FALLBACK_LANGUAGE);
+            exporter.Write(orderListItems);
+            exporter.Save(path);
         }
 
         /// <summary>

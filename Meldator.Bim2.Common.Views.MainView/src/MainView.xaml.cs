@@ -208,7 +208,7 @@ namespace Meldator.Bim2.Common.Views.MainView
                         throw new ArgumentException($"Type: {e.Type} is not known");
                     }
                     var file = Path.Combine(FileHelper.CollectionsFolder, type.File);
-                    this.configurationView.LoadFamiliy(file, collection, type.Type, true);
+                    this.configurationView.LoadFamily(file, collection, type.Type, true);
                     this.configurationView.LoadReference(e.Reference, e.InsertionPoint, e.GuiValues); ;
                     ViewModel.IsConfigurationEnabled = true;
                     this.SwitchView(ViewState.Configuration);
@@ -305,7 +305,7 @@ namespace Meldator.Bim2.Common.Views.MainView
         {
             try
             {
-                this.configurationView.LoadFamiliy(path, collection, productType, false);
+                this.configurationView.LoadFamily(path, collection, productType, false);
                 ViewModel.IsConfigurationEnabled = true;
                 SwitchView(ViewState.Configuration);
             }

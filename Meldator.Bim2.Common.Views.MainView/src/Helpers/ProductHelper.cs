@@ -53,15 +53,15 @@ namespace Meldator.Bim2.Common.Views.MainView.Helpers
 
         private static string GetInsertionPointLocation(Product product)
         {
-            int type = 0;
-            if (product.Bim.InsertionPoint.SelectedInsertionPoint.IsMin) { type = 0; }
-            else if (product.Bim.InsertionPoint.SelectedInsertionPoint.IsMid) { type = 1; }
-            else { type = 2; }
+            int level = 0;
+            if (product.Bim.InsertionPoint.SelectedInsertionPoint.IsMin) { level = 0; }
+            else if (product.Bim.InsertionPoint.SelectedInsertionPoint.IsMid) { level = 1; }
+            else { level = 2; }
 
 
             // Digit for the level (0 min, 1 mid, 2 for anything else) followed by the point
             // number, so min with point 3 gives "03".
-            return $"{type}{product.Bim.InsertionPoint.InsertionPointNumber}";
+            return $"{level}{product.Bim.InsertionPoint.InsertionPointNumber}";
         }
 
         private static InsertionPointConfig GetInsertionPointConfig(Product product)
@@ -102,15 +102,15 @@ namespace Meldator.Bim2.Common.Views.MainView.Helpers
 
             string selectedCountry = MainView.Instance.ViewModel.Settings.SelectedCountry;
 
-            (string folder, string type, string fileName) = MainView.Instance.libraryView.ReverseLookup(productKey, product.General.Type, selectedCountry);
+            (string family, string type, string fileName) = MainView.Instance.libraryView.ReverseLookup(productKey, product.General.Type, selectedCountry);
 
             Dictionary<object, object> attributes = new Dictionary<object, object>();
             // With addAttributes false the event carries an empty dictionary rather than null.
             if (addAttributes)
             {
-                // The folder from the reverse lookup is passed as the product key and the type as
+                // The family from the reverse lookup is passed as the product key and the type as
                 // the collection, matching GetAttributes' parameter order.
-                attributes = await GetAttributes(product, folder, type, guiValues, softwareType);
+                attributes = await GetAttributes(product, family, type, guiValues, softwareType);
             }
 
             string filePath = Path.Combine(FileHelper.CollectionsFolder, fileName);
@@ -137,7 +137,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Helpers
                 Bim = product.Bim,
                 Attributes = attributes,
                 Geometry = product.General.Geometry,
-                ViewConfiguration = GetViewConfiguration(product, productKey, folder, type),
+                ViewConfiguration = GetViewConfiguration(product, productKey, family, type),
                 AllRevitVisibilities = revitFeatures
             };
         }

@@ -36,7 +36,7 @@ public partial class InformationView : UserControl
         Process.Start(new ProcessStartInfo("https://www.vendor.example/de_DE/unternehmen/datenschutzrichtlinie") { UseShellExecute = true });
     }
     
-    private void TextBlock_MouseDown(object sender, MouseButtonEventArgs e)
+    private void WarrantyClicked(object sender, MouseButtonEventArgs e)
     {
         Process.Start(new ProcessStartInfo("https://www.vendor.example/de_DE/downloads/gewaehrleistung") { UseShellExecute = true });
     }
@@ -52,7 +52,7 @@ public partial class InformationView : UserControl
     /// Preview tunnels, so this fires before child controls under the logo can consume the
     /// mouse-up.
     /// </summary>
-    private void UIElement_OnPreviewMouseUp(object sender, MouseButtonEventArgs e)
+    private void DeveloperWebsiteClicked(object sender, MouseButtonEventArgs e)
     {
         Process.Start(new ProcessStartInfo("https://www.developer.example") { UseShellExecute = true });
         e.Handled = true;

@@ -109,25 +109,25 @@ namespace Meldator.Bim2.Common.Views.MainView.Library
 			// Only the part after the last hyphen is compared, ignoring case, so "de-CH" matches
 			// types listing "ch". A country without a hyphen is compared whole, and a null
 			// argument throws.
-			var neutralCounty = country.Split('-').Last();
-			var path = AllCollections.Where(x => x.Family.ToLower().Equals(product.ToLower())) // find the collection of interest
+			var neutralCountry = country.Split('-').Last();
+			var productType = AllCollections.Where(x => x.Family.ToLower().Equals(product.ToLower())) // find the collection of interest
 				.SelectMany(x => x.Types).Where(x => //search among the elements of this collection, using only those that are applicable to the current country
 				{
 					if (x.Countries == null)
 						return true;
 
-					if (x.Countries.Any(c => c.ToLower().Equals(neutralCounty.ToLower())))
+					if (x.Countries.Any(c => c.ToLower().Equals(neutralCountry.ToLower())))
 						return true;
 
 					return false;
 				})
 				.Where(x => x.Type.ToLower().Equals(type.ToLower())).FirstOrDefault();
-			if (path == null)
+			if (productType == null)
 			{
 				throw new EntryPointNotFoundException("no entry point for " + product + "/" + type + "/" + country);
 			}
 
-			return (path.Family, path.Type, path.File);
+			return (productType.Family, productType.Type, productType.File);
 		}
 
 		private void Load_Collections()

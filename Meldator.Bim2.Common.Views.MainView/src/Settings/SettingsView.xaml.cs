@@ -173,33 +173,33 @@ namespace Meldator.Bim2.Common.Views.MainView.Settings
             Button btn = sender as Button;
             string type = btn.Tag as string;
 
-            var whatever = GetPath(type);
+            var path = GetPath(type);
 
-            if (string.IsNullOrEmpty(whatever))
+            if (string.IsNullOrEmpty(path))
                 return;
-            if (!Directory.Exists(whatever))
+            if (!Directory.Exists(path))
                 return;
 
             // for .NET Core you need to add UseShellExecute = true
             // see https://docs.microsoft.com/dotnet/api/system.diagnostics.processstartinfo.useshellexecute#property-value
-            Process.Start(new ProcessStartInfo(whatever) { UseShellExecute = true });
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
         }
 
         private void Save_settings(object sender, RoutedEventArgs e)
         {
-            using (System.Windows.Forms.SaveFileDialog saveFileDialog1 = new System.Windows.Forms.SaveFileDialog())
+            using (System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog())
             {
                 try
                 {
-                    saveFileDialog1.InitialDirectory = MainViewModel.Settings.ProjectSettingsPath;
+                    saveFileDialog.InitialDirectory = MainViewModel.Settings.ProjectSettingsPath;
 
-                    saveFileDialog1.Filter = "Meldator setting files (*.lvt2)|*.lvt2";
-                    saveFileDialog1.FilterIndex = 1;
+                    saveFileDialog.Filter = "Meldator setting files (*.lvt2)|*.lvt2";
+                    saveFileDialog.FilterIndex = 1;
 
-                    if (saveFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    if (saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                         return;
 
-                    string fileName = saveFileDialog1.FileName;
+                    string fileName = saveFileDialog.FileName;
 
                     var wrapper = new SettingsWrapper
                     {
@@ -226,21 +226,21 @@ namespace Meldator.Bim2.Common.Views.MainView.Settings
 
         private void Load_settings(object sender, RoutedEventArgs e)
         {
-            using (System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog())
+            using (System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog())
             {
-                openFileDialog1.InitialDirectory = MainViewModel.Settings.ProjectSettingsPath;
+                openFileDialog.InitialDirectory = MainViewModel.Settings.ProjectSettingsPath;
 
-                openFileDialog1.Filter = "Meldator setting files (*.lvt2)|*.lvt2";
-                openFileDialog1.FilterIndex = 1;
+                openFileDialog.Filter = "Meldator setting files (*.lvt2)|*.lvt2";
+                openFileDialog.FilterIndex = 1;
 
-                if (openFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                if (openFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                     return;
 
-                string fileName = openFileDialog1.FileName;
+                string fileName = openFileDialog.FileName;
                 try
                 {
-                    var sr = File.ReadAllText(fileName);
-                    var wrapper = SettingsWrapper.FromBase64(sr);
+                    var base64 = File.ReadAllText(fileName);
+                    var wrapper = SettingsWrapper.FromBase64(base64);
                     MainViewModel.Settings = wrapper.PluginSettings;
                     MainView.Instance.cadLink.SetCadSettings(wrapper.CadSettings);
                     StoreRegistry();

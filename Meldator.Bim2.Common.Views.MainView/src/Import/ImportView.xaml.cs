@@ -92,8 +92,8 @@ namespace Meldator.Bim2.Common.Views.MainView.Import {
                 // newly loaded model.
                 _products = null;
                 using (var client = new MultiPartClient(appEnvironment)) {
-                    var s = File.ReadAllText(path);
-                    client.Parse(s);
+                    var json = File.ReadAllText(path);
+                    client.Parse(json);
                     client.Validate();
                     MultipartModel = client.GetModel();
                     _products = await client.GetAllProducts();

@@ -40,7 +40,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Services
         {
             AddKeys(values);
 
-            return await Client.GetOptions(values as IDictionary<string, object>);
+            return await Client.GetOptions(values);
         }
 
         public async Task<Product> GetProduct(string product_key)

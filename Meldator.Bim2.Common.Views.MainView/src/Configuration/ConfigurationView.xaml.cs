@@ -105,7 +105,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
         /// </summary>
         public ConfigurationView()
         {
-            Logger = Logger = Framework.Logger.MeldatorLoggerFactory.Instance.GetLogger(); ;
+            Logger = Framework.Logger.MeldatorLoggerFactory.Instance.GetLogger();
             LoadingDialogTimer.Elapsed += LoadingDialogTimer_Elapsed;
             InitializeComponent();
             LoadingDialogTimer.Stop();
@@ -254,9 +254,9 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
 
                     // Only layouts implementing IBaseLayout ever decrement the counter. A counted
                     // layout that is not IBaseLayout keeps ContainerCount above zero.
-                    if (layout is IBaseLayout l)
+                    if (layout is IBaseLayout baseLayout)
                     {
-                        l.ChildrenLoaded += ContainerLoaded;
+                        baseLayout.ChildrenLoaded += ContainerLoaded;
                     }
 
                     containers.Add(layout);
@@ -314,7 +314,7 @@ namespace Meldator.Bim2.Common.Views.MainView.Configuration
             Task.Run(async () => { await ContainerLink.UpdateReference(reference, null, 0, null, null); });
         }
 
-        public void LoadFamiliy(string filePath, Collection collection, string productType, bool loadByReference = false)
+        public void LoadFamily(string filePath, Collection collection, string productType, bool loadByReference = false)
         {
             // Set before LoadUi so that ContainerLoaded, which can fire once layouts load, already
             // knows whether to skip the initial update.
