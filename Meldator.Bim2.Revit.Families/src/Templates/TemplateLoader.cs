@@ -103,22 +103,22 @@ public class TemplateLoader
         Autodesk.Revit.DB.Family? family = null;
         // A fresh family document is always opened. When the family already exists in the project,
         // the reference is swapped for the project's editable copy.
-        Document newFamTemp = Application.NewFamilyDocument(StructuralConnectionTemplatePath);
+        Document familyDocument = Application.NewFamilyDocument(StructuralConnectionTemplatePath);
         
-        Transaction transaction = new Transaction(newFamTemp);
+        Transaction transaction = new Transaction(familyDocument);
         try
         {
-            TransactionStatus tstatus = transaction.Start("NewTransactionForCreatingFamily");
+            transaction.Start("NewTransactionForCreatingFamily");
 
             if (familyExists)
             {
                 family = GetFamily(familyName);
-                newFamTemp = ActiveDocument.EditFamily(family);
+                familyDocument = ActiveDocument.EditFamily(family);
             }
 
             CopyPasteOptions copyOpts = new CopyPasteOptions();
             copyOpts.SetDuplicateTypeNamesHandler(new CustomCopyHandler());
-            FamilyManager familyManager = newFamTemp.FamilyManager;
+            FamilyManager familyManager = familyDocument.FamilyManager;
             FamilyManager = familyManager;
             // The first transaction is committed before CreateTypeFamily because that method opens
             // its own transactions on the same document.
@@ -129,11 +129,11 @@ public class TemplateLoader
             bool containTypeName = FamilyTypeExists(family, typeName);
             if (!containTypeName)
             {
-                CreateTypeFamily(newFamTemp, ActiveDocument, TemplatePath, typeName);
+                CreateTypeFamily(familyDocument, ActiveDocument, TemplatePath, typeName);
             }
 
-            transaction = new Transaction(newFamTemp);
-            tstatus = transaction.Start("NewTransactionForCreatingFamily");
+            transaction = new Transaction(familyDocument);
+            transaction.Start("NewTransactionForCreatingFamily");
 
             if (familyExists)
             { 
@@ -156,7 +156,7 @@ public class TemplateLoader
             // Loads with overwrite enabled, so reloading replaces the family and its parameter
             // values already in the project.
             transaction.Commit();
-            family = newFamTemp.LoadFamily(ActiveDocument, new FamilyLoaderHelper(true));
+            family = familyDocument.LoadFamily(ActiveDocument, new FamilyLoaderHelper(true));
 
             if (!familyExists)
             {
@@ -173,7 +173,7 @@ public class TemplateLoader
             {
                 try
                 {
-                    var param = newFamTemp.OwnerFamily.get_Parameter(BuiltInParameter.OMNICLASS_DESCRIPTION);
+                    var param = familyDocument.OwnerFamily.get_Parameter(BuiltInParameter.OMNICLASS_DESCRIPTION);
                     param.Set("TEST2");
                 }
                 catch
@@ -186,14 +186,14 @@ public class TemplateLoader
             // named typeName exists; the catch below then rolls back this step.
             transaction = new Transaction(ActiveDocument);
             transaction.Start("StoreViewConfiguration");
-            var customDataMeldatorParamater = result.LookupParameter("Custom Data MELDATOR");
+            var customDataMeldatorParameter = result.LookupParameter("Custom Data MELDATOR");
 
-            if (customDataMeldatorParamater is not null)
+            if (customDataMeldatorParameter is not null)
             {
                 // The view configuration is stored as JSON text on the type, so that it can be
                 // read back later.
-                string myJson = JsonConvert.SerializeObject(StaticData.ViewConfiguration);
-                bool pVal = customDataMeldatorParamater.Set(myJson);
+                string json = JsonConvert.SerializeObject(StaticData.ViewConfiguration);
+                customDataMeldatorParameter.Set(json);
             }
 
             LastCurrentType = typeName;
@@ -238,7 +238,7 @@ public class TemplateLoader
 
         }
         // Turns '=' and spaces into underscores. For example, "A=1 B" becomes "A_1_B_Vis".
-        string InnerFamilytypeParameterName = typeName.Replace("=", "_").Replace(" ", "_") + "_Vis";
+        string innerFamilyTypeParameterName = typeName.Replace("=", "_").Replace(" ", "_") + "_Vis";
 
         
 
@@ -250,7 +250,7 @@ public class TemplateLoader
         transaction.Start("NewTransactionAddingVisibility");
 
         FamilyManager familyManager = fatherDocument.FamilyManager;
-        FamilyParameter pVisibility = new ParameterHelper().CreateVisibilityParameter(familyManager, InnerFamilytypeParameterName);
+        FamilyParameter pVisibility = new ParameterHelper().CreateVisibilityParameter(familyManager, innerFamilyTypeParameterName);
 
         transaction.Commit();
 
@@ -308,12 +308,12 @@ public class TemplateLoader
         }
         catch { }
 
-        var famallId = new FilteredElementCollector(OuterFamilyDocument).OfClass(typeof(FamilyInstance)).ToList();
+        var familyInstances = new FilteredElementCollector(OuterFamilyDocument).OfClass(typeof(FamilyInstance)).ToList();
         // Throws when the document holds no family instance, so this must run after AddTypeFamily
         // has placed one.
-        var familyInst = famallId.First() as FamilyInstance;
+        var familyInst = familyInstances.First() as FamilyInstance;
 
-        var checkall = new FilteredElementCollector(OuterFamilyDocument).OfClass(typeof(Autodesk.Revit.DB.Level)).ToList();
+        var levels = new FilteredElementCollector(OuterFamilyDocument).OfClass(typeof(Autodesk.Revit.DB.Level)).ToList();
         var collector = new FilteredElementCollector(OuterFamilyDocument).WhereElementIsNotElementType().OfClass(typeof(Autodesk.Revit.DB.View));
         var elements = collector.First(x => x.GetType() == typeof(ViewSection));
 
@@ -331,20 +331,20 @@ public class TemplateLoader
 
 
             ReferenceArray referenceArr = new ReferenceArray();
-            referenceArr.Append(new Reference(checkall.First()));
+            referenceArr.Append(new Reference(levels.First()));
 
             referenceArr.Append(familyInst.HostFace);
 
             dimExists = OuterFamilyDocument.FamilyCreate.NewDimension(elements as View, line, referenceArr);
         }
-        FamilyParameter offsetFromFaceParam2 = OuterFamilyDocument.FamilyManager.get_Parameter(translated);
-        if (offsetFromFaceParam2 == null)
+        FamilyParameter offsetFromFaceParameter = OuterFamilyDocument.FamilyManager.get_Parameter(translated);
+        if (offsetFromFaceParameter == null)
         {
             // This is an instance length parameter under Constraints.
-            offsetFromFaceParam2 = OuterFamilyDocument.FamilyManager.AddParameter(translated, GroupTypeId.Constraints, SpecTypeId.Length, true);
+            offsetFromFaceParameter = OuterFamilyDocument.FamilyManager.AddParameter(translated, GroupTypeId.Constraints, SpecTypeId.Length, true);
         }
 
-        dimExists.FamilyLabel = offsetFromFaceParam2;
+        dimExists.FamilyLabel = offsetFromFaceParameter;
     }
 
     /// <summary>
@@ -358,7 +358,7 @@ public class TemplateLoader
         Transaction transaction = new Transaction(childDocument);
         transaction.Start("NewTransactionForCreatingFamily");
 
-        string InnerFamilytypeParameterName = typeName.Replace("=", "_").Replace(" ", "_") + "_Vis_" + StaticData.BimModel.InsertionPoint.InsertionPointNumber;
+        string innerFamilyTypeParameterName = typeName.Replace("=", "_").Replace(" ", "_") + "_Vis_" + StaticData.BimModel.InsertionPoint.InsertionPointNumber;
 
         transaction.Commit();
 
@@ -366,7 +366,7 @@ public class TemplateLoader
         transaction.Start("NewTransactionAddingVisibility");
 
         FamilyManager familyManager = fatherDocument.FamilyManager;
-        FamilyParameter pVisibility = new ParameterHelper().CreateVisibilityParameter(familyManager, InnerFamilytypeParameterName);
+        FamilyParameter pVisibility = new ParameterHelper().CreateVisibilityParameter(familyManager, innerFamilyTypeParameterName);
 
         transaction.Commit();
 
@@ -387,23 +387,23 @@ public class TemplateLoader
     /// created once and then reused. It ties the instance's Visible parameter to the given family
     /// parameter and returns the type that was used, or null.
     /// </summary>
-    public FamilySymbol AddTypeFamily(Family InnerFamily, Document OuterFamilyDocument, FamilyParameter familyVisibiltyParameter)
+    public FamilySymbol AddTypeFamily(Family InnerFamily, Document OuterFamilyDocument, FamilyParameter familyVisibilityParameter)
     {
-        FamilySymbol? GenericType = null;
-        FamilyInstance? famIst = null;
+        FamilySymbol? genericType = null;
+        FamilyInstance? familyInstance = null;
         foreach (ElementId elementId in InnerFamily.GetFamilySymbolIds())
         {
-            GenericType = OuterFamilyDocument.GetElement(elementId) as FamilySymbol;
+            genericType = OuterFamilyDocument.GetElement(elementId) as FamilySymbol;
 
             break;
         }
 
-        if (GenericType != null)
+        if (genericType != null)
         {
             // A symbol has to be active before an instance of it can be placed.
-            if (!GenericType.IsActive)
+            if (!genericType.IsActive)
             {
-                GenericType.Activate();
+                genericType.Activate();
             }
             var collector = new FilteredElementCollector(OuterFamilyDocument).WhereElementIsNotElementType().OfClass(typeof(Autodesk.Revit.DB.View));
             var elements = collector.First(x => x.GetType() == typeof(ViewSection));
@@ -417,14 +417,14 @@ public class TemplateLoader
             var pointOutside5 = new XYZ(0, 5.1, 0);
             var pointOutside6 = new XYZ(1, 0, 0);
 
-            var checkall = new FilteredElementCollector(OuterFamilyDocument).WhereElementIsNotElementType().OfClass(typeof(Autodesk.Revit.DB.ReferencePlane)).ToList();
+            var referencePlanes = new FilteredElementCollector(OuterFamilyDocument).WhereElementIsNotElementType().OfClass(typeof(Autodesk.Revit.DB.ReferencePlane)).ToList();
 
-            var ddsddWz4FolderElement = checkall.FirstOrDefault(x => x.Name == "CustomRefPlane") as ReferencePlane;
+            var customReferencePlane = referencePlanes.FirstOrDefault(x => x.Name == "CustomRefPlane") as ReferencePlane;
 
-            if (ddsddWz4FolderElement == null)
+            if (customReferencePlane == null)
             {
-                ddsddWz4FolderElement = OuterFamilyDocument.FamilyCreate.NewReferencePlane(pointOutside4, pointOutside5, pointOutside6, OuterFamilyDocument.ActiveView);
-                ddsddWz4FolderElement.Name = "CustomRefPlane";
+                customReferencePlane = OuterFamilyDocument.FamilyCreate.NewReferencePlane(pointOutside4, pointOutside5, pointOutside6, OuterFamilyDocument.ActiveView);
+                customReferencePlane.Name = "CustomRefPlane";
             }
 
             XYZ p1 = XYZ.Zero;
@@ -433,32 +433,32 @@ public class TemplateLoader
   
             try
             {
-                // A failure in placement is swallowed, which leaves famIst null and skips the
+                // A failure in placement is swallowed, which leaves familyInstance null and skips the
                 // visibility link.
-                famIst = OuterFamilyDocument.FamilyCreate.NewFamilyInstance(ddsddWz4FolderElement.GetReference(), XYZ.Zero, pointOutside5, GenericType);
+                familyInstance = OuterFamilyDocument.FamilyCreate.NewFamilyInstance(customReferencePlane.GetReference(), XYZ.Zero, pointOutside5, genericType);
             }
             catch { }
         }
 
-        if (famIst != null)
+        if (familyInstance != null)
         {
-            Parameter parameter = famIst.get_Parameter(BuiltInParameter.IS_VISIBLE_PARAM);
+            Parameter parameter = familyInstance.get_Parameter(BuiltInParameter.IS_VISIBLE_PARAM);
             if (parameter != null)
             {
-                if (familyVisibiltyParameter != null)
+                if (familyVisibilityParameter != null)
                 {
-                    var param2 = OuterFamilyDocument.FamilyManager.GetAssociatedFamilyParameter(parameter);
+                    var associatedParameter = OuterFamilyDocument.FamilyManager.GetAssociatedFamilyParameter(parameter);
 
                     // Links the parameter only when it is not already tied to the same family
                     // parameter.
-                    if (param2 == null || param2.Id.IntegerValue != familyVisibiltyParameter.Id.IntegerValue)
-                        OuterFamilyDocument.FamilyManager.AssociateElementParameterToFamilyParameter(parameter, familyVisibiltyParameter);
+                    if (associatedParameter == null || associatedParameter.Id.IntegerValue != familyVisibilityParameter.Id.IntegerValue)
+                        OuterFamilyDocument.FamilyManager.AssociateElementParameterToFamilyParameter(parameter, familyVisibilityParameter);
                 }
             }
             
         }
 
-        return GenericType;
+        return genericType;
     }
 
     private bool FamilyTypeExists(Family? family, string familytypename)

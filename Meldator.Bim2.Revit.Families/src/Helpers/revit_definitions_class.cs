@@ -17,12 +17,12 @@ public class revit_definitions_class
     {
         var settings = new JsonSerializerSettings { MissingMemberHandling = MissingMemberHandling.Ignore };
 
-        Dictionary<object, object> templaetesAndVersionObject = JsonConvert.DeserializeObject<Dictionary<object, object>>(json, settings);
-        templaetesAndVersionObject.Remove("version");
-        string templaetesAndVersionJson = JsonConvert.SerializeObject(templaetesAndVersionObject);
+        Dictionary<object, object> templatesAndVersionObject = JsonConvert.DeserializeObject<Dictionary<object, object>>(json, settings);
+        templatesAndVersionObject.Remove("version");
+        string templatesAndVersionJson = JsonConvert.SerializeObject(templatesAndVersionObject);
         revit_definitions_class returnValue = new revit_definitions_class();
 
-        returnValue.templates = JsonConvert.DeserializeObject<Dictionary<string, object>>(templaetesAndVersionJson, settings);
+        returnValue.templates = JsonConvert.DeserializeObject<Dictionary<string, object>>(templatesAndVersionJson, settings);
 
         return returnValue;
     }

@@ -88,8 +88,8 @@ public class FamilyCreator
 				if(childFamily is not null)
 				{
 					family = fatherDocument.EditFamily(childFamily);
-					var orean = GetFamily(family, geometryFamilyName);
-					document = family.EditFamily(orean);
+					var geometryFamily = GetFamily(family, geometryFamilyName);
+					document = family.EditFamily(geometryFamily);
 				}
 
 				fatherSymbol = GetSymbol(fatherFamily, rootSymbolName);
@@ -107,11 +107,11 @@ public class FamilyCreator
 					{
 						var geometryVisibilityParameter = childSymbol.LookupParameter(geometryVisibilityName);
 						var thirdfatherDocument = secondfatherDocument.EditFamily(childSymbol.Family);
-						var thridFatherFamilyList = new FilteredElementCollector(thirdfatherDocument)
+						var thirdFatherFamilyList = new FilteredElementCollector(thirdfatherDocument)
 							.OfClass(typeof(FamilyInstance))
 							.ToList();
 						rootSymbol = GetSymbol(
-							((FamilyInstance)thridFatherFamilyList.First()).Symbol.Family, childSymbolName);
+							((FamilyInstance)thirdFatherFamilyList.First()).Symbol.Family, childSymbolName);
 						// Reuse requires the symbol chain plus both visibility parameters. Missing
 						// any of them falls through and rebuilds the chain.
 						if(rootSymbol is not null && visibilityParameter is not null &&
@@ -164,21 +164,21 @@ public class FamilyCreator
 			var inner = FamilySymbolHelper.GetExistingType(loadedFamily, childSymbolName);
 			// The inner call sets the visibility parameter to 1, so nested geometry is visible by
 			// default. The outer call leaves it unset.
-			var lv = CreateInnerFamilySymbol(family, fatherDocument, inner,
+			var visibilitySymbol = CreateInnerFamilySymbol(family, fatherDocument, inner,
 					geometryVisibilityName, childFamilyName, fatherSymbolName, true);
 
-			var secondInner = CreateInnerFamilySymbol(fatherDocument, ActiveDocument, lv, fatherVisibilityName,
+			var secondInner = CreateInnerFamilySymbol(fatherDocument, ActiveDocument, visibilitySymbol, fatherVisibilityName,
 				fatherFamilyName, rootSymbolName, false);
 
 			// The saved view settings are stored as JSON on this type. If the parameter is absent,
 			// the step is skipped silently.
-			var visiblityParam = secondInner.LookupParameter("Custom Data MELDATOR");
-			if(visiblityParam is not null)
+			var customDataParameter = secondInner.LookupParameter("Custom Data MELDATOR");
+			if(customDataParameter is not null)
 			{
 				var jsonCustData =
 					JsonConvert.SerializeObject(StaticData.ViewConfiguration);
 
-				var res = visiblityParam.Set(jsonCustData);
+				customDataParameter.Set(jsonCustData);
 			}
 
 			return secondInner;
@@ -202,7 +202,7 @@ public class FamilyCreator
 	private FamilySymbol? CreateInnerFamilySymbol(Document document,
 		Document fatherDocument,
 		FamilySymbol symbol,
-		string visibiltyname,
+		string visibilityName,
 		string familyname,
 		string typename,
 		bool createParameters = false)
@@ -228,7 +228,7 @@ public class FamilyCreator
 		{
 			document.FamilyManager.NewType(typename);
 		}
-		var parameter = ParameterHelper.CreateVisibilityParameter(document.FamilyManager, visibiltyname);
+		var parameter = ParameterHelper.CreateVisibilityParameter(document.FamilyManager, visibilityName);
 
 		// The association is made after the commit, outside this transaction.
 		transaction.Commit();
