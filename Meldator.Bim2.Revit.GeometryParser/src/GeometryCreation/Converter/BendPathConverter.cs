@@ -42,7 +42,7 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.Converter
         /// Builds a closed circle from two half arcs at the start of the first segment, normal to
         /// that segment. Arcs use BasisX as the normal. The radius is given in metres.
         /// </summary>
-        public static CurveLoop GetSwepProfile(RebarSegment firstSegment, double rebarRadius)
+        public static CurveLoop GetSweepProfile(RebarSegment firstSegment, double rebarRadius)
         {
             var curves = new List<Curve>();
             var origin = firstSegment.StartPoint.ToXYZ() * 1000;

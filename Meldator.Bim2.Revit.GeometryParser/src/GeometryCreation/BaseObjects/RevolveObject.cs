@@ -32,11 +32,11 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
             Document = document;
         }
 
-        public override   bool Create(XYZ insertionPoint, Transform insertionRotation, FamilyElementVisibility visivility, FamilyParameter customVisParam, bool MainObject = true)
+        public override   bool Create(XYZ insertionPoint, Transform insertionRotation, FamilyElementVisibility visibility, FamilyParameter customVisParam, bool MainObject = true)
         {
             InsertionPoint = insertionPoint;
             InsertionRotation = insertionRotation;
-            LOGVisibility = visivility;
+            LOGVisibility = visibility;
             Cutouts = Revolve.Cutout;
             Origins = Revolve.Origins;
 

@@ -159,9 +159,9 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.Helpers
         public static Line GetUpsideDownRotationLine(Cuboid box, XYZ insertionOffset)
         {
             Point3D middle = new Point3D((box.MinPoint.X + box.MaxPoint.X) / 2, 0, (box.MinPoint.Z + box.MaxPoint.Z) / 2);
-            var transform2 = new XYZ(0, 10, 0);
+            var direction = new XYZ(0, 10, 0);
             XYZ origin = middle.ToXYZ() + insertionOffset;
-            return Line.CreateBound(origin, origin + transform2);
+            return Line.CreateBound(origin, origin + direction);
         }
 
 

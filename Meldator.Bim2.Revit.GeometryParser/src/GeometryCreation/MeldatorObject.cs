@@ -67,9 +67,9 @@ public class MeldatorObject
 
             // The non-short-circuit & still calls AddPartBoundingBox when createBoundingBox is
             // false, but the result is false either way.
-            bool isPartIncludedInBoudingBox = createBoundingBox & rebarsBoundingBoxHelper.AddPartBoundingBox(part.Value);
+            bool isPartIncludedInBoundingBox = createBoundingBox & rebarsBoundingBoxHelper.AddPartBoundingBox(part.Value);
 
-            if (isPartIncludedInBoudingBox)
+            if (isPartIncludedInBoundingBox)
             {
                 visibility.IsShownInMedium = false;
             }
@@ -107,7 +107,7 @@ public class MeldatorObject
             }
                 
             createPart.Commit();
-            if(isPartIncludedInBoudingBox && created != null)
+            if(isPartIncludedInBoundingBox && created != null)
             {
                 rebarsBoundingBoxHelper.CalculateBoundingBox(created.CreatedIds, partParameter);
             }
@@ -201,9 +201,9 @@ public class MeldatorObject
     /// </summary>
     public Reference GetBBGeoReferencePlane()
     {
-        Reference MainFaceWall = null;
+        Reference topFace = null;
         if (BBId == null)
-            return MainFaceWall;
+            return topFace;
         Options Option = new Options();
         Option.ComputeReferences = true;
         GeometryElement Geo = Document.GetElement(BBId).get_Geometry(Option);
@@ -217,18 +217,18 @@ public class MeldatorObject
                 {
                     try
                     {
-                        PlanarFace MainFaceVar = face as PlanarFace;
-                        var normal = MainFaceVar.FaceNormal;
+                        PlanarFace planarFace = face as PlanarFace;
+                        var normal = planarFace.FaceNormal;
                         // Exact comparison, so a normal off by rounding is not taken; a non-planar
                         // face throws on the null cast and is skipped by the catch.
                         if (normal.X != 0 || normal.Y != 0 || normal.Z != 1)
                             continue;
 
                         // With >= a later face at equal height replaces the earlier one.
-                        if(MainFaceVar.Origin.Z >= HighestValue)
+                        if(planarFace.Origin.Z >= HighestValue)
                         {
-                            MainFaceWall = MainFaceVar.Reference;
-                            HighestValue = Math.Max(HighestValue, MainFaceVar.Origin.Z);
+                            topFace = planarFace.Reference;
+                            HighestValue = Math.Max(HighestValue, planarFace.Origin.Z);
                         }
                     }
                     catch
@@ -238,7 +238,7 @@ public class MeldatorObject
                 }
             }
         }
-        return MainFaceWall;
+        return topFace;
     }
 
     /// <summary>
@@ -249,9 +249,9 @@ public class MeldatorObject
     {
         Options Option = new Options();
         Option.ComputeReferences = true;
-        Reference MainFaceWall = null;
+        Reference bottomFace = null;
         if (SecondCreatedIds.Count() == 0)
-            return MainFaceWall;
+            return bottomFace;
         GeometryElement Geo = Document.GetElement(SecondCreatedIds.Last()).get_Geometry(Option);
         double LowestValue = Double.MaxValue;
         foreach (GeometryObject geoItem in Geo)
@@ -263,15 +263,15 @@ public class MeldatorObject
                 {
                     try
                     {
-                        PlanarFace MainFaceVar = face as PlanarFace;
-                        var normal = MainFaceVar.FaceNormal;
+                        PlanarFace planarFace = face as PlanarFace;
+                        var normal = planarFace.FaceNormal;
                         if (normal.X != 0 || normal.Y != 0 || normal.Z != -1)
                             continue;
 
-                        if (MainFaceVar.Origin.Z <= LowestValue)
+                        if (planarFace.Origin.Z <= LowestValue)
                         {
-                            MainFaceWall = MainFaceVar.Reference;
-                            LowestValue = Math.Min(LowestValue, MainFaceVar.Origin.Z);
+                            bottomFace = planarFace.Reference;
+                            LowestValue = Math.Min(LowestValue, planarFace.Origin.Z);
                         }
                     }
                     catch
@@ -282,6 +282,6 @@ public class MeldatorObject
 
             }
         }
-        return MainFaceWall;
+        return bottomFace;
     } 
 }

@@ -141,7 +141,7 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
 
             // The profile is a circle of half the diameter placed on the first remaining segment,
             // which is an arc after the loop above, or the first line of a bar without arcs.
-            SweepProfileCurveLoop = BendPathConverter.GetSwepProfile(RebarSegments.ElementAt(0), bendCodeConverter.Diameter / 2);
+            SweepProfileCurveLoop = BendPathConverter.GetSweepProfile(RebarSegments.ElementAt(0), bendCodeConverter.Diameter / 2);
 
             CreateSweepRebar(customVisParam);
             // Always returns false; the sweep has already been placed.
@@ -156,9 +156,9 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
             return null;
         }
 
-        public bool Create(RebarObject cuboidObject, FamilyElementVisibility visibility, FamilyParameter customVisParam)
+        public bool Create(RebarObject rebarObject, FamilyElementVisibility visibility, FamilyParameter customVisParam)
         {
-            return Create( cuboidObject.InsertionPoint, cuboidObject.InsertionRotation, visibility, customVisParam, true);
+            return Create( rebarObject.InsertionPoint, rebarObject.InsertionRotation, visibility, customVisParam, true);
         }
 
         void CreateSweepRebar(FamilyParameter customVisParam)
@@ -177,13 +177,13 @@ namespace Meldator.Bim2.Revit.GeometryParser.GeometryCreation.BaseObjects
             // moved, in the same order as for the main objects.
             foreach (var origin in Origins)
             {
-                IList<CurveLoop> profs = new List<CurveLoop> { SweepProfileCurveLoop };
+                IList<CurveLoop> profiles = new List<CurveLoop> { SweepProfileCurveLoop };
                 // The path is swept with the profile at index 0 and parameter 0 on that path.
                 var creatorAlgorithm = GeometryCreationUtilities.CreateSweptGeometry(
                     SweepPathCurveLoop,
                     0,
                     0,
-                    profs);
+                    profiles);
 
                 var transform = TransformHelper.GetOriginTransformation(origin);
                     creatorAlgorithm = SolidUtils.CreateTransformed(creatorAlgorithm,
