@@ -19,23 +19,22 @@ namespace Meldator.Bim2.Revit.Parameters
         {
             // Identity Data is the fallback group when no English group name matches the requested
             // one.
-            var gtid = GroupTypeId.IdentityData;
+            var groupTypeId = GroupTypeId.IdentityData;
             var helper = new BuiltinParameterHelper();
-            var dict = helper.GetEnglishGroupNames();
+            var groupNames = helper.GetEnglishGroupNames();
 
-            foreach (var group in dict)
+            foreach (var group in groupNames)
             {
                 if (group.Value == parameterGroupName)
                 {
                     // The first group whose English name equals the request wins; later groups
                     // with the same name are never used.
-                    gtid = group.Key;
+                    groupTypeId = group.Key;
                     break;
                 }
             }
 
-            var outputparameter = FamilyManager.AddParameter(externalDefinition, gtid, isInstance);
-            return outputparameter;
+            return FamilyManager.AddParameter(externalDefinition, groupTypeId, isInstance);
         }
 
         /// <summary>

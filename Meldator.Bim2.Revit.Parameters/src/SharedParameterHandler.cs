@@ -100,7 +100,7 @@ namespace Meldator.Bim2.Revit.Parameters
                 // added one.
                 var familyParameterList = familyManager.GetParameters();
 
-                FamilyParameter fp = familyManager.get_Parameter(parameter.Key);
+                FamilyParameter familyParameter = familyManager.get_Parameter(parameter.Key);
 
                 try
                 {
@@ -110,15 +110,15 @@ namespace Meldator.Bim2.Revit.Parameters
                     if (!familyParameterList.Select(x => x.Definition.Name).ToList().Contains(parameter.Key.Name))
                     {
                         
-                        fp = new ParameterHelper().CreateFamilyParameter(familyManager, parameter.Key, parameter.Value);
+                        familyParameter = new ParameterHelper().CreateFamilyParameter(familyManager, parameter.Key, parameter.Value);
                         
                     }
                     else
                     {
-                        fp = familyParameterList.FirstOrDefault(x => x.Definition.Name == parameter.Key.Name);
+                        familyParameter = familyParameterList.FirstOrDefault(x => x.Definition.Name == parameter.Key.Name);
                     }
 
-                    SetParameter(familyManager, fp, convertedAttributes, parameter.Value.Key.IsInstance);
+                    SetParameter(familyManager, familyParameter, convertedAttributes, parameter.Value.Key.IsInstance);
                 }
                 catch
                 {
@@ -131,35 +131,35 @@ namespace Meldator.Bim2.Revit.Parameters
             foreach (var parameter in builtInAttributes)
             {
 
-                var helper2 = new BuiltinParameterHelper();
-                var dic = helper2.GetEnglishNames();
+                var helper = new BuiltinParameterHelper();
+                var englishNames = helper.GetEnglishNames();
                 // The name-to-list map is rebuilt for every attribute; it only depends on the
                 // English names, so its content is the same each time.
-                Dictionary<string, List<BuiltInParameter>> SharedAndBuiltin = new Dictionary<string, List<BuiltInParameter>>();
+                Dictionary<string, List<BuiltInParameter>> builtInParametersByName = new Dictionary<string, List<BuiltInParameter>>();
 
-                foreach (var model in dic)
+                foreach (var model in englishNames)
                 {
                     
-                    if (!SharedAndBuiltin.ContainsKey(model.Value))
+                    if (!builtInParametersByName.ContainsKey(model.Value))
                     {
-                        SharedAndBuiltin.Add(model.Value, new List<BuiltInParameter>());
+                        builtInParametersByName.Add(model.Value, new List<BuiltInParameter>());
                     }
                     // Several built-in parameters can share one English name, so each name maps to
                     // a list and all of them get set.
-                    SharedAndBuiltin[model.Value].Add(model.Key);
+                    builtInParametersByName[model.Value].Add(model.Key);
                     
                 }
 
                 // Set when at least one matching built-in accepted the value; otherwise a direct
                 // lookup by the attribute's string follows.
-                bool foundCount = false;
+                bool found = false;
 
-                if (SharedAndBuiltin.ContainsKey(parameter.Key.BuiltInParameter))
+                if (builtInParametersByName.ContainsKey(parameter.Key.BuiltInParameter))
                 {
-                    foreach (var buildParam in SharedAndBuiltin[parameter.Key.BuiltInParameter])
+                    foreach (var builtInParameter in builtInParametersByName[parameter.Key.BuiltInParameter])
                     {
                         //this returns the family parameter
-                        FamilyParameter SharedBuitInParam = familyManager.get_Parameter(buildParam);
+                        FamilyParameter builtInFamilyParameter = familyManager.get_Parameter(builtInParameter);
                         
           
                         //this one sets the parameter for the family
@@ -167,7 +167,7 @@ namespace Meldator.Bim2.Revit.Parameters
                         {
                             // Parameters on the family element itself are set directly, apart from
                             // the family manager's types.
-                            var innerParam = family.get_Parameter(buildParam);
+                            var innerParam = family.get_Parameter(builtInParameter);
                             if (innerParam != null)
                             {
                                 SetBuiltinFamParameter(innerParam, parameter.Key.BuiltInParameter, convertedAttributes);
@@ -177,43 +177,43 @@ namespace Meldator.Bim2.Revit.Parameters
                         }
 
                         // use the family parameter for setting
-                        if (SetBuiltinParameter(familyManager, SharedBuitInParam, parameter.Key.BuiltInParameter, convertedAttributes))
+                        if (SetBuiltinParameter(familyManager, builtInFamilyParameter, parameter.Key.BuiltInParameter, convertedAttributes))
                         {
-                            foundCount = true;
+                            found = true;
                         }
                     }
 
                 }
 
-                if (!foundCount)
+                if (!found)
                 {
                     // Fallback lookup by the attribute's own name when the English-name table had
                     // no settable match.
-                    var FamElem = familyManager.get_Parameter(parameter.Key.BuiltInParameter);
+                    var familyParameter = familyManager.get_Parameter(parameter.Key.BuiltInParameter);
                 
-                    if(SetBuiltinParameter(familyManager, FamElem, parameter.Key.BuiltInParameter, convertedAttributes))
+                    if(SetBuiltinParameter(familyManager, familyParameter, parameter.Key.BuiltInParameter, convertedAttributes))
                     {
-                        foundCount = true;
+                        found = true;
                     }
                 }
 
             }
 
-            FamilyParameter oFamPara = null;
-            ExternalDefinition oDefinition = null;
+            FamilyParameter customDataParameter = null;
+            ExternalDefinition customDataDefinition = null;
 
             try
             {
                 // The JSON store needs this exact definition name in the file; if it is missing,
                 // the lookup or creation throws and is swallowed, and no JSON is written.
-                oDefinition = defs.FirstOrDefault(x => x.Name == "Custom Data MELDATOR");
+                customDataDefinition = defs.FirstOrDefault(x => x.Name == "Custom Data MELDATOR");
 
-                oFamPara = familyManager.get_Parameter(oDefinition);
+                customDataParameter = familyManager.get_Parameter(customDataDefinition);
                 
-                if (oFamPara == null)
+                if (customDataParameter == null)
                 {
                     // Created as an instance parameter.
-                    oFamPara = new ParameterHelper().CreateFamilyParameter(familyManager, oDefinition, true);
+                    customDataParameter = new ParameterHelper().CreateFamilyParameter(familyManager, customDataDefinition, true);
                 }
                 
             }
@@ -221,12 +221,12 @@ namespace Meldator.Bim2.Revit.Parameters
             {
             }
 
-            if (oFamPara != null)
+            if (customDataParameter != null)
             {
                 // The whole current view configuration is written on every call, overwriting
                 // earlier JSON.
                 string jsonString = JsonConvert.SerializeObject(StaticData.ViewConfiguration);
-                familyManager.Set(oFamPara, jsonString);
+                familyManager.Set(customDataParameter, jsonString);
             }
             
             return true;
