@@ -51,20 +51,20 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             // Points and Chamfers are filled in step so GetContourPoints can pair them by index;
             // the ends carry no chamfer.
             Chamfers = new List<Chamfer> { new Chamfer { Type = Chamfer.ChamferTypeEnum.CHAMFER_NONE } };
-            foreach (var r in RebarSegments)
+            foreach (var rebarSegment in RebarSegments)
             {
-                switch (r.Type)
+                switch (rebarSegment.Type)
                 {
                     case RebarSegmentType.Bent:
-                        Points.Add(new TDGeo.Vector3(r.CornerPoint.X * 1000, r.CornerPoint.Y * 1000, r.CornerPoint.Z * 1000));
+                        Points.Add(new TDGeo.Vector3(rebarSegment.CornerPoint.X * 1000, rebarSegment.CornerPoint.Y * 1000, rebarSegment.CornerPoint.Z * 1000));
                         // The rounding uses half the bend diameter, so a 0.064 bend diameter gives
                         // a 32 mm radius.
-                        Chamfers.Add(new Chamfer { Type = Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING, X = r.BendDiameter * 1000 * 0.5 });
+                        Chamfers.Add(new Chamfer { Type = Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING, X = rebarSegment.BendDiameter * 1000 * 0.5 });
                         break;
                 }
             }
-            var lastTDPoint = new TDGeo.Vector3(RebarSegments.Last().EndPoint.X * 1000, RebarSegments.Last().EndPoint.Y * 1000, RebarSegments.Last().EndPoint.Z * 1000);
-            Points.Add(lastTDPoint);
+            var endPoint = new TDGeo.Vector3(RebarSegments.Last().EndPoint.X * 1000, RebarSegments.Last().EndPoint.Y * 1000, RebarSegments.Last().EndPoint.Z * 1000);
+            Points.Add(endPoint);
             Chamfers.Add(new Chamfer { Type = Chamfer.ChamferTypeEnum.CHAMFER_NONE });
             // Distinct drops only exact repeats, such as a corner that falls on the start;
             // Chamfers is left as is, so after a drop the two lists no longer match one to one.
@@ -77,8 +77,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             Points = Points.Select(p => p + InsertionPoint).ToList();
             Points = this.existingRotations.Transform(Points.Select(p => p.ToPoint()).ToList()).Select(p => p.ToVector3()).ToList();
             // Rounding to 0.01 mm keeps tiny floating errors from reaching the model points.
-            var checkPoints = Points.Select(p => new TDGeo.Vector3(Math.Round(p.X, 2), Math.Round(p.Y, 2), Math.Round(p.Z, 2)));
-            Points = checkPoints.ToList();
+            var roundedPoints = Points.Select(p => new TDGeo.Vector3(Math.Round(p.X, 2), Math.Round(p.Y, 2), Math.Round(p.Z, 2)));
+            Points = roundedPoints.ToList();
         }
         public object Clone()
         {
@@ -269,18 +269,14 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             this.NonSingleRebar.GetTeklaPart().PartNumber = AssemblyCreator.CreatePartNumbering();
 
             var partPrefixFromModel = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix");
-            int partPrefixValue;
-            if (partPrefixFromModel?.Value is int)
+            if (partPrefixFromModel?.Value is int partPrefixValue)
             {
-                partPrefixValue = (int)partPrefixFromModel.Value;
                 this.NonSingleRebar.GetTeklaPart().PartNumber.StartNumber = partPrefixValue;
             }
 
             var partStartNumberFromModel = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartStartNumber");
-            int partStartNumberValue;
-            if (partStartNumberFromModel?.Value is int)
+            if (partStartNumberFromModel?.Value is int partStartNumberValue)
             {
-                partStartNumberValue = (int)partStartNumberFromModel.Value;
                 this.NonSingleRebar.GetTeklaPart().PartNumber.StartNumber = partStartNumberValue;
             }
             if (this.NonSingleRebar.GetTeklaPart().PartNumber.StartNumber == 0)
@@ -294,18 +290,14 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             this.NonSingleRebarPoly.GetTeklaPart().PartNumber = AssemblyCreator.CreatePartNumbering();
 
             var partPrefixFromModel = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix");
-            int partPrefixValue;
-            if (partPrefixFromModel?.Value is int)
+            if (partPrefixFromModel?.Value is int partPrefixValue)
             {
-                partPrefixValue = (int)partPrefixFromModel.Value;
                 this.NonSingleRebarPoly.GetTeklaPart().PartNumber.StartNumber = partPrefixValue;
             }
 
             var partStartNumberFromModel = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartStartNumber");
-            int partStartNumberValue;
-            if (partStartNumberFromModel?.Value is int)
+            if (partStartNumberFromModel?.Value is int partStartNumberValue)
             {
-                partStartNumberValue = (int)partStartNumberFromModel.Value;
                 this.NonSingleRebarPoly.GetTeklaPart().PartNumber.StartNumber = partStartNumberValue;
             }
             if (this.NonSingleRebarPoly.GetTeklaPart().PartNumber.StartNumber == 0)

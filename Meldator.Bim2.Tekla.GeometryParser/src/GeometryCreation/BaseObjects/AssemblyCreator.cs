@@ -17,7 +17,6 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         /// <returns>the created assembly instance</returns>
         public static Assembly CreateAssembly(List<Part> objects)
         {
-            Assembly assembly = objects.Select(x => x.GetAssembly()).FirstOrDefault(asm => asm != null);
             // The first assembly whose name differs from the sub-part label carries the result;
             // this lambda reads Name without a null check, so a part with no assembly makes it
             // throw.
@@ -29,7 +28,6 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
                 // and First throws on an empty list.
                 nameAssembly = objects.Select(x => x.GetAssembly()).First();
             }
-            Part mainModelObject = objects.FirstOrDefault(aspm => aspm.Name != "Sub-assemblies MELDATOR");
             for (var i = 0; i < objects.Count; i++)
             {
                 try

@@ -104,12 +104,12 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             Cuboid hiddenCuboid = new Cuboid()
             { MinPoint = new Point3D(0, 0, 0), MaxPoint = new Point3D(0.010, 0.010, 0.010) };
             hiddenCuboid.Origins = new List<Origin>() { new Origin() { X = 0, Y = 0, Z = 0 } };
-            CuboidObject InsertionPointCuboid = new CuboidObject(hiddenCuboid, new Matrix());
-            InsertionPointCuboid.Create(InsertionPoint);
+            CuboidObject insertionPointCuboid = new CuboidObject(hiddenCuboid, new Matrix());
+            insertionPointCuboid.Create(InsertionPoint);
             // The profile is shrunk to 1*1 after creation so the helper stays as small as possible
             // while it exists.
-            InsertionPointCuboid.teklaCuboid.Profile.ProfileString = "1*1";
-            InsertionPointCuboid.teklaCuboid.Modify();
+            insertionPointCuboid.teklaCuboid.Profile.ProfileString = "1*1";
+            insertionPointCuboid.teklaCuboid.Modify();
             PartsCreator.TeklaObjects = new List<Part>();
             var partIndex = 0;
             var rebarIndex = 0;
@@ -233,14 +233,14 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             }
             if (PartsCreator.lastObject == null)
             {
-                PartsCreator.lastObject = InsertionPointCuboid;
+                PartsCreator.lastObject = insertionPointCuboid;
             }
             if (PartsCreator.lastObject != null)
             {
                 // Rebars are created after all parts so they can attach to the last created part.
                 foreach (var item in PartsCreator.rebars)
                 {
-                    var restult = item.Create(PartsCreator.lastObject);
+                    item.Create(PartsCreator.lastObject);
                 }
             }
             // The assembly gets its attributes before the individual parts do.
@@ -267,9 +267,9 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             // changes go into one commit.
             MergeObjects(parts);
             // Rebars made on the helper, when no part could take them, would go with it.
-            if (PartsCreator.lastObject != InsertionPointCuboid || PartsCreator.rebars.Count == 0)
+            if (PartsCreator.lastObject != insertionPointCuboid || PartsCreator.rebars.Count == 0)
             {
-                InsertionPointCuboid.teklaCuboid.Delete();
+                insertionPointCuboid.teklaCuboid.Delete();
             }
             return new Model().CommitChanges();
         }
@@ -291,19 +291,17 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             var result = true;
             try
             {
-                var firstOrDefault = teklaParts.GroupBy(b => b.Name)
-                    .FirstOrDefault(g => g.Count() == 1);
                 var articleSubPart = StaticData.UITranslations["cad.tekla.subpart"];
 
                 // Parts named "Sub-assemblies MELDATOR" are skipped as merge targets unless no
                 // other part exists, in which case the first part is used.
-                var reversFiltered = teklaParts.Where(x => x.Name != "Sub-assemblies MELDATOR");
+                var mergeTargets = teklaParts.Where(x => x.Name != "Sub-assemblies MELDATOR");
 
-                if (reversFiltered.Count() == 0)
+                if (mergeTargets.Count() == 0)
                 {
                     if (teklaParts.Count > 0)
                     {
-                        reversFiltered = new List<Part> { teklaParts.First() };
+                        mergeTargets = new List<Part> { teklaParts.First() };
                     }
                     else
                     {
@@ -316,8 +314,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
                 }
 
                 // Throws on an empty list, which the outer catch turns into false.
-                var merges = teklaParts.Where(b => b != reversFiltered.First()).ToList();
-                var target = reversFiltered.First();
+                var merges = teklaParts.Where(b => b != mergeTargets.First()).ToList();
+                var target = mergeTargets.First();
                 // The target takes the panel's name, or else the general model reference, so the
                 // merged part carries it.
                 var name = string.IsNullOrEmpty(StaticData.CustomDataModel.Name) ? StaticData.GeneralModel.Reference : StaticData.CustomDataModel.Name;
@@ -338,8 +336,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
                         // Each merged part gets class BlOpCl before it is attached to the target
                         // as a boolean add.
                         item.Class = "BlOpCl";
-                        var assemble = booleanPart.SetOperativePart(item);
-                        var insert = booleanPart.Insert();
+                        booleanPart.SetOperativePart(item);
+                        booleanPart.Insert();
                     }
                     catch (Exception ex)
                     {

@@ -26,13 +26,13 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
 
         public Origin FatherOrigin { get; set; }
 
-        public ExtrusionCutout(Extrusion extrusion, global::Tekla.Structures.Geometry3d.Matrix rotations, BaseObject fatherobject)
+        public ExtrusionCutout(Extrusion extrusion, global::Tekla.Structures.Geometry3d.Matrix rotations, BaseObject fatherObject)
         {  
             Type = ComponentType.Extrusion;
             Name = "MeldatorObjectNotListed";
             Extrusion = extrusion;
             Class = "BlOpCl";
-            FatherObject = fatherobject;
+            FatherObject = fatherObject;
             existingRotations = rotations;
         }
 
@@ -58,21 +58,19 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
                     // Each profile Y becomes the average of itself and that length. For Y 0 and a
                     // 0.4 m path, that gives 200.
                     var extrDimension = (double)Extrusion.Path.Last().Y * 1000;
-                    teklaExtrusion.Points = teklaExtrusion.Points.Select(p => new Vector3(p.X, (p.Y + extrDimension) / 2, p.Z)).Select(p => p).ToList();
+                    teklaExtrusion.Points = teklaExtrusion.Points.Select(p => new Vector3(p.X, (p.Y + extrDimension) / 2, p.Z)).ToList();
 
                     // add origin
                     teklaExtrusion.Points = RotationHelper.ApplyRotations(origin, teklaExtrusion.Points)
                         .Select(p => p + new Vector3(origin.X, origin.Y, origin.Z) * 1000)
-                        .Select(p => p)
                         .ToList();
 
                     teklaExtrusion.Points = RotationHelper.ApplyRotations(FatherOrigin, teklaExtrusion.Points)
                         .Select(p => p + new Vector3(FatherOrigin.X, FatherOrigin.Y, FatherOrigin.Z) * 1000)
-                        .Select(p => p)
                         .ToList();
 
                     // add insertion point
-                    teklaExtrusion.Points = teklaExtrusion.Points.Select(p => p + insertionPoint).Select(p => p).ToList();
+                    teklaExtrusion.Points = teklaExtrusion.Points.Select(p => p + insertionPoint).ToList();
 
                     // apply additional rotations
                     teklaExtrusion.Points = existingRotations.Transform(teklaExtrusion.Points.Select(p => p.ToPoint()).ToList())
@@ -92,10 +90,10 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
                     // is deleted after the boolean insert, whatever its result.
                     if (isInserted)
                     {
-                        var boolParts = new BooleanPart();
-                        boolParts.Father = FatherObject.GetModelObject();
-                        boolParts.SetOperativePart(teklaExtrusion.extrusionPart);
-                        isInserted = boolParts.Insert();
+                        var booleanPart = new BooleanPart();
+                        booleanPart.Father = FatherObject.GetModelObject();
+                        booleanPart.SetOperativePart(teklaExtrusion.extrusionPart);
+                        isInserted = booleanPart.Insert();
                         teklaExtrusion.Delete();
                     }
                 }

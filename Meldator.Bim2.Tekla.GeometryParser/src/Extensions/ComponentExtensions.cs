@@ -15,16 +15,16 @@ namespace Meldator.Bim2.Tekla.GeometryParser.Extensions
         /// rotations along. The "as" casts give null when the runtime type does not match the enum
         /// value.
         /// </summary>
-        public static BaseObject GetCutoutObject(this Component component, BaseObject fatherobject, Matrix rotations)
+        public static BaseObject GetCutoutObject(this Component component, BaseObject fatherObject, Matrix rotations)
         {
             switch (component.Type)
             {
                 case ComponentType.Cuboid:
-                    return new CuboidCutout(component as Cuboid, rotations,fatherobject);
+                    return new CuboidCutout(component as Cuboid, rotations,fatherObject);
                 case ComponentType.Revolution:
-                    return new RevolveCutout(component as Revolve, rotations, fatherobject);
+                    return new RevolveCutout(component as Revolve, rotations, fatherObject);
                 case ComponentType.Extrusion:
-                    return new ExtrusionCutout(component as Extrusion, rotations, fatherobject);
+                    return new ExtrusionCutout(component as Extrusion, rotations, fatherObject);
                 default:
                     // Unsupported types give null, and callers are expected to skip them.
                     return null;

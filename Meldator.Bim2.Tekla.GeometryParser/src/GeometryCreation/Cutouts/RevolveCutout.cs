@@ -26,13 +26,13 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
         public Brep teklaRevolve { get; set; }
 
 
-        public RevolveCutout(Revolve revolve, global::Tekla.Structures.Geometry3d.Matrix rotations, BaseObject fatherobject)
+        public RevolveCutout(Revolve revolve, global::Tekla.Structures.Geometry3d.Matrix rotations, BaseObject fatherObject)
         {
             Type = ComponentType.Revolution;
             Name = "MeldatorObjectNotListed";
             Revolve = revolve;
             Class = "BlOpCl";
-            FatherObject = fatherobject;
+            FatherObject = fatherObject;
             existingRotations = rotations;
         }
         public override bool Create(Vector3 insertionPoint)
@@ -45,15 +45,15 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
                     var revolveShape = new RevolveShape();
                     // The two points fix the revolve axis: the local origin and a point 10 mm
                     // along X. The additional rotations are applied to both once they are placed.
-                    var vectorX = new Vector3();
-                    var vectorY = vectorX + new Vector3(10, 0, 0);
-                    List<Vector3> vector3s = new List<Vector3> { vectorX, vectorY };
-                    vector3s = RotationHelper.ApplyRotations(origin, vector3s);
-                    vector3s = vector3s.Select(p => p + new Vector3(origin.X, origin.Y, origin.Z) * 1000).Select(p => p).ToList();
-                    vector3s = existingRotations.Transform(vector3s.Select(p => p.ToPoint()).ToList()).Select(p => p.ToVector3()).ToList();
-                    vector3s = vector3s.Select(p => p + insertionPoint).Select(p => p).ToList();
-                    vectorX = vector3s[0];
-                    vectorY = vector3s[1];
+                    var axisStart = new Vector3();
+                    var axisEnd = axisStart + new Vector3(10, 0, 0);
+                    List<Vector3> axisPoints = new List<Vector3> { axisStart, axisEnd };
+                    axisPoints = RotationHelper.ApplyRotations(origin, axisPoints);
+                    axisPoints = axisPoints.Select(p => p + new Vector3(origin.X, origin.Y, origin.Z) * 1000).ToList();
+                    axisPoints = existingRotations.Transform(axisPoints.Select(p => p.ToPoint()).ToList()).Select(p => p.ToVector3()).ToList();
+                    axisPoints = axisPoints.Select(p => p + insertionPoint).ToList();
+                    axisStart = axisPoints[0];
+                    axisEnd = axisPoints[1];
 
                     // revolveType is read from the first comma-separated piece of the "anchors"
                     // entry that contains "type". If there is no such entry or piece, it stays
@@ -73,13 +73,13 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
                     // The shape name carries a 64-character hash of the serialized profile, so
                     // equal profiles produce the same name.
                     var hash = DataHashCreator.Create64CharHash(Newtonsoft.Json.JsonConvert.SerializeObject(Revolve.Profile));
-                    revolveShape.CreateBrepShape(Revolve.Profile, vectorX, vectorY, "MeldatorShape_" + hash);
+                    revolveShape.CreateBrepShape(Revolve.Profile, axisStart, axisEnd, "MeldatorShape_" + hash);
                     // Each origin's shape makes its own boolean cut.
                     teklaRevolve = revolveShape.Shape;
-                    var boolParts = new BooleanPart();
-                    boolParts.Father = FatherObject.GetModelObject();
-                    boolParts.SetOperativePart(teklaRevolve);
-                    boolParts.Insert();
+                    var booleanPart = new BooleanPart();
+                    booleanPart.Father = FatherObject.GetModelObject();
+                    booleanPart.SetOperativePart(teklaRevolve);
+                    booleanPart.Insert();
                     teklaRevolve.Delete();
                 }
             }

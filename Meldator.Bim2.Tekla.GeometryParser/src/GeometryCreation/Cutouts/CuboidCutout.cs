@@ -31,7 +31,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
 
         public Vector3 MaxPoint { get; set; }
 
-        public CuboidCutout(Cuboid cuboid, global::Tekla.Structures.Geometry3d.Matrix rotations, BaseObject fatherobject)
+        public CuboidCutout(Cuboid cuboid, global::Tekla.Structures.Geometry3d.Matrix rotations, BaseObject fatherObject)
         {
             Class = "BlOpCl";
             Name = "MeldatorObjectNotListed";
@@ -40,7 +40,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
 
             Cuboid = cuboid;
             existingRotations = rotations;
-            FatherObject = fatherobject;
+            FatherObject = fatherObject;
         }
 
         public override bool Create(Vector3 insertionPoint)
@@ -79,21 +79,20 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
                     // apply origin rotations
                     var list = RotationHelper.ApplyRotations(origin, new List<Vector3> { lowerPoint, upperPoint })
                         .Select(p => p + new Vector3(origin.X, origin.Y, origin.Z) * 1000)
-                        .Select(p => p)
                         .ToList();
 
                     lowerPoint = list.First() + InsertionPoint;
                     upperPoint = list.Last() + InsertionPoint;
-                    var list1 = new List<Vector3> { lowerPoint, upperPoint };
+                    var placedPoints = new List<Vector3> { lowerPoint, upperPoint };
 
                     // The additional rotations are applied last, after the origin offset and the
                     // insertion point have been added, so they also rotate the insertion offset.
-                    var list2 = existingRotations.Transform(list1.Select(p => p.ToPoint()).ToList())
+                    var rotatedPoints = existingRotations.Transform(placedPoints.Select(p => p.ToPoint()).ToList())
                         .Select(p => p.ToVector3())
                         .ToList();
 
-                    lowerPoint = list2.First();
-                    upperPoint = list2.Last();
+                    lowerPoint = rotatedPoints.First();
+                    upperPoint = rotatedPoints.Last();
                     temporaryCuboidCutout = new Beam3(lowerPoint, upperPoint);
                     temporaryCuboidCutout.Class = MeldatorObject.HardcodedClass;
                     temporaryCuboidCutout.Material.MaterialString = "DUMMY";
@@ -116,10 +115,10 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.Cutouts
 
                     temporaryCuboidCutout.Name = Name;
                     temporaryCuboidCutout.Insert();
-                    var boolParts = new BooleanPart();
-                    boolParts.Father = FatherObject.GetModelObject();
-                    boolParts.SetOperativePart(temporaryCuboidCutout);
-                    boolParts.Insert();
+                    var booleanPart = new BooleanPart();
+                    booleanPart.Father = FatherObject.GetModelObject();
+                    booleanPart.SetOperativePart(temporaryCuboidCutout);
+                    booleanPart.Insert();
                     // The temporary solid is removed right after the boolean part is inserted.
                     // Only the cut is meant to stay in the model.
                     temporaryCuboidCutout.Delete();

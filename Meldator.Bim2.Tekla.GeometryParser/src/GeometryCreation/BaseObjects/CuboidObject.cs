@@ -92,7 +92,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
                     List<Vector3> pointList = RotationHelper.ApplyRotations(origin, new List<Vector3>() { startPoint, endPoint });
                     // The origin offset is scaled by 1000 like the points and is added after the
                     // origin's rotations, so it is not rotated by them.
-                    pointList = pointList.Select(p => p + (new Vector3(origin.X, origin.Y, origin.Z) * 1000)).Select(p => p).ToList();
+                    pointList = pointList.Select(p => p + (new Vector3(origin.X, origin.Y, origin.Z) * 1000)).ToList();
 
                     //Apply position
                     startPoint = pointList.First() + this.InsertionPoint;

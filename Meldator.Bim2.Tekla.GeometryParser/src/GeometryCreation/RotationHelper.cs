@@ -17,13 +17,13 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
         {
             Matrix finalMatrix = new Matrix();
 
-            foreach (var rotator in origin.Rotations)
+            foreach (var rotation in origin.Rotations)
             {
                 // Create Transformation matrix for each rotation:
                 // https://de.wikipedia.org/wiki/Transformationsmatrix#Rotationsmatrizen_(orthogonal)
-                var matrixAlpha = MatrixFactory.Rotate(-rotator.Alpha, new Vector(0, 0, 1));
-                var matrixBeta = MatrixFactory.Rotate(rotator.Beta, new Vector(1, 0, 0));
-                var matrixGamma = MatrixFactory.Rotate(rotator.Gamma, new Vector(0, 1, 0));
+                var matrixAlpha = MatrixFactory.Rotate(-rotation.Alpha, new Vector(0, 0, 1));
+                var matrixBeta = MatrixFactory.Rotate(rotation.Beta, new Vector(1, 0, 0));
+                var matrixGamma = MatrixFactory.Rotate(rotation.Gamma, new Vector(0, 1, 0));
 
                 // Chain up the rotations on each axis to calculate a final matrix:
                 // https://math.stackexchange.com/questions/1016304/how-to-find-rotation-matrix-of-a-line/1016344#1016344
@@ -46,13 +46,13 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
         {
             Matrix finalMatrix = new Matrix();
 
-            foreach (var rotator in origin.Rotations)
+            foreach (var rotation in origin.Rotations)
             {
                 // Create Transformation matrix for each rotation:
                 // https://de.wikipedia.org/wiki/Transformationsmatrix#Rotationsmatrizen_(orthogonal)
-                var matrixAlpha = MatrixFactory.Rotate(-rotator.Alpha, new Vector(0, 0, 1));
-                var matrixBeta = MatrixFactory.Rotate(rotator.Beta, new Vector(1, 0, 0));
-                var matrixGamma = MatrixFactory.Rotate(rotator.Gamma, new Vector(0, 1, 0));
+                var matrixAlpha = MatrixFactory.Rotate(-rotation.Alpha, new Vector(0, 0, 1));
+                var matrixBeta = MatrixFactory.Rotate(rotation.Beta, new Vector(1, 0, 0));
+                var matrixGamma = MatrixFactory.Rotate(rotation.Gamma, new Vector(0, 1, 0));
 
                 // Chain up the rotations on each axis to calculate a final matrix:
                 // https://math.stackexchange.com/questions/1016304/how-to-find-rotation-matrix-of-a-line/1016344#1016344
@@ -76,30 +76,30 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
 
             var unitSelectionDirection = selectionDirection.GetNormalized();
 
-            var unitDel = new UnitVector2(1, 0);
+            var unitDirectionXY = new UnitVector2(1, 0);
 
             // Components rounding to zero at 5 decimals count as no direction, so a vertical pick
             // keeps the default X heading instead of normalising a zero vector.
             if (Math.Round(unitSelectionDirection.X, 5) != 0 || Math.Round(unitSelectionDirection.Y, 5) != 0)
             {
-                unitDel = new Vector2(unitSelectionDirection.X, unitSelectionDirection.Y).GetNormalized();
+                unitDirectionXY = new Vector2(unitSelectionDirection.X, unitSelectionDirection.Y).GetNormalized();
             }
 
-            var unitDel2 = new UnitVector2(1, 0);
+            var unitDirectionXZ = new UnitVector2(1, 0);
 
             if (Math.Round(unitSelectionDirection.X, 5) != 0 || Math.Round(unitSelectionDirection.Z, 5) != 0)
             {
-                unitDel2 = new Vector2(unitSelectionDirection.X, unitSelectionDirection.Z).GetNormalized();
+                unitDirectionXZ = new Vector2(unitSelectionDirection.X, unitSelectionDirection.Z).GetNormalized();
             }
 
             // Heading in the XY plane minus 90 degrees; a direction along +Y gives 0.
-            double matrixAngle1 = (-Math.PI / 2) + Math.Atan2(unitDel.Y, unitDel.X);
-            double matrixAngle2 = Math.Atan2(unitDel2.Y, unitDel2.X) % (Math.PI);
+            double headingAngle = (-Math.PI / 2) + Math.Atan2(unitDirectionXY.Y, unitDirectionXY.X);
+            double tiltAngle = Math.Atan2(unitDirectionXZ.Y, unitDirectionXZ.X) % (Math.PI);
 
             // Rotating the heading by 90 degrees gives the tilt axis (dy, dx), flipped so dx is
             // never negative.
-            double dy = unitDel.X * Math.Cos(Math.PI / 2) - unitDel.Y * Math.Sin(Math.PI / 2);
-            double dx = unitDel.X * Math.Sin(Math.PI / 2) + unitDel.Y * Math.Cos(Math.PI / 2);
+            double dy = unitDirectionXY.X * Math.Cos(Math.PI / 2) - unitDirectionXY.Y * Math.Sin(Math.PI / 2);
+            double dx = unitDirectionXY.X * Math.Sin(Math.PI / 2) + unitDirectionXY.Y * Math.Cos(Math.PI / 2);
 
             if (dx < 0)
             {
@@ -108,19 +108,19 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation
             }
 
             // Tilt is folded into -90..90 degrees; a result of ±180 degrees counts as no tilt.
-            if (Math.Abs(Math.Round(matrixAngle2, 3)) == Math.Round(Math.PI, 3))
+            if (Math.Abs(Math.Round(tiltAngle, 3)) == Math.Round(Math.PI, 3))
             {
-                matrixAngle2 = 0.0;
+                tiltAngle = 0.0;
             }
-            else if (Math.Abs(matrixAngle2) > 1.5707963267948966)
+            else if (Math.Abs(tiltAngle) > Math.PI / 2)
             {
-                matrixAngle2 -= Math.Sign(matrixAngle2) * Math.PI;
+                tiltAngle -= Math.Sign(tiltAngle) * Math.PI;
             }
             //Create Transformation matrix
             //https://de.wikipedia.org/wiki/Transformationsmatrix#Rotationsmatrizen_(orthogonal)
             var matrix1 = MatrixFactory.Rotate((AngleY / 180) * Math.PI, new Vector(0, 1, 0));
-            var matrix2 = MatrixFactory.Rotate(-matrixAngle1, new Vector(0, 0, 1));
-            var matrix3 = MatrixFactory.Rotate(matrixAngle2, new Vector(dy, dx, 0));
+            var matrix2 = MatrixFactory.Rotate(-headingAngle, new Vector(0, 0, 1));
+            var matrix3 = MatrixFactory.Rotate(tiltAngle, new Vector(dy, dx, 0));
 
             //Chain up the rotations on each axis to calculate a final matrix
             //https://math.stackexchange.com/questions/1016304/how-to-find-rotation-matrix-of-a-line/1016344#1016344

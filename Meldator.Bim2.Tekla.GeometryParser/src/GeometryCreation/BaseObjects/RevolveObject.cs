@@ -62,7 +62,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
             InsertionPoint = insertionPoint;
             // Each origin yields its own axis, so a revolve with several origins adds several
             // breps to teklaRevolves.
-            foreach (var revolve in Revolve.Origins)
+            foreach (var origin in Revolve.Origins)
             {
                 var shape = new RevolveShape();
                 // Revolve point
@@ -70,16 +70,14 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
                 // The axis starts at the origin and runs 10 units along Y before any rotation is
                 // applied.
                 Vector3 end = start + new Vector3(0, 10, 0);
-                //Description of angle rotation for revolve object
-                Matrix angle_rotation = MatrixFactory.Rotate(-Math.PI / 2, new MtVector3(0, 0, 1));
                 var points = new List<Vector3>() { start, end };
                 // each revolve object has an origin, the start and the end point must be related to this origin
-                points = RotationHelper.ApplyRotations(revolve, points);
+                points = RotationHelper.ApplyRotations(origin, points);
                 // Origin coordinates are scaled by 1000, so an origin X of 0.25 moves the axis by
                 // 250.
-                points = points.Select(p => p + new Vector3(revolve.X, revolve.Y, revolve.Z) * 1000).Select(p => p).ToList();
+                points = points.Select(p => p + new Vector3(origin.X, origin.Y, origin.Z) * 1000).ToList();
                 points = existingRotations.Transform(points.Select(p => p.ToPoint()).ToList()).Select(p => p.ToVector3()).ToList();
-                points = points.Select(p => p + insertionPoint).Select(p => p).ToList();
+                points = points.Select(p => p + insertionPoint).ToList();
                 start = points[0];
                 end = points[1];
                 //Part mark
@@ -89,18 +87,16 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
                 {
                     // Takes the first comma-separated fragment of the serialized anchors that
                     // contains "type"; "X" stays the name when none is found.
-                    var anchor_type_option = data["anchors"].ToString().Split(',').FirstOrDefault(x => x.Contains("type"));
-                    if (anchor_type_option != null)
+                    var anchorTypeOption = data["anchors"].ToString().Split(',').FirstOrDefault(x => x.Contains("type"));
+                    if (anchorTypeOption != null)
                     {
-                        name = anchor_type_option.Replace("type", "").Replace("\"", "").Replace("{\r\n", "").Replace("  : ", "");
+                        name = anchorTypeOption.Replace("type", "").Replace("\"", "").Replace("{\r\n", "").Replace("  : ", "");
                     }
                 }
 
                 // The hash depends only on the serialized profile, so identical profiles get the
                 // same shape name.
                 string hash = DataHashCreator.Create64CharHash(Newtonsoft.Json.JsonConvert.SerializeObject(Revolve.Profile));
-                var bimModel = StaticData.BimModel;
-                Matrix rotation = new Matrix();
                 shape.CreateBrepShape(Revolve.Profile, start, end, "MeldatorShape_" + hash);
                 teklaRevolves.Add(shape.Shape);
             }

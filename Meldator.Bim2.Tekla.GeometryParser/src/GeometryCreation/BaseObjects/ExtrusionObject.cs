@@ -86,7 +86,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         double DZ = (Extrusion.Path.Last().Z - Extrusion.Path.First().Z) * 1000 / 2;
         teklaExtrusion.Points = teklaExtrusion.Points.Select(p => new Vector3(p.X + DX,
        p.Y + DY,
-       p.Z +  DZ)).Select(p => p).ToList();
+       p.Z +  DZ)).ToList();
 
         // Rotation is applied before the origin and insertion offsets so that it turns the profile
         // about the local origin, not about the model position.
@@ -94,8 +94,8 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
 
         // Origin coordinates are in metres and are scaled by 1000 here; the insertion point is
         // already in model units and is added unscaled.
-        teklaExtrusion.Points = teklaExtrusion.Points.Select(p => p + (new Vector3(origin.X, origin.Y, origin.Z) * 1000)).Select(p => p).ToList();
-        teklaExtrusion.Points = teklaExtrusion.Points.Select(p => p + insertionPoint).Select(p => p).ToList();
+        teklaExtrusion.Points = teklaExtrusion.Points.Select(p => p + (new Vector3(origin.X, origin.Y, origin.Z) * 1000)).ToList();
+        teklaExtrusion.Points = teklaExtrusion.Points.Select(p => p + insertionPoint).ToList();
         // The caller's rotations come last, so they act on the fully placed points.
         teklaExtrusion.Points = existingRotations.Transform(teklaExtrusion.Points.Select(p => p.ToPoint()).ToList()).Select(p => p.ToVector3()).ToList();
 
@@ -141,21 +141,17 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
       teklaExtrusion.extrusionPart.PartNumber = AssemblyCreator.CreatePartNumbering();
 
       var prefix = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartPrefix");
-      int part;
 
       if (prefix?.Value is int newPrefix)
       {
-        part = newPrefix;
-        teklaExtrusion.extrusionPart.PartNumber.StartNumber = part;
+        teklaExtrusion.extrusionPart.PartNumber.StartNumber = newPrefix;
       }
 
       var startNumber = Data.StaticData.Attributes.FirstOrDefault(x => x.Attribute.ParameterKey == "PartStartNumber");
-      int startNumberValue;
 
       if (startNumber?.Value is int newStartNumber)
       {
-        startNumberValue = newStartNumber;
-        teklaExtrusion.extrusionPart.PartNumber.StartNumber = startNumberValue;
+        teklaExtrusion.extrusionPart.PartNumber.StartNumber = newStartNumber;
       }
 
       if (teklaExtrusion.extrusionPart.PartNumber.StartNumber == 0)

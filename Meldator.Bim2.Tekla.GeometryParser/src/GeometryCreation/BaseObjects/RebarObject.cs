@@ -58,15 +58,15 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
         }
       }
       // Adding the end point
-      var endP = new Vector3(RebarSegments.Last().EndPoint.X * 1000, RebarSegments.Last().EndPoint.Y * 1000, RebarSegments.Last().EndPoint.Z * 1000);
-      SingleRebar3.Points.Add(endP);
+      var endPoint = new Vector3(RebarSegments.Last().EndPoint.X * 1000, RebarSegments.Last().EndPoint.Y * 1000, RebarSegments.Last().EndPoint.Z * 1000);
+      SingleRebar3.Points.Add(endPoint);
       // Distinct removes repeated points, such as a corner at the local origin, which would
       // otherwise give a zero-length leg.
       SingleRebar3.Points = SingleRebar3.Points.Distinct().ToList();
       SingleRebar3.Points = RotationHelper.ApplyRotations(origin, SingleRebar3.Points.ToList());
       // The origin is not scaled here because Create passes it in already multiplied by 1000.
       SingleRebar3.Points = SingleRebar3.Points.Select(p => p.ToPoint() + new Vector(origin.X, origin.Y, origin.Z)).Select(p => p.ToVector3()).ToList();
-      SingleRebar3.Points = SingleRebar3.Points.Select(p => p + InsertionPoint).Select(p => p).ToList();
+      SingleRebar3.Points = SingleRebar3.Points.Select(p => p + InsertionPoint).ToList();
       SingleRebar3.Points = existingRotations.Transform(SingleRebar3.Points.Select(p => p.ToPoint()).ToList()).Select(p => p.ToVector3()).ToList();
 
       // Rounding to two decimals keeps the transformed points from carrying floating-point noise
@@ -85,7 +85,7 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
     public bool Create(ModelObject father, Vector3 insertionPoint)
     {
       InsertionPoint = insertionPoint;
-      bool b = false;
+      bool inserted = false;
       var bendCodeConverter = new BendCodeConverter();
       bendCodeConverter.ProcessBendCode(Rebar.PathBendCode);
       RebarSegments = bendCodeConverter.RebarSegments;
@@ -140,10 +140,10 @@ namespace Meldator.Bim2.Tekla.GeometryParser.GeometryCreation.BaseObjects
 
         // Grade is set again here, replacing the value written in SetRebarPoints.
         SingleRebar3.Grade = MeldatorObject.HardcodedMaterial;
-        b = SingleRebar3.Insert();
+        inserted = SingleRebar3.Insert();
       }
 
-      return b;
+      return inserted;
     }
 
     public bool Create(CuboidObject cuboidObject)

@@ -34,7 +34,6 @@ namespace Meldator.Bim2.Tekla.GeometryParser.Extensions
         /// </summary>
         public static ModelObject GetModelObject(this BaseObject baseObject)
         {
-            BaseObject cutroot = null;
             switch (baseObject.Type)
             {
                 case ComponentType.Cuboid:
